@@ -1,0 +1,6 @@
+/// <summary>
+/// Visual effect kinds.
+/// </summary>
+public enum Effect {
+	Pulse,
+}

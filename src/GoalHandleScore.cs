@@ -1,0 +1,18 @@
+// Score goal that can either commit or revert score on activation
+
+public enum ScoreAction {
+	commit, revert
+}
+
+//@addcomponent
+public class GoalHandleScore : MissionGoal {
+	public ScoreAction action;
+
+	/// <summary>
+	/// Any action other than commit resets the score.
+	/// </summary>
+	public override void OnActivate() {
+		if(action == ScoreAction.commit) Score.Commit();
+		else Score.Reset();
+	}
+}

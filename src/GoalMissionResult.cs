@@ -1,0 +1,69 @@
+using UnityEngine;
+using System.Collections;
+
+//@addcomponent
+public class GoalMissionResult : MissionGoal {
+
+	public GUIStyle style;
+	public string text;
+	public string rect;
+	public bool executeOnButton;
+	
+	public float fadeInTime = 1.0f;
+	public float upTime = 1.0f;
+	public float fadeOutTime = 0.3f;
+	public bool useFade = true;
+	
+	private float alpha;
+	private Translator lang;
+	
+	/// <summary>
+	/// Stays disabled so OnGUI draws nothing until the goal is activated.
+	/// </summary>
+	void Start() {
+		lang = Languages.GetTranslator("tutorial");
+		enabled = false;
+	}
+	public override void OnActivate() {
+		enabled = true;
+		StartCoroutine("DisplayText");
+	}
+	
+	private IEnumerator DisplayText() {
+		Timer t = new Timer(fadeInTime);
+		if(useFade) {
+			while(!t.HasSurpassed()) {
+				alpha = t.GetTime() * t.inverseMax;
+				yield return 0;
+			}
+		}
+		
+		// Reuses one timer for all three phases, changing its max and restarting it each time.
+		t.max = upTime;
+		t.Reset();
+		while(!t.HasSurpassed()) yield return 0;
+		
+		t.max = fadeOutTime;
+		t.Reset();
+		// Without fading, alpha stays at its last value, so the text may never show.
+		if(useFade) {
+			while(!t.HasSurpassed()) {
+				alpha = 1 - t.GetTime() * t.inverseMax;
+				yield return 0;
+			}
+		}
+		
+		completed = true;
+	}
+	
+	void OnGUI() {
+		Color tranColor = new Color();
+		tranColor.r = 1f;
+		tranColor.g = 1f;
+		tranColor.b = 1f;
+		tranColor.a = alpha;
+		GUI.color = tranColor;
+		
+		GUI.Label(Master2D.Rectangle(rect), lang.Translate(text), style);
+	}
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Colour of a laser zap effect.
+/// </summary>
+public enum LaserZapType
+{
+	blue,
+	red
+}

@@ -1,0 +1,6 @@
+public interface Targeter {
+	/// <summary>
+	/// Receives the eye chosen as its target.
+	/// </summary>
+	void OnTargetAcquired(Eyes target);
+}

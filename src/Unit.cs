@@ -1,0 +1,7 @@
+/// <summary>
+/// Measurement unit for distances.
+/// </summary>
+public enum Unit {
+	meters,
+	feet
+}
