@@ -58,7 +58,7 @@ public class AIHostileLaserCombat : AICombat {
                     // then overwrites hitpoint, so the eased value is only used as a fallback
                     // start.
                     hitpoint = Vector3.Lerp(hitpoint, preciseAim, Time.deltaTime*aimSpeed);
-                    if (aim.AimHitTest(preciseGunpoint, out hitpoint, out col)) {
+                    if (aim.AimHitTest(preciseGunpoint, ref hitpoint, out col)) {
                         var hit = col.transform.GetComponentInParents<CharacterStatus>();
                         if (hit != null) {
                             // Hit

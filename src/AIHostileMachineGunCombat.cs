@@ -79,7 +79,7 @@ public class AIHostileMachineGunCombat : MonoBehaviour, AIStateScript {
                 StartCoroutine("RunFakeEyes");
             }
             while (ai.realTargetEyes.isActive == false) yield return null;
-            while (Vector3.Distance(transform.position.ToYPlane(), ai.currentTarget.transform.position.ToYPlane()) > shootFromRange) yield return null;
+            while (Vector3.Distance(transform.position.FlattenY(), ai.currentTarget.transform.position.FlattenY()) > shootFromRange) yield return null;
             for (int i = 0; i < shotsPerSalvo; i++) {
                 ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
                 Shoot();

@@ -119,7 +119,7 @@ public class AIMachineGunShooting : AICombat
             yield return new WaitForSeconds(reloadTime);
             // Range is measured flat on the Y plane, so height differences do not count against
             // shootFromRange.
-            while(Vector3.Distance(transform.position.ToYPlane(), ai.currentTarget.transform.position.ToYPlane()) > shootFromRange)
+            while(Vector3.Distance(transform.position.FlattenY(), ai.currentTarget.transform.position.FlattenY()) > shootFromRange)
 			{
 				yield return null;
 			}

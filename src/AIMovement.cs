@@ -110,6 +110,10 @@ public class AIMovement : MonoBehaviour {
         return StartCoroutine("UpdateMelee");
     }
 
+    public Coroutine WhileInMelee(Navigator tgt) {
+        return WhileInMelee(tgt, 0f);
+    }
+
     public Coroutine WhileInMelee(Navigator tgt, float dur) {
         StopAllCoroutines();
         target = tgt;
@@ -138,6 +142,10 @@ public class AIMovement : MonoBehaviour {
             SetWaypointPosition();
         }
         return StartCoroutine("UpdateRanged");
+    }
+
+    public Coroutine WhileAtRange(Navigator tgt) {
+        return WhileAtRange(tgt, 0f);
     }
 
     public Coroutine WhileAtRange(Navigator tgt, float dur) {
@@ -266,7 +274,7 @@ public class AIMovement : MonoBehaviour {
     }
 
     private IEnumerator WhileMelee() {
-        Timer t = Timer.Create(duration);
+        Timer t = new Timer(duration);
         while (!t.expired) {
             yield return new WaitForSeconds(0.1f);
         }
@@ -287,7 +295,7 @@ public class AIMovement : MonoBehaviour {
     }
 
     private IEnumerator WhileRanged() {
-        Timer t = Timer.Create(duration);
+        Timer t = new Timer(duration);
         while (!t.expired) {
             yield return new WaitForSeconds(0.1f);
         }

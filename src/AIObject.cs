@@ -126,13 +126,13 @@ public class AIObject : RangeBase, Targeter {
 	private bool dead = false;
 	void Die() {
 		dead = true;
-		// Dying in state none only marks the flag; the dead state is entered when the object comes
+		// Dying while asleep only marks the flag; the dead state is entered when the object comes
 		// into range.
-		if (state != AIState.none) AttemptStateSwitch(AIState.dead);
+		if (state != AIState.asleep) AttemptStateSwitch(AIState.dead);
 	}
 	public override void OnEnterRange(RangeEntity other) {
 		if (dead) AttemptStateSwitch(AIState.dead);
-		else if (state == AIState.none) AttemptStateSwitch(AIState.idle);
+		else if (state == AIState.asleep) AttemptStateSwitch(AIState.idle);
 	}
 	public override void OnExitRange(RangeEntity other) {
 		AttemptStateSwitch(AIState.asleep);

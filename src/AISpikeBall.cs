@@ -39,7 +39,7 @@ public class AISpikeBall : MonoBehaviour {
 		if(collision.relativeVelocity.magnitude > 5)
 		{
 			Vector3 hitSpot = collision.contacts[0].point;
-			Utils.PickRandom(impactSounds.ToArray()).PlayOnce(hitSpot);
+			((ManagedClip)Utils.PickRandom(impactSounds.ToArray())).PlayOnce(hitSpot);
 		}
 	}
 	

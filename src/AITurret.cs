@@ -120,10 +120,10 @@ public class AITurret : ActivatedObject {
 				else
 				{
 					rangeLight.intensity = rangeLightIntensity;
-					// This timer is rebuilt every frame from the current time, so Expired is true
+					// This timer is rebuilt every frame from the current time, so expired is true
 					// only when fireDelay is zero or less.
-					Timer t = new Timer(Time.time, fireDelay);
-					if(t.Expired)
+					Timer t = new Timer(fireDelay);
+					if(t.expired)
 					{
 						break;
 					}
@@ -139,9 +139,9 @@ public class AITurret : ActivatedObject {
 			}
 			
 			
-			Timer dt = new Timer(Time.time, fireDuration);
+			Timer dt = new Timer(fireDuration);
 			
-			while(dt.Pending)
+			while(!dt.expired)
 			{
 				// Drops a twentieth per frame, so the light goes dark in twenty frames and may go
 				// below zero until reset below.
@@ -151,17 +151,17 @@ public class AITurret : ActivatedObject {
 			
 			rangeLight.intensity = 0;
 			
-			Timer rt = new Timer(Time.time, fireDelay);
-			while(rt.Pending)
+			Timer rt = new Timer(fireDelay);
+			while(!rt.expired)
 			{
 				// After a quarter of the delay the barrels gain a tenth of their default speed per
 				// frame.
-				if(rt.Ratio > 0.25)
+				if(rt.progress > 0.25)
 				{
 					barrelSpeed += (defaultBarrelSpeed * 0.1f);
 					
 				}
-				if(rt.Ratio > 1)
+				if(rt.progress > 1)
 				{
 					barrelSpeed = defaultBarrelSpeed;
 				}
@@ -253,8 +253,8 @@ public class AITurret : ActivatedObject {
 	
 	IEnumerator FireQuads(float fireDuration)
 	{
-		Timer t = new Timer(Time.time, fireDuration);
-		while(t.Pending)
+		Timer t = new Timer(fireDuration);
+		while(!t.expired)
 		{
 			DoFire();
 										
@@ -333,16 +333,16 @@ public class AITurret : ActivatedObject {
 	
 	IEnumerator Shoot()
 	{
-		Timer leadDelay = new Timer(Time.time, fireDelay);
+		Timer leadDelay = new Timer(fireDelay);
 		// A zero-length timer, so the wait below ends straight away and each round lasts one frame
 		// after the lead delay.
-		Timer fireInterval = new Timer(Time.time, 0);
+		Timer fireInterval = new Timer(0);
 		while(true)
 		{			
 			
 			// The lead delay is only waited for on the first round, because leadDelay is never
 			// reset.
-			while(leadDelay.Pending)
+			while(!leadDelay.expired)
 			{
 				
 				yield return 0;	
@@ -356,7 +356,7 @@ public class AITurret : ActivatedObject {
 			smokeB.emit = true;
 			StartCoroutine("FireQuads", fireDuration);
 			
-			while(fireInterval.Pending)
+			while(!fireInterval.expired)
 			{
 				if(flareMarker > 0)
 				{

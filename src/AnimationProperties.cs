@@ -236,4 +236,34 @@ public class AnimationProperties :MonoBehaviour {public Dictionary<string,Animat
             return GetEntry(state).speed;
 		}
 
+		/// <summary>
+		/// Fades a renderer, as a coroutine of this component: over duration seconds the fade runs
+		/// from 'from' to 'to' (0 unfaded, 1 fully faded), and the alpha of each material follows it
+		/// from maxAlpha down to minAlpha. With a material given only that one fades, otherwise
+		/// every material of the renderer.
+		/// </summary>
+		public Coroutine Fade(Renderer r, Material material, float duration, float from, float to, float minAlpha, float maxAlpha)
+		{
+			return StartCoroutine(FadeImpl(r, material, duration, from, to, minAlpha, maxAlpha));
+		}
+
+		System.Collections.IEnumerator FadeImpl(Renderer r, Material material, float duration, float from, float to, float minAlpha, float maxAlpha)
+		{
+			Material[] mats = material != null ? new Material[] { material } : r.materials;
+			Timer timer = new Timer(duration);
+			while (true)
+			{
+				// The last pass, once the time is up, sets the alpha at 'to' exactly.
+				float alpha = Mathf.Lerp(maxAlpha, minAlpha, Mathf.Lerp(from, to, timer.progress));
+				foreach (Material m in mats)
+				{
+					Color c = Utils.GetColor(m);
+					c.a = alpha;
+					Utils.SetColor(m, c);
+				}
+				if (timer.expired) yield break;
+				yield return null;
+			}
+		}
+
 }

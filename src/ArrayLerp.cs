@@ -9,6 +9,13 @@ public struct ArrayLerp
 	public readonly int high;
 	public readonly float fraction;
 
+	// The stepped run that Next walks through.
+	private readonly Vector2 from;
+	private readonly Vector2 to;
+	private readonly int size;
+	private readonly int callsPerEntry;
+	private int calls;
+
 
 	public ArrayLerp(int arraySize, float time)
 	{
@@ -31,5 +38,26 @@ public struct ArrayLerp
 
 	public ArrayLerp(ArrayList array, float time) : this(array.Count, time)
 	{
+	}
+
+
+	/// <summary>
+	/// A run of arraySize evenly spaced values from one vector to another, which Next gives out
+	/// in turn, each for callsPerEntry calls, starting again after the last.
+	/// </summary>
+	public ArrayLerp(int arraySize, int callsPerEntry, Vector2 from, Vector2 to)
+	{
+		this.from = from;
+		this.to = to;
+		size = arraySize;
+		this.callsPerEntry = callsPerEntry;
+	}
+
+
+	public Vector2 Next()
+	{
+		int entry = (calls / callsPerEntry) % size;
+		calls++;
+		return Utils.Lerp(from, to, entry / (float)(size - 1));
 	}
 }

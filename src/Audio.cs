@@ -67,11 +67,11 @@ public class ChannelData : Channel
         System.Collections.IEnumerator Fade(ManagedAudioSet mas, AudioSource aus, float src, float tgt, float duration)
         {     
                 var timer = new Timer(duration);
-                while (!timer.IsExpired())
+                while (!timer.expired)
                 {
                         // Writes raw source volume, bypassing global and channel scaling, so tgt
                         // must already be scaled, e.g. through Channels.VolumeForClip.
-                        aus.volume = Mathf.Lerp(src, tgt, timer.ratio);
+                        aus.volume = Mathf.Lerp(src, tgt, timer.progress);
                         yield return null;
                 }
 
@@ -221,9 +221,9 @@ public class Channels
         {
                 var timer = new TimerReal(duration);
                 var fromVolume = c.masterVolume;
-                while (!timer.IsExpired())
+                while (!timer.expired)
                 {
-                        SetVolumeForChannel(c, Mathf.Lerp(fromVolume, toVolume, timer.ratio));
+                        SetVolumeForChannel(c, Mathf.Lerp(fromVolume, toVolume, timer.progress));
                         yield return null;
                 }
 
@@ -237,15 +237,4 @@ public class Channels
     {
          mas.channel.Update(mas);
     }
-}
-
-public interface Channel
-{
-        void Add(ManagedAudioSet clip);
-         void Remove(ManagedAudioSet clip);
-        void Update(ManagedAudioSet clip);
-        void Update();
-        string name { get; }
-        float masterVolume { get; set; }
-        int Count { get; }
 }

@@ -49,8 +49,8 @@ public class BatBotPoisonSmoke : MonoBehaviour {
         // ramps down from wherever it reached, e.g. from 0.6 to 0 over one second.
         float vol = burnSound.desiredVolume;
         Timer timer = new Timer(1f);
-        while(!timer.done) {
-            float i = timer.normalized;
+        while(!timer.expired) {
+            float i = timer.progress;
             burnSound.desiredVolume = vol + (targetVol - vol) * i;
             yield return null;
         }

@@ -46,6 +46,23 @@ public class BatbotShield : MonoBehaviour {
 		baseUV = renderer.material.GetFloat("_UVScale");
 	}
 	
+	/// <summary>
+	/// Called once by the status bar that owns it: looks up the sounds and the HUD texts, then
+	/// leaves the player's hierarchy, so a placed shield stays where it stands, and hides until
+	/// Activate.
+	/// </summary>
+	public void Initialize() {
+		clip_shieldSound = ManagedAudio.GetClip(shieldSound_id);
+		clip_shieldUnavailable = ManagedAudio.GetClip(shieldUnavailable_id);
+		clip_recharge = ManagedAudio.GetClip(shieldRecharging_id);
+		clip_rechargeLoop = ManagedAudio.GetClip(shieldRechargingLoop_id);
+		
+		trans = Languages.GetTranslator("weapons");
+		
+		transform.parent = null;
+		this.gameObject.SetActiveRecursively(false);
+	}
+	
 	IEnumerator IgnoreColliders() {
 		// Waits one frame after activation before looking up the child collider and animating.
 		yield return null;
@@ -87,7 +104,7 @@ public class BatbotShield : MonoBehaviour {
 		shielded = true;
 		clip_shieldSound.PlayOnce();
 		var timer = new Timer(activeTime);
-		var counter = timer.value;
+		var counter = timer.remaining;
 		var oversize = scaleInTime + scaleBackTime + postFadeTime;
 		
 		Color inColor = baseColor;
@@ -104,7 +121,7 @@ public class BatbotShield : MonoBehaviour {
 		inT.a = baseColor.a;
 		outT.a = baseColor.a;
 		
-		while(timer.increase(Time.deltaTime)) {
+		while(!timer.expired) {
 			yield return null;
 			counter -= Time.deltaTime;
 			
@@ -159,7 +176,7 @@ public class BatbotShield : MonoBehaviour {
 	
 	IEnumerator RechargeSound() {
 		clip_recharge.PlayOnce();
-		yield return new WaitForSeconds(clip_recharge.GetClipLength());		
+		yield return new WaitForSeconds(clip_recharge.clip.length);		
 		rech = clip_rechargeLoop.PlayLooping();
 		StartCoroutine("FinishRecharge");
 	}

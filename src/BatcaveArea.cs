@@ -3,6 +3,14 @@ using System.Collections;
 
 public class BatcaveArea : MonoBehaviour
 {
+	// Where the area's subscene comes from, stored in subsceneIndex: loaded from subsceneFile onto
+	// this area, or the subsceneObject already standing in the scene.
+	public enum SubsceneIndex
+	{
+		OnMe,
+		Standalone
+	}
+
 	public Light areaLight;
 	public Element2D element2D;
 	public BatcaveMenuSystem.Screen screen;
@@ -53,12 +61,12 @@ public class BatcaveArea : MonoBehaviour
 	{
 		var fadeTimer = new Timer(fadeTime);
 		
-		while (fadeTimer.Running)
+		while (!fadeTimer.expired)
 		{
 			areaLight.intensity = Mathf.Lerp(
 				fadein ? 0 : lightIntensity,
 				fadein ? lightIntensity : 0,
-				fadein ? fadeTimer.PercentDone : fadeTimer.PercentRemaining
+				fadein ? fadeTimer.progress : 1 - fadeTimer.progress
 				);
 
 			yield return null;

@@ -29,10 +29,9 @@ public class BulletHoleBeam : MonoBehaviour
 
             myLight.enabled = false;
 
-            var t = new Timer();
-            t.Start(3, "onFitness");
+            var t = new Timer(3);
 
-            yield return StartCoroutine(t.TimeIterator());
+            yield return t.Wait();
 
         }
 

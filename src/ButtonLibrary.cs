@@ -171,9 +171,9 @@ public class ButtonLibrary : MonoBehaviour {
 		// while time scale is zero.
 		for(int i = 0; i < pWidth*pHeight; i++)
 		{
-			TimerReal timeOut = new TimerReal(TimerReal.TimerType.AutoReset, 0.03f);
+			TimerReal timeOut = new TimerReal(0.03f);
 			frame = i;
-			while(Time.timeScale == 0.0f || !timeOut.TimedOut())
+			while(Time.timeScale == 0.0f || !timeOut.expired)
 				yield return null;
 		}
 	}
@@ -182,9 +182,9 @@ public class ButtonLibrary : MonoBehaviour {
 	{
 		for(int i = 0; i < moWidth*moHeight; i++)
 		{
-			TimerReal timeOut = new TimerReal(TimerReal.TimerType.AutoReset, 0.02f);
+			TimerReal timeOut = new TimerReal(0.02f);
 			frame = i;
-			while(Time.timeScale == 0.0f || !timeOut.TimedOut())
+			while(Time.timeScale == 0.0f || !timeOut.expired)
 				yield return null;
 		}
 	}	

@@ -193,8 +193,8 @@ public class CameraControl : MonoBehaviour {
 	IEnumerator CrossFade(float duration) {
 		Timer t = new Timer(duration);
 		
-		while(!t.Up()) {
-			currentCrossFadeFraction = Smooth(t.Fraction ());
+		while(!t.expired) {
+			currentCrossFadeFraction = Smooth(t.progress);
 			
 			yield return null;
 		}

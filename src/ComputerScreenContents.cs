@@ -32,9 +32,8 @@ public class ComputerScreenContents : MonoBehaviour {
 		
 		newColor.a = target;
 		
-		while (t.TotalPercentageElapsed < 1.0f) {
-			t.Update();
-			mat.SetColor("_TintColor", Color.Lerp(oldColor, newColor, t.TotalPercentageElapsed));
+		while (t.progress < 1.0f) {
+			mat.SetColor("_TintColor", Color.Lerp(oldColor, newColor, t.progress));
 			yield return null;
 		}
 	}

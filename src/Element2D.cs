@@ -208,7 +208,7 @@ public class Element2D : MonoBehaviour
     private Vector2 GetAnchorValue(Vector2 click, PivotType type)
     {
         Vector2 val = new Vector2();
-        // Any type other than fixedAlign or freeAlign, such as center, yields (0,0).
+        // Any type other than fixedAlign or freeAlign, such as none, yields (0,0).
         if (type == PivotType.fixedAlign)
         {
             val.x = SetVal(Mathf.Clamp01(click.x));
@@ -285,9 +285,9 @@ public class Element2D : MonoBehaviour
         #endregion
 
         #region interaction
-        // Anchor mode does nothing for a centered anchor, so the right click falls through to
-        // normal selection.
-        if (selected && anchorMode && aspectSettings.anchor.anchorType != PivotType.center)
+        // Anchor mode does nothing for an anchor of type none, so the right click falls through
+        // to normal selection.
+        if (selected && anchorMode && aspectSettings.anchor.anchorType != PivotType.none)
         {
             SetAnchor();
         }
@@ -466,9 +466,9 @@ public class Element2D : MonoBehaviour
         if (selected && !lockPosition)
         {
             GUI.Box(rect, "", Master2D.manipulatorStyle);
-            if (rotation.type != PivotType.center)
+            if (rotation.type != PivotType.none)
                 DrawIcon(Master2D.pivotIcon, rotation.pivot, Master2D.pivotColor);
-            if (aspectSettings.anchor.anchorType != PivotType.center)
+            if (aspectSettings.anchor.anchorType != PivotType.none)
                 DrawIcon(Master2D.anchorIcon, aspectSettings.anchor.anchorPoint, Master2D.anchorColor);
         }
         else

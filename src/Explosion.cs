@@ -118,10 +118,10 @@ public class Explosion : MonoBehaviour {
 	IEnumerator LightIntensity()
 	{
 		Timer timer = new Timer(lightTime);
-		while(timer.Elapsed < lightTime)
+		while(timer.time < lightTime)
 		{
 			// Fades from 1 to 0 whatever intensity the light was set to.
-			pointLight.intensity = Mathf.Lerp(1,0,timer.Elapsed/lightTime);
+			pointLight.intensity = Mathf.Lerp(1,0,timer.time/lightTime);
 			yield return 1;
 		}
 		pointLight.intensity = 0;

@@ -27,8 +27,8 @@ public class FireSmokeEffect : MonoBehaviour {
 		Timer t = new Timer(effectSound.clip.length * Mathf.Abs(destVol - startVol));
 		
 		//FADE
-		while(!t.done){
-			float a = t.pctComplete;
+		while(!t.expired){
+			float a = t.progress;
 			
 			//CROSS FADE SOUND
 			effectSound.channel.FadeSingleSource(effectSound, effectSound.source, startVol, destVol, effectSound.clip.length);

@@ -66,8 +66,8 @@ public class GameMusic : MonoBehaviour {
 		Timer t = new Timer(fadeTime);
 		
 		//FADE TIME
-		while(!t.done){
-			float a = t.pctComplete;
+		while(!t.expired){
+			float a = t.progress;
 			
 			//CROSS FADE SOUND
 			clips[currentT].channel.FadeSingleSource(clips[currentT], tracks[currentT], 1, 0, fadeTime);

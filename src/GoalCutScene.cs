@@ -80,10 +80,10 @@ public class GoalCutScene : MissionGoal {
 		// Scale in the grey panel
 		t.Reset();
 		scale = new Vector2(Screen.width, 0);
-		while(!t.HasSurpassed()) {
+		while(!t.expired) {
 			// The height starts at 0.1 of full size and reaches 1 when the timer ends; at half
 			// time it is 0.1 + 0.9 * (0.5 - 0.1) / 0.9 = 0.5.
-			scale.y = Mathf.Lerp(between, 1, (t.GetTime() * t.inverseMax - between) / (1 - between));
+			scale.y = Mathf.Lerp(between, 1, (t.progress - between) / (1 - between));
 			yield return 0;
 		}	
 	}
@@ -93,10 +93,10 @@ public class GoalCutScene : MissionGoal {
 		
 		// Fade out the picture panels
 		t.Reset();
-		while(!t.HasSurpassed()) {
+		while(!t.expired) {
 			// Alpha falls from 1 to 0 over the half second; it is also the colour OnGUI uses for
 			// every panel.
-			alpha = 1 - t.GetTime() * t.inverseMax;
+			alpha = 1 - t.progress;
 			yield return 0;
 		}
 	}

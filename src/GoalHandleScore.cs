@@ -1,9 +1,5 @@
 // Score goal that can either commit or revert score on activation
 
-public enum ScoreAction {
-	commit, revert
-}
-
 //@addcomponent
 public class GoalHandleScore : MissionGoal {
 	public ScoreAction action;
@@ -12,7 +8,7 @@ public class GoalHandleScore : MissionGoal {
 	/// Any action other than commit resets the score.
 	/// </summary>
 	public override void OnActivate() {
-		if(action == ScoreAction.commit) Score.Commit();
+		if(action == ScoreAction.commitScore) Score.Commit();
 		else Score.Reset();
 	}
 }

@@ -18,7 +18,7 @@ public class GoalLoadLevel : MissionGoal {
 	private IEnumerator FadeOutAndLoad() {
 		Fader.Clear();
 		yield return Fader.FadeOut(fadeTime);
-		if(action == LevelType.restartCurrent) {
+		if(action == LevelType.reloadCurrent) {
 			LevelManager.ReloadCurrentLevel();
 		} else if(action == LevelType.loadLevelNumber) {
 			LevelManager.LoadLevel(loadLevelIndex);

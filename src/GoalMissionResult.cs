@@ -32,23 +32,23 @@ public class GoalMissionResult : MissionGoal {
 	private IEnumerator DisplayText() {
 		Timer t = new Timer(fadeInTime);
 		if(useFade) {
-			while(!t.HasSurpassed()) {
-				alpha = t.GetTime() * t.inverseMax;
+			while(!t.expired) {
+				alpha = t.progress;
 				yield return 0;
 			}
 		}
 		
-		// Reuses one timer for all three phases, changing its max and restarting it each time.
-		t.max = upTime;
+		// Reuses one timer for all three phases, changing its duration and restarting it each time.
+		t.duration = upTime;
 		t.Reset();
-		while(!t.HasSurpassed()) yield return 0;
+		while(!t.expired) yield return 0;
 		
-		t.max = fadeOutTime;
+		t.duration = fadeOutTime;
 		t.Reset();
 		// Without fading, alpha stays at its last value, so the text may never show.
 		if(useFade) {
-			while(!t.HasSurpassed()) {
-				alpha = 1 - t.GetTime() * t.inverseMax;
+			while(!t.expired) {
+				alpha = 1 - t.progress;
 				yield return 0;
 			}
 		}

@@ -115,12 +115,11 @@ public class GoalPopup : MissionGoal
         // Every 0/1 target differs from its start by 1, so fadeOutTime is chosen both ways and
         // fadeInTime only for a target near 0.5.
         float time = Mathf.Abs(to - from) > 0.5f ? fadeOutTime : fadeInTime;
-        // Advanced by Time.deltaTime each frame, so the fade follows game time.
-        TimerReal timer = new TimerReal(time);
-        while (timer.running)
+        // A Timer runs on Time.time, so the fade follows game time.
+        Timer timer = new Timer(time);
+        while (!timer.expired)
         {
             yield return null;
-            timer.Update(Time.deltaTime);
             guiAlpha = Mathf.Lerp(from, to, timer.progress);
         }
         // Snaps to the exact target when the timer ends.

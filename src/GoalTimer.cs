@@ -28,16 +28,15 @@ public class GoalTimer : MissionGoal
         while (!stopped)
         {
             yield return null;
-            timer.Update(Time.deltaTime);
-            stopped = timer.finished;
-            // Checked after the timer update, so a stop in the same frame as expiry still counts
-            // as a failure.
+            stopped = timer.expired;
+            // Checked after the expiry, so a stop in the same frame as expiry still counts as a
+            // failure.
             if (stopCondition != null && stopCondition.completed)
             {
                 stopped = true;
             }
         }
-        if (! timer.finished)
+        if (! timer.expired)
         {
             completed = true;
         }

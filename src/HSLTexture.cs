@@ -16,6 +16,22 @@ public partial class HSLTexture
     HSLAColor[] hslaImage;
  
     /// <summary>
+    /// Reads the pixels of tex, which must be readable. The output starts as a copy of them, in a
+    /// new texture of the same size.
+    /// </summary>
+    public HSLTexture(Texture2D tex) {
+        input = tex;
+        inputPixels = tex.GetPixels();
+        outputPixels = (Color[])inputPixels.Clone();
+        output = new Texture2D(tex.width, tex.height, TextureFormat.ARGB32, tex.mipmapCount > 1);
+        hslaImage = new HSLAColor[inputPixels.Length];
+ 
+        for (int i=0; i < inputPixels.Length; i++) {
+            hslaImage[i] = new HSLAColor(inputPixels[i]);
+        }
+    }
+ 
+    /// <summary>
     /// A missing mask leaves every pixel unmasked; with a mask, red below 0.5 marks a pixel as
     /// masked.
     /// </summary>
@@ -123,6 +139,28 @@ public partial class HSLTexture
  
         if (numPixels > 0) {
             return saturation / numPixels;
+        }
+        else {
+            return 0f;
+        }
+    }
+ 
+    /// <summary>
+    /// Like the hue and saturation averages, over the saturated, unmasked pixels only.
+    /// </summary>
+    public float CalculateAverageLightness() {
+        float lightness = 0f;
+        int numPixels = 0;
+ 
+        for (int i = 0; i < hslaImage.Length; i++) {
+            if (hslaImage[i].saturation > 0f && !GetMask(i)) {
+                lightness += hslaImage[i].lightness;
+                numPixels++;
+            }
+        }
+ 
+        if (numPixels > 0) {
+            return lightness / numPixels;
         }
         else {
             return 0f;

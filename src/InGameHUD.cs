@@ -83,7 +83,7 @@ public class InGameHUD : MonoBehaviour
  
         messageAlpha = 1f;
  
-        while (!displayTimer.finished) {
+        while (!displayTimer.expired) {
             yield return null;
         }
  
@@ -157,7 +157,7 @@ public class InGameHUD : MonoBehaviour
  
         weaponMessageAlpha = 1f;
  
-        while (!displayTimer.finished) {
+        while (!displayTimer.expired) {
             yield return null;
         }
  

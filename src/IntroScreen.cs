@@ -186,14 +186,14 @@ public class IntroScreen : MonoBehaviour
     // This handles the initial scale animation
     IEnumerator ScaleIn()
     {
-        Timer timer = new Timer();
         float animationDuration = 0.8f;
+        Timer timer = new Timer(animationDuration);
         float yOffset = 100f;
-        while (timer.dt < animationDuration)
+        while (timer.time < animationDuration)
         {
             // Catmullrom.time maps elapsed time into the spline parameter; repeating p2 as the
             // last control point makes the curve end at p2.
-            float t = Catmullrom.time(animationDuration, timer.dt);
+            float t = Catmullrom.time(animationDuration, timer.time);
             Vector3 p0 = new Vector3(0.1f, 0.1f);
             Vector3 p1 = new Vector3(0.5f, 0.02f);
             Vector3 p2 = new Vector3(0.75f, 0f);
@@ -206,9 +206,6 @@ public class IntroScreen : MonoBehaviour
             scale = new Vector2(1f, 1f - output.x);
 
             yield return 0;
-            // The timer is advanced after the yield, so each step uses the time elapsed up to the
-            // previous frame.
-            timer.Update();
         }
     }
 

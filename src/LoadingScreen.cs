@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Text;
+using GameCenter.CookieSystem;
 using UnityEngine;
 
 /*
@@ -133,8 +134,9 @@ public class LoadingScreen : MonoBehaviour {
 	public string staticStartSnd = "startstatic";
 
 	/// <summary>
-	/// This is static, so every LoadingScreen shares it. RenderProgress, CountdownToFade and
-	/// FadeOutAndGo all stream or load this scene.
+	/// This is static, so every LoadingScreen shares it. RenderProgress and CountdownToFade stream or
+	/// load this scene, and so does FadeOutAndGo on a loading screen; the intro screen goes on to
+	/// startScreenScene once the player has clicked.
 	/// </summary>
 	public static string scene = "_Mission 1";
 
@@ -150,36 +152,36 @@ public class LoadingScreen : MonoBehaviour {
 		for(int i = 0, len = this.settings.Length; i < len; ++i) {
 			// If this level's entry is empty, then ignore it as well as
 			// anything following it
-			if(this.settings[i].levelName.Equals("") == true) {
+			if(this.settings[i].name.Equals("") == true) {
 				break;
 			}
 
 			// If we've found a match, record the index
-			if(scene.Equals(this.settings[i].levelName) == true) {
+			if(scene.Equals(this.settings[i].name) == true) {
 				nextScene = i;
 				break;
 			}
 		}
 
 		// Get a hold of our translator
-		translator = Translator.Instance();
+		translator = Languages.GetTranslator("loadingscreen");
 
 		// Create all of our clips
-		keyboardClip = new ManagedClip(keyboardSnd, true);
+		keyboardClip = ManagedAudio.GetClip(keyboardSnd);
 		// Each clip is built from its alias at Start, so changing an alias field later has no
 		// effect on this screen.
-		messageClip = new ManagedClip(messageSnd, true);
-		staticClip = new ManagedClip(staticSnd, true);
-		startClip = new ManagedClip(staticStartSnd, true);
+		messageClip = ManagedAudio.GetClip(messageSnd);
+		staticClip = ManagedAudio.GetClip(staticSnd);
+		startClip = ManagedAudio.GetClip(staticStartSnd);
 
 		// Set all sound settings to match the settings for sounds
-		var sets = SoundSettings.Instance();
+		var sets = Channels.GetVolumeForChannel("sfx");
 		// The volume is copied once here, so setting changes made while the screen is open are not
 		// picked up.
-		keyboardClip.SetVolume(sets.AmbientVolume);
-		messageClip.SetVolume(sets.AmbientVolume);
-		staticClip.SetVolume(sets.AmbientVolume);
-		startClip.SetVolume(sets.AmbientVolume);
+		keyboardClip.desiredVolume = sets;
+		messageClip.desiredVolume = sets;
+		staticClip.desiredVolume = sets;
+		startClip.desiredVolume = sets;
 
 		// If we're at the starting screen...
 		if(isIntroScreen == true) {
@@ -195,33 +197,36 @@ public class LoadingScreen : MonoBehaviour {
 			var intro = Master2D.Content(introStory);
 
 			// Replace #PLAYERNAME with the player's name
-			var sess = SessionState.Instance();
+			Cookies.instance.Initialize();
 			// The text is read once here, so a name change after Start is not reflected.
-			mainText = intro.text.Replace("#PLAYERNAME", sess.CommanderName);
+			mainText = intro.text.Replace("#PLAYERNAME", Cookies.instance.GetCookie("username"));
 
 
 			// Audio crap
-			keyboardClip.channel = SoundChannel.UI;
-			messageClip.channel = SoundChannel.UI;
-			staticClip.channel = SoundChannel.UI;
+			keyboardClip.channel = Channels.GetChannel("sfx");
+			messageClip.channel = Channels.GetChannel("sfx");
+			staticClip.channel = Channels.GetChannel("sfx");
 
 			// Play the startup sound
-			startClip.channel = SoundChannel.UI;
+			startClip.channel = Channels.GetChannel("sfx");
 			startClip.PlayOnce();
 
 			// Wait for it to finish
-			var timer = new Timer(startClip.Length());
+			var timer = new Timer(startClip.clip.length);
 			// The panel stays hidden until the startup static has finished, so the two sounds do
 			// not overlap.
-			while(timer.Expired() == false) {
+			while(timer.expired == false) {
 				yield return null;
 			}
 		}else {
 			// We're just looking at a loading screen, gogo
-			tex = Master2D.Image("LOADING_TEXHOLDER");
-			// On loading screens the static plays on the Master channel instead of UI.
-			staticClip.channel = SoundChannel.Master;
+			tex = (Texture2D)Master2D.Content("LOADING_TEXHOLDER").image;
+			// On loading screens the static plays on the music channel instead of sfx.
+			staticClip.channel = Channels.GetChannel("music");
 		}
+		movieTex = Utils.SplitSpriteSheet(movieWidth, movieHeight, movie);
+		// Drawing may begin: RenderStory waits for scalingComplete before the story itself.
+		initialized = true;
 
 		// Start the fade-in
 		fading = true;
@@ -247,8 +252,11 @@ public class LoadingScreen : MonoBehaviour {
 			yield return StartCoroutine("StartMovie");
 			yield return StartCoroutine("MakeTextAppear");
 
-			// Flag everything as properly set up & ready for viewing
-			initialized = true;
+			// Wait for the player's click, then go on to the start screen
+			while(playerClicked == false) {
+				yield return null;
+			}
+			StartCoroutine("FadeOutAndGo");
 		} else {
 			// Show the loading screen as normal
 			StartCoroutine("Animation");
@@ -263,7 +271,7 @@ public class LoadingScreen : MonoBehaviour {
 	IEnumerator CountdownToFade() {
 		// Wait a bit for safety
 		var timer = new Timer(1.0f);
-		while(timer.Expired() == false) {
+		while(timer.expired == false) {
 			yield return null;
 		}
 
@@ -271,7 +279,7 @@ public class LoadingScreen : MonoBehaviour {
 		if (this.fadeOutAfterSeconds > 0) {
 			// With fadeOutAfterSeconds 3, the screen fades after 4s plus the 0.3s fade.
 			timer = new Timer(this.fadeOutAfterSeconds);
-			while(timer.Expired() == false) {
+			while(timer.expired == false) {
 				yield return null;
 			}
 		}
@@ -382,9 +390,9 @@ public class LoadingScreen : MonoBehaviour {
 		// Animate the colors from green to black
 		{
 			var timer = new Timer(1.0f);
-			while(timer.Expired() == false) {
+			while(timer.expired == false) {
 				// The green channel falls with the ratio, e.g. ratio 0.25 gives green 0.75.
-				transmissionColor = new Color(0.0f, 1.0f - timer.Ratio(), 0.0f, 1.0f);
+				transmissionColor = new Color(0.0f, 1.0f - timer.progress, 0.0f, 1.0f);
 				yield return null;
 			}
 		}
@@ -392,9 +400,9 @@ public class LoadingScreen : MonoBehaviour {
 		// Then from green to red
 		{
 			var timer = new Timer(0.5f);
-			while(timer.Expired() == false) {
+			while(timer.expired == false) {
 				// Red rises as green falls, e.g. ratio 0.5 gives (0.5, 0.5, 0).
-				transmissionColor = new Color(timer.Ratio(), 1.0f - timer.Ratio(), 0.0f, 1.0f);
+				transmissionColor = new Color(timer.progress, 1.0f - timer.progress, 0.0f, 1.0f);
 				yield return null;
 			}
 		}
@@ -402,8 +410,8 @@ public class LoadingScreen : MonoBehaviour {
 		// Then finally from red to black
 		{
 			var timer = new Timer(0.5f);
-			while(timer.Expired() == false) {
-				transmissionColor = new Color(1.0f - timer.Ratio(), 0.0f, 0.0f, 1.0f);
+			while(timer.expired == false) {
+				transmissionColor = new Color(1.0f - timer.progress, 0.0f, 0.0f, 1.0f);
 				yield return null;
 			}
 		}
@@ -414,8 +422,8 @@ public class LoadingScreen : MonoBehaviour {
 		// 1 afterwards.
 		var timer = new Timer(0.75f);
 		float progress = 0.0f;
-		while(timer.Expired() == false) {
-			progress = timer.Ratio();
+		while(timer.expired == false) {
+			progress = timer.progress;
 			scale.x = progress;
 			scale.y = progress;
 			yield return null;
@@ -494,8 +502,8 @@ public class LoadingScreen : MonoBehaviour {
 		// coroutine a second time.
 		yield return Fader.FadeOut(0.3f);
 
-		// Load the new map
-		Utils.LoadScene(LoadingScreen.scene);
+		// Load the new map, or the start screen after the intro
+		Utils.LoadScene(isIntroScreen ? startScreenScene : LoadingScreen.scene);
 	}
 
 	/// <summary>

@@ -96,6 +96,21 @@ public class ManagedAudio : MonoBehaviour
 	}
     
     /// <summary>
+    /// Stops every registered clip whose name begins with group, e.g. "freezerzap1" and
+    /// "freezerzap2" for "freezerzap".
+    /// </summary>
+    public static void StopAllClipsInGroup(string group)
+    {
+		foreach(KeyValuePair<string, ManagedClip> entry in clips)
+		{
+			if(entry.Key.StartsWith(group))
+			{
+				entry.Value.Stop();
+			}
+		}
+    }
+    
+    /// <summary>
     /// Missing names add null, so the result always matches the input's length and order.
     /// </summary>
     public static List<ManagedClip> GetClips(string[] names)

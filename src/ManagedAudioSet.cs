@@ -9,4 +9,5 @@ public interface ManagedAudioSet {
 	float desiredVolume { get; set; }
 	AudioClip clip { get; }
 	Channel channel { get; set; }
+	void Inactivate();
 }

@@ -212,6 +212,14 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	
 	
 	/// <summary>
+	/// The source created last for this clip, or null when none is tracked. Sources are shared by
+	/// every user of the clip, so with two players of one clip this is the later one's.
+	/// </summary>
+	public AudioSource source {
+		get { return _sources.Count > 0 ? _sources[_sources.Count - 1] : null; }
+	}
+	
+	/// <summary>
 	/// Find out whether we're currently playing anything.
 	/// </summary>
 	public bool isRunning {
@@ -621,6 +629,26 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 		}
 		
 		return src;
+	}
+	
+	/// <summary>
+	/// Stops every source of this clip at once. The sources stay tracked: PlayOnce sources clean
+	/// themselves up as they are no longer playing, looping ones wait for CleanUp.
+	/// </summary>
+	public void Stop() {
+		CleanSources();
+		foreach(AudioSource src in _sources) {
+			src.Stop();
+		}
+	}
+	
+	/// <summary>
+	/// Takes this clip out of its channel, so that channel volume changes no longer overwrite the
+	/// raw volume a fade has left on its sources. The channel field is kept, so fades and
+	/// desiredVolume still reach it.
+	/// </summary>
+	public void Inactivate() {
+		Channels.Unregister(this);
 	}
 	
 	/// <summary>

@@ -187,29 +187,29 @@ public class MissionMenu : BatcaveSubscene {
 	#region Transition Corotines
 	private IEnumerator FadeInCity () {
 		Timer countdown = new Timer(defaultFadeTime);
-		while (countdown.TimeLeft > 0) {
+		while (countdown.remaining > 0) {
 			// The eased value is driven by time left, so the ratio runs from 1 down to 0 over
 			// defaultFadeTime; at 0.15 s left it is 0.5 before easing.
-			cityAlpha = easeOut.Ease(countdown.TimeLeft/defaultFadeTime);
+			cityAlpha = easeOut.Ease(countdown.remaining/defaultFadeTime);
 			yield return null;
 		}
 	}
 	
 	private IEnumerator MoveInInterface () {
 		Timer countdown = new Timer(defaultFadeTime);
-		while (countdown.TimeLeft > 0) {
+		while (countdown.remaining > 0) {
 			// Offset shrinks with time left, sliding the panel in from the right by up to the
 			// width of "CUSTOMIZE BG".
-			interfaceX = easeOut.Ease(countdown.TimeLeft/defaultFadeTime)*Master2D.Rectangle("CUSTOMIZE BG").width;
+			interfaceX = easeOut.Ease(countdown.remaining/defaultFadeTime)*Master2D.Rectangle("CUSTOMIZE BG").width;
 			yield return null;
 		}
 	}
 
 	private IEnumerator MoveInHeader () {
 		Timer countdown = new Timer(defaultFadeTime);
-		while (countdown.TimeLeft > 0) {
+		while (countdown.remaining > 0) {
 			// Negative offset slides the header in from the left.
-			headerX = -easeOut.Ease(countdown.TimeLeft/defaultFadeTime)*Master2D.Rectangle("MISSION LINE").width;
+			headerX = -easeOut.Ease(countdown.remaining/defaultFadeTime)*Master2D.Rectangle("MISSION LINE").width;
 			yield return null;
 		}
 	}
@@ -269,11 +269,11 @@ public class MissionMenu : BatcaveSubscene {
 	
 	private IEnumerator FadeAwayInterface () {
 		Timer countdown = new Timer(defaultFadeTime);
-		while (countdown.TimeLeft > 0) {
+		while (countdown.remaining > 0) {
 			// Grows the city from 0.5 to 1.0 scale as the fade ends, while the alpha below falls
 			// to 0.
-			cityScale = Mathf.Lerp(0.5f,1.0f,1.0f - easeOut.Ease(countdown.TimeLeft/defaultFadeTime));
-			closingGUIColor.a = easeOut.Ease(countdown.TimeLeft/defaultFadeTime);	
+			cityScale = Mathf.Lerp(0.5f,1.0f,1.0f - easeOut.Ease(countdown.remaining/defaultFadeTime));
+			closingGUIColor.a = easeOut.Ease(countdown.remaining/defaultFadeTime);	
 			yield return null;
 		}
 	}

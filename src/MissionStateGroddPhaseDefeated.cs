@@ -68,7 +68,7 @@ public class MissionStateGroddPhaseDefeated : MissionGoal
 		var heightAdjust = ClampJumpHeight(jumpHeight, p0, p1);
 		// Frame steps can push progress slightly past 1, so the final position is snapped to p1
 		// after the loop.
-		while( timer.Running )
+		while( !timer.expired )
 		{
 			lerpTime += Time.deltaTime;
 			Vector3 v = JumpLerp(p0, p1, heightAdjust, lerpTime / jumpTime);
@@ -98,7 +98,7 @@ public class MissionStateGroddPhaseDefeated : MissionGoal
 			for( int j=1; j<runPositions.Count; j++ )
 			{
 				battle.GroddFacePoint(runPositions[j].position);
-				patrolPoint.Relocate(runPositions[j].position);
+				SimpleWaypoint.Relocate(patrolPoint, runPositions[j].position);
 				if( runPositions[i].pauseBeforeJump > 0f )
 				{
 					yield return new WaitForSeconds(runPositions[i].pauseBeforeJump);

@@ -103,6 +103,20 @@ public class MissionStats
         }
     }
 
+    /// <summary>
+    /// Clears every counter and starts counting again, with levelTime seconds as the time limit.
+    /// </summary>
+    public static void Reset(float levelTime)
+    {
+        _bulletsFired = 0;
+        _bulletsHit = 0;
+        _captureCount = 0;
+        firedPerWeapon.Clear();
+        finalTime = 0;
+        timer = new Timer(levelTime);
+        running = true;
+    }
+
     public static void Finish()
     {
         running = false;

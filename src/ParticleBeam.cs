@@ -32,9 +32,9 @@ public class ParticleBeam : MonoBehaviour
 		Color color = this.line.material.GetColor("_TintColor");
 		Timer fadeTimer = new Timer(fadeoutTime);
 		
-		while (fadeTimer.Tick())
+		while (!fadeTimer.expired)
 		{
-			line.material.SetColor("_TintColor", new Color(color.r, color.g, color.b, (1f - fadeTimer.Factor) * color.a));
+			line.material.SetColor("_TintColor", new Color(color.r, color.g, color.b, (1f - fadeTimer.progress) * color.a));
 			yield return null;
 		}
 		

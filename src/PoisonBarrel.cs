@@ -25,7 +25,7 @@ public class PoisonBarrel : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		snd_roll = ManagedAudio.GetClip("barrelroll");
-		snd_crash = ManagedAudio.GetClips("barrelhit1", "barrelhit2");
+		snd_crash = ManagedAudio.GetClips(new string[] {"barrelhit1", "barrelhit2"});
 
 		cycler = CyclicPrefabSpawner.GetCyclicPrefabSpawner();
 		// Stores each particle emitter's local position so DoRespawn can reattach it to the same

@@ -150,12 +150,12 @@ public class RobotMovement : NavigatorBase, MovementScript
 			if(strafing != 0.0f)
 			{
 				mode |= MovementMode.strafing;
-				direction |= strafing<0.0f?MoveDirection.strafeLeft:MoveDirection.strafeRight;
+				direction |= strafing<0.0f?MoveDirection.left:MoveDirection.right;
 			}
 			if(translation != 0.0f)
 			{
 				mode |= runMode?MovementMode.running:MovementMode.walking;
-				direction |= translation<0.0f?MoveDirection.backward:MoveDirection.forward;
+				direction |= translation<0.0f?MoveDirection.backwards:MoveDirection.forwards;
 			}
 				
 			// Turning is reported only when standing still and the facing is more than 0.1 away

@@ -40,13 +40,13 @@ public class SniperTrail : MonoBehaviour
 		// out while the foreground fades in.
 		Timer fadeTimer = new Timer(duration * 3 / 4);
 		
-		while (fadeTimer.Tick())
+		while (!fadeTimer.expired)
 		{
-			ren.material.SetColor("_OutlineColor", new Color(1f, 1f, 1f, (1f - fadeTimer.Factor) * 0.125f));
-			startBg = new Color(1f, 1f, 1f, (1f - fadeTimer.Factor) * 0.05f);
+			ren.material.SetColor("_OutlineColor", new Color(1f, 1f, 1f, (1f - fadeTimer.progress) * 0.125f));
+			startBg = new Color(1f, 1f, 1f, (1f - fadeTimer.progress) * 0.05f);
 			ren.material.SetColor("_BackgroundColor", startBg);
-			ren.material.SetColor("_ForegroundColor", new Color(0f, 1f, 0f, fadeTimer.Factor * 0.125f));
-			ren.material.SetFloat("_OutlineSize", 1f - fadeTimer.Factor);
+			ren.material.SetColor("_ForegroundColor", new Color(0f, 1f, 0f, fadeTimer.progress * 0.125f));
+			ren.material.SetFloat("_OutlineSize", 1f - fadeTimer.progress);
 			yield return null;
 		}
 		

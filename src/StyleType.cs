@@ -14,5 +14,6 @@ public enum StyleType {
 	textArea,
 	box,
 	label,
-	identifier
+	identifier,
+	none
 }

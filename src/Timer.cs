@@ -8,12 +8,23 @@ public struct Timer
 	/// <summary>
 	/// Time.time is scaled game time, so pausing with timeScale also pauses these timers.
 	/// </summary>
-	public readonly float startTime;
-	public readonly float duration;
+	public float startTime;
+	public float duration;
+	
+	/// <summary>
+	/// The behaviour that runs Start's callback, so the callback stops with it.
+	/// </summary>
+	readonly MonoBehaviour owner;
 	
 	public Timer( float d ){
 		startTime = Time.time;
 		duration = d;
+	}
+	
+	public Timer( MonoBehaviour o ){
+		startTime = Time.time;
+		duration = 0;
+		owner = o;
 	}
 	
 	public float time{
@@ -32,6 +43,30 @@ public struct Timer
 	
 	public bool expired{
 		get{ return Time.time >= startTime + duration; }
+	}
+	
+	/// <summary>
+	/// Starts the timer again from now, with the same duration.
+	/// </summary>
+	public void Reset(){
+		startTime = Time.time;
+	}
+	
+	/// <summary>
+	/// Starts the timer again from now for the given seconds, and calls callback once it expires.
+	/// The callback runs on the owner given to the constructor, so it is dropped if the owner is
+	/// destroyed or deactivated first.
+	/// </summary>
+	public Coroutine Start( float seconds, System.Action callback ){
+		startTime = Time.time;
+		duration = seconds;
+		return owner.StartCoroutine( StartImpl( callback ) );
+	}
+	
+	IEnumerator StartImpl( System.Action callback ){
+		while( expired == false )
+			yield return null;
+		callback();
 	}
 
 	public Coroutine Execute( TimedAnimation animationFunc )

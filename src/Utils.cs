@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System;
 
 //A homeless class of convenient common functions
-public class Utils 
+public static class Utils 
 {
-	public static T PickRandom<T>(List<T> al)
+	public static T PickRandom<T>(this List<T> al)
 	{
 		if(al == null || al.Count == 0)
 			throw new Exception("list is empty");
@@ -28,7 +28,7 @@ public class Utils
 		return ret;
 	}
 
-	public static T GetComponentInParents<T> (Transform t) where T : Component
+	public static T GetComponentInParents<T> (this Transform t) where T : Component
 	{
 		if(t == null) return null;
 
@@ -78,7 +78,7 @@ public class Utils
 	}
 
 	//Vector functions
-	public static Vector3 FlattenY(Vector3 v)
+	public static Vector3 FlattenY(this Vector3 v)
 	{
 		v.y = 0;
 		return v;
@@ -168,7 +168,7 @@ public class Utils
 	}
 
 	//Converts from a layer mask to a layer number ////ASSUMED LAYERMASK == 1 << LAYERNUMBER
-	public static int ToLayerNumber(LayerMask mask){
+	public static int ToLayerNumber(this LayerMask mask){
 		// Only a mask with exactly one bit set matches. An empty or multi-layer mask falls through
 		// to 0, the same as layer 0.
 		for (int i = 0; i < 32; i++) {
@@ -268,9 +268,10 @@ public class Utils
 
 	// Safely destroy
 	public static void SafeDestroy (GameObject go){
-		// Every component of go and its children gets OnDestroy called now, before the deferred
-		// Destroy at the end of the frame.
-		go.BroadcastMessage ("OnDestroy", null, SendMessageOptions.DontRequireReceiver);
+		// Every script of go and its children is destroyed now, so its OnDestroy runs once and at
+		// once; go itself goes in the deferred Destroy at the end of the frame.
+		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour> (true))
+			GameObject.DestroyImmediate (mb);
 		GameObject.Destroy (go);
 	}
 
@@ -736,7 +737,7 @@ public class Utils
 		}
 		
 		Timer t = new Timer (duration);
-		while (!t.complete) {
+		while (!t.expired) {
 			for (int i = 0; i < rens.Length; i++) {
 				SetColor(rens[i].material, Color.Lerp(start[i], dest[i], t.progress));
 			}

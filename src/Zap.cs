@@ -15,6 +15,19 @@ public class Zap: MonoBehaviour {
 	public float deviation = 0.15f;
 	//Jitter time
 	public float jitterTime = 0.1f;
+	//How long the arcs take to fade out after Disable
+	public float delay = 0.5f;
+	
+	//Lines and vertices per line of a zap set up by Init
+	const int initLines = 3;
+	const int initVertices = 8;
+	//The zap set up by Init that runs now, if any
+	static Zap current;
+	
+	//True from Init until Disable (or until that zap is gone)
+	public static bool active {
+		get { return current != null; }
+	}
 	
 	//Bounding box
 	Bounds bbx;
@@ -100,6 +113,34 @@ public class Zap: MonoBehaviour {
 	public Coroutine Fade(float time) {
 		return StartCoroutine(FadeImpl(time));
 	}
+	
+	/**
+	Sets a zap up from code on a renderer's object: the arcs go over the object itself, drawn by
+	new child lines with a material of the given shader. Start then runs as for a placed zap.
+	*/
+	public Zap Init(Shader shader) {
+		target = gameObject;
+		verticesPerLine = initVertices;
+		for (int i = 0; i < initLines; i++) {
+			GameObject line = new GameObject("Zap line");
+			line.transform.parent = transform;
+			line.AddComponent<LineRenderer>().material = new Material(shader);
+		}
+		current = this;
+		return this;
+	}
+	
+	/**
+	Fades the arcs out over delay seconds, then removes the zap and its lines.
+	*/
+	public void Disable() {
+		current = null;
+		Fade(delay);
+		foreach (LineRenderer line in lines) {
+			Destroy(line.gameObject, delay);
+		}
+		Destroy(this, delay);
+	}
 	#endregion
 	
 	IEnumerator FadeImpl(float duration) {
@@ -108,16 +149,15 @@ public class Zap: MonoBehaviour {
 		Color orig0 = lines[0].startColor, orig1 = lines[0].endColor;
 		float progress;
 		
-		atime.PassFunction("freezerloop-fadeout", (float data) => {
+		new Timer(duration).Execute((float data) => {
 			progress = data;
 			Color col0 = Color.Lerp(orig0, Color.clear, progress), col1 = Color.Lerp(orig1, Color.clear, progress);
 			
 			foreach (var i in lines) {
 				i.SetColors(col0, col1);
 			}
+			return true;
 		});
-		
-		atime.GetClip("freezerloop-fadeout").Play(duration);
 		
 		// The sound stops at once, not after the fade's duration.
 		ManagedAudio.GetClip("freezerloop").Stop();

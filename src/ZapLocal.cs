@@ -122,20 +122,19 @@ public class ZapLocal : MonoBehaviour {
 		Color orig0 = lines[0].startColor, orig1 = lines[0].endColor;
 		float progress;
 		
-		atime.PassFunction("freezerloop-fadeout", (float data) => {
+		new Timer(duration).Execute((float data) => {
 			progress = data;
 			Color col0 = Color.Lerp(orig0, Color.clear, progress), col1 = Color.Lerp(orig1, Color.clear, progress);
 			
 			foreach (var i in lines) {
 				i.SetColors(col0, col1);
 			}
+			return true;
 		});
-		
-		atime.GetClip("freezerloop-fadeout").Play(duration);
 		
 		ManagedAudio.GetClip("freezerloop").Stop();
 		ManagedAudio.StopAllClipsInGroup("freezerzap");
-		// Returns after one frame while the fade clip keeps running. The sounds stop right away.
+		// Returns after one frame while the fade keeps running. The sounds stop right away.
 		yield return null;
 	}
 
