@@ -49,11 +49,6 @@ namespace UnityEngine
 
 		// Mouse positions are in GUI coordinates (origin top left); Input.mousePosition gets the
 		// engine's screen coordinates (origin bottom left).
-		public static void MouseMove(Vector2 position)
-		{
-			Input.mousePosition = new Vector3(position.x, Screen.height - position.y, 0f);
-			Event.Queue(EventType.MouseDrag, position, 0);
-		}
 		public static void MouseDown(Vector2 position, int button = 0)
 		{
 			Input.mousePosition = new Vector3(position.x, Screen.height - position.y, 0f);

@@ -38,7 +38,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 
-		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy
 		{
 			get { return !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -114,7 +113,7 @@ namespace UnityEngine
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type) { Type t = Component.FindType(type); return t == null ? null : GetComponent(t); }
-		public Component[] GetComponents(Type type) { return Collect(type, false, false).ToArray(); }
+		public Component[] GetComponents(Type type) { return Typed(type, Collect(type, false, false)); }
 		public T[] GetComponents<T>() { return Cast<T>(Collect(typeof(T), false, false)); }
 		public Component GetComponentInChildren(Type type)
 		{
@@ -122,8 +121,8 @@ namespace UnityEngine
 			return found.Count > 0 ? found[0] : null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return Collect(type, true, false).ToArray(); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Collect(type, true, includeInactive).ToArray(); }
+		public Component[] GetComponentsInChildren(Type type) { return Typed(type, Collect(type, true, false)); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return Typed(type, Collect(type, true, includeInactive)); }
 		public T[] GetComponentsInChildren<T>() { return Cast<T>(Collect(typeof(T), true, false)); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Cast<T>(Collect(typeof(T), true, includeInactive)); }
 		List<Component> Collect(Type type, bool children, bool includeInactive)
@@ -136,6 +135,13 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
 			}
 			return found;
+		}
+		// The engine's array is of the asked type, so callers may cast it to that type's array.
+		static Component[] Typed(Type type, List<Component> list)
+		{
+			Component[] typed = (Component[])Array.CreateInstance(typeof(Component).IsAssignableFrom(type) ? type : typeof(Component), list.Count);
+			list.CopyTo(typed);
+			return typed;
 		}
 		static T[] Cast<T>(List<Component> list)
 		{

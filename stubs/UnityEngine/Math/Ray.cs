@@ -1,55 +1,54 @@
 // Stand-in of the engine's Ray and Plane, written from their callers.
 namespace UnityEngine
 {
-    public struct Ray
-    {
-        Vector3 m_Origin, m_Direction;
+	public struct Ray
+	{
+		Vector3 m_Origin, m_Direction;
 
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
+		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-        public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
+		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
 
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
-        public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
-    }
+		public override string ToString() => "Origin: " + m_Origin + ", Dir: " + m_Direction;
+	}
 
-    public struct Plane
-    {
-        Vector3 m_Normal;
-        float m_Distance;
+	public struct Plane
+	{
+		Vector3 m_Normal;
+		float m_Distance;
 
-        public Plane(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
+		public Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			m_Normal = inNormal.normalized;
+			m_Distance = -Vector3.Dot(m_Normal, inPoint);
+		}
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = d;
-        }
+		public Plane(Vector3 inNormal, float d)
+		{
+			m_Normal = inNormal.normalized;
+			m_Distance = d;
+		}
 
-        public Plane(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_Normal = Vector3.Cross(b - a, c - a).normalized;
-            m_Distance = -Vector3.Dot(m_Normal, a);
-        }
+		public Plane(Vector3 a, Vector3 b, Vector3 c)
+		{
+			m_Normal = Vector3.Cross(b - a, c - a).normalized;
+			m_Distance = -Vector3.Dot(m_Normal, a);
+		}
 
-        public Vector3 normal { get => m_Normal; set => m_Normal = value; }
-        public float distance { get => m_Distance; set => m_Distance = value; }
+		public Vector3 normal { get => m_Normal; set => m_Normal = value; }
+		public float distance { get => m_Distance; set => m_Distance = value; }
 
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
+		public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
 
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-            if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
-            enter = ndot / vdot;
-            return enter > 0f;
-        }
-    }
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float vdot = Vector3.Dot(ray.direction, m_Normal);
+			float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
+			if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
+			enter = ndot / vdot;
+			return enter > 0f;
+		}
+	}
 }

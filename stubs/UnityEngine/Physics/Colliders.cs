@@ -132,10 +132,8 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 		[NonSerialized] Vector3 lastVelocity;
-		[NonSerialized] bool grounded;
 
 		public Vector3 velocity { get { return lastVelocity; } }
-		public bool isGrounded { get { return grounded; } }
 
 		internal override bool WorldShape(out Shape shape)
 		{
@@ -154,7 +152,6 @@ namespace UnityEngine
 				else flags |= CollisionFlags.Sides;
 			}
 			lastVelocity = Time.deltaTime > 0f ? (transform.position - start) / Time.deltaTime : Vector3.zero;
-			grounded = (flags & CollisionFlags.Below) != 0;
 			return flags;
 		}
 	}
