@@ -88,7 +88,7 @@ namespace UnityEngine
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in map)
-				if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
+				if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
 			copy.WakeTree();
 			return map[original] as Object;
 		}
