@@ -9,13 +9,19 @@ using Xunit;
 // Each test starts from an empty world with its own PlayerPrefs file.
 public abstract class HostTest : IDisposable
 {
+	readonly string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+
 	protected HostTest()
 	{
 		EngineHost.Reset();
-		EngineHost.playerPrefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt");
+		EngineHost.playerPrefsPath = prefs;
 	}
 
-	public void Dispose() { EngineHost.Reset(); }
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		File.Delete(prefs);
+	}
 
 	// Starts a first scene built by the given action.
 	protected static void StartScene(Action build)
