@@ -56,10 +56,10 @@ public class ServicesTests : HostTest
 		return enemies;
 	}
 
-	[Fact]
-	public void CommittingTheScoreKeepsTheMissionsCaptures()
+	// A mission with two enemies, both captured once it runs; its objective's completion runs a
+	// committing score goal, its failure a resetting one.
+	static Objective ScoreMission(ScoreAction action)
 	{
-		int level = Score.currentLevelScore, total = Score.score - level;
 		Objective objective = null;
 		List<CharacterStatus> enemies = null;
 		StartScene(() =>
@@ -67,14 +67,22 @@ public class ServicesTests : HostTest
 			Sounds("batbotconfirmhit", "batbotnotifytargetdisabled");
 			enemies = Enemies();
 			objective = Goal<Objective>("Objective");
-			GoalHandleScore commit = Goal<GoalHandleScore>("CommitScore");
-			commit.action = ScoreAction.commitScore;
-			objective.unlocks.Add(commit);
+			GoalHandleScore score = Goal<GoalHandleScore>("Score");
+			score.action = action;
+			(action == ScoreAction.commitScore ? objective.unlocks : objective.unlockOnFailure).Add(score);
 			MissionStart(objective);
 		});
 		EngineHost.Step();
 
 		foreach (CharacterStatus enemy in enemies) enemy.Damage(1000f);
+		return objective;
+	}
+
+	[Fact]
+	public void CommittingTheScoreKeepsTheMissionsCaptures()
+	{
+		int level = Score.currentLevelScore, total = Score.score - level;
+		Objective objective = ScoreMission(ScoreAction.commitScore);
 		int captures = 2 * (int)(10 * GameSettings.GetScoreModifier());
 		Assert.Equal(2f, MissionStats.captures);
 		Assert.Equal(level + captures, Score.currentLevelScore);
@@ -90,21 +98,7 @@ public class ServicesTests : HostTest
 	public void ResettingTheScoreDropsTheMissionsCaptures()
 	{
 		int total = Score.score - Score.currentLevelScore;
-		Objective objective = null;
-		List<CharacterStatus> enemies = null;
-		StartScene(() =>
-		{
-			Sounds("batbotconfirmhit", "batbotnotifytargetdisabled");
-			enemies = Enemies();
-			objective = Goal<Objective>("Objective");
-			GoalHandleScore reset = Goal<GoalHandleScore>("ResetScore");
-			reset.action = ScoreAction.resetScore;
-			objective.unlockOnFailure.Add(reset);
-			MissionStart(objective);
-		});
-		EngineHost.Step();
-
-		foreach (CharacterStatus enemy in enemies) enemy.Damage(1000f);
+		Objective objective = ScoreMission(ScoreAction.resetScore);
 		Assert.True(Score.currentLevelScore > 0);
 
 		// The objective failed, the score goal drops the level score.
