@@ -61,6 +61,12 @@ namespace UnityEngine
 			Input.SetKey(KeyCode.Mouse0 + button, false);
 			Event.Queue(EventType.MouseUp, position, button);
 		}
+		// Drags the held mouse to a position; the event's delta is the move from the last mouse event.
+		public static void MouseDrag(Vector2 position, int button = 0)
+		{
+			Input.mousePosition = new Vector3(position.x, Screen.height - position.y, 0f);
+			Event.Queue(EventType.MouseDrag, position, button);
+		}
 		// Presses in one frame and releases in the next.
 		public static void Click(Vector2 position)
 		{

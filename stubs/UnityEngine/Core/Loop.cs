@@ -254,7 +254,8 @@ namespace UnityEngine
 		{
 			foreach (MonoBehaviour mb in Running())
 			{
-				if (mb.started) continue;
+				// A behaviour switched off by an earlier Start of this frame waits until it is enabled.
+				if (mb.started || mb.destroyed || !mb.enabledValue || !mb.owner.activeInHierarchy) continue;
 				mb.started = true;
 				if (Messages.Call(mb, "Start") is IEnumerator routine) Start(mb, routine, "Start");
 			}
