@@ -50,6 +50,7 @@ public class AIGroddDead : MonoBehaviour, AIStateScript {
 		}
 		
 		Zap z2 = r.gameObject.AddComponent<Zap>();
+		z2.target = r.gameObject;
 		
 		float t = 0f;
 		while (t < 0.5f) {

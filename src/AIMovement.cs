@@ -275,7 +275,7 @@ public class AIMovement : MonoBehaviour {
 
     private IEnumerator WhileMelee() {
         Timer t = new Timer(duration);
-        while (!t.expired) {
+        while ((duration <= 0f || !t.expired) && CheckRange(false)) {
             yield return new WaitForSeconds(0.1f);
         }
     }
@@ -296,7 +296,7 @@ public class AIMovement : MonoBehaviour {
 
     private IEnumerator WhileRanged() {
         Timer t = new Timer(duration);
-        while (!t.expired) {
+        while ((duration <= 0f || !t.expired) && CheckRangedWait()) {
             yield return new WaitForSeconds(0.1f);
         }
     }

@@ -170,7 +170,7 @@ public class AIObject : RangeBase, Targeter {
 		while (state == AIState.idle || state == AIState.leash) {
 			if (n.isReachable) {
 				AttemptStateSwitch(AIState.hostile);
-				yield break;
+				break;
 			}
 			yield return null;
 		}

@@ -15,7 +15,7 @@ using System.Collections.Generic;
 	{
 		public Animation target;
 		public string name;
-		public List<EventTrigger> events ;
+		public List<EventTrigger> events = new List<EventTrigger>();
 		/// <summary>
 		/// Shared by every entry and every component for the app's lifetime. Keys are event name
 		/// plus normalized time, each holding the clips that already carry that event, so a clip

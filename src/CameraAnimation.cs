@@ -17,10 +17,10 @@ public class CameraAnimation
 
 	public void Play(Animation anim)
 	{
-		// Reads the clip speed only once, because Play overwrites it with its negation when
-		// reversing.
+		// Reads the clip speed only once, as a magnitude, because Play (and the clip's reverse
+		// twin) overwrite it with its negation when reversing.
 		if (playSpeed == 0)
-			playSpeed = anim[animationName].speed;
+			playSpeed = Mathf.Abs(anim[animationName].speed);
 
 		var start = Mathf.Clamp(anim[animationName].normalizedTime, 0f, 1f);
 

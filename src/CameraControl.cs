@@ -115,6 +115,7 @@ public class CameraControl : MonoBehaviour {
 			inFadingCameraScript.isActive = false;
 		
 		inFadingCameraScript = null;
+		currentCrossFadeFraction = 0.0f;
 	}
 	
 	/// <summary>
@@ -199,9 +200,8 @@ public class CameraControl : MonoBehaviour {
 			yield return null;
 		}
 		
-		// just finish off the full property
-		StopFade();
-		currentCrossFadeFraction = 1.0f;
+		// hand over to the faded-in script
+		HardSwitchTo(inFadingCameraScript);
 		
 		yield break;
 	}

@@ -321,9 +321,11 @@ public class PlayerCombat : MonoBehaviour, CombatScript{
 				//shooting stuff, also adds munitions used to mission stats
 				if( fired ){	
 					currentWeapon.OnHit( hit );
+					ConfirmHitEnemy( hit );
 					CharacterStatus status	= Utils.GetComponentInParents<CharacterStatus>( hit.transform );
 					if( status != null ){ 
 						targetingSystem.isHit 		= true;
+						_shotsHit++;
 					}
 				}
 				else{
@@ -336,6 +338,7 @@ public class PlayerCombat : MonoBehaviour, CombatScript{
 				UpCooldown ();
 				
 				currentWeapon.lastShot	= Time.time;
+				_shotsFired++;
 				MissionStats.BulletFired( currentWeapon.weaponName, 1 );
 				if( currentWeapon.repeatRate > 0 ){
 					// The repeat interval counts from when the shot was prepared, so the pre-shot
