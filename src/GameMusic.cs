@@ -43,8 +43,8 @@ public class GameMusic : MonoBehaviour {
 		tracks.Add(battleMusic, clips[battleMusic].PlayLooping());
 		
 		//MUTE ALL
-		tracks[levelMusic].Stop();
-		tracks[battleMusic].Stop();
+		tracks[levelMusic].volume = 0;
+		tracks[battleMusic].volume = 0;
 		
 		//START THE LEVEL MUSIC
 		currentTune = levelMusic;
@@ -62,18 +62,9 @@ public class GameMusic : MonoBehaviour {
 	//TRANSITION A SONG FROM A TO B
 	static IEnumerator CrossFade(string currentT, string targetT){
 		
-		//TIMER
-		Timer t = new Timer(fadeTime);
-		
-		//FADE TIME
-		while(!t.expired){
-			float a = t.progress;
-			
-			//CROSS FADE SOUND
-			clips[currentT].channel.FadeSingleSource(clips[currentT], tracks[currentT], 1, 0, fadeTime);
-			// Trackname must be one of the two keys loaded in Initialize, or the lookup throws.
-			clips[targetT].channel.FadeSingleSource(clips[targetT], tracks[targetT], 0, 1, fadeTime);
-			yield return 1;
-		}
+		//CROSS FADE SOUND
+		clips[currentT].channel.FadeSingleSource(clips[currentT], tracks[currentT], Channels.VolumeForClip(clips[currentT], 1), 0, fadeTime);
+		// Trackname must be one of the two keys loaded in Initialize, or the lookup throws.
+		yield return clips[targetT].channel.FadeSingleSource(clips[targetT], tracks[targetT], 0, Channels.VolumeForClip(clips[targetT], 1), fadeTime);
 	}
 }

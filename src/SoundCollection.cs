@@ -66,7 +66,7 @@ public class SoundCollection : MonoBehaviour {
 				// key overwrites it.
 				s.audioSource = s.clip.PlayLooping();
 				if (fadeInTime > 0)
-					s.clip.channel.FadeSingleSource(s.clip, s.audioSource, 0f, s.clip.desiredVolume, fadeInTime);
+					s.clip.channel.FadeSingleSource(s.clip, s.audioSource, 0f, Channels.VolumeForClip(s.clip, s.clip.desiredVolume), fadeInTime);
 			}
 		}
 	}
@@ -100,10 +100,10 @@ public class SoundCollection : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Fades from desiredVolume to zero, not from the current volume.
+	/// Fades from the channel-scaled desiredVolume to zero, not from the current volume.
 	/// </summary>
 	private IEnumerator FadeAndStop(SoundData s, float fadeTime) {
-		yield return s.clip.channel.FadeSingleSource(s.clip, s.audioSource, s.clip.desiredVolume, 0f, fadeTime);
+		yield return s.clip.channel.FadeSingleSource(s.clip, s.audioSource, Channels.VolumeForClip(s.clip, s.clip.desiredVolume), 0f, fadeTime);
 		// Checked again because an immediate StopLooping may have cleared the source during the
 		// fade.
 		if (s.audioSource != null) {
