@@ -56,12 +56,12 @@ public class AIMovementAnimation : MonoBehaviour {
 
         /* switch off speed type to determine the animation */
         if (speed == AISpeedType.walk && ai.props.HasAnimation("walk")) {
-            if (snd_move != null) {
+            if (snd_move != null && sndsrc_move == null) {
                 sndsrc_move = snd_move.PlayLooping(gameObject);
             }
             ai.anim.CrossFade("walk", ai.props.GetFadeInTime("walk"));
         } else if ((speed == AISpeedType.run || speed == AISpeedType.walk) && ai.props.HasAnimation("run")) {
-            if (snd_move != null) {
+            if (snd_move != null && sndsrc_move == null) {
                 sndsrc_move = snd_move.PlayLooping(gameObject);
             }
             ai.anim.CrossFade("run", ai.props.GetFadeInTime("run"));
@@ -70,6 +70,7 @@ public class AIMovementAnimation : MonoBehaviour {
             // started.
             if (sndsrc_move != null) {
                 snd_move.CleanUp(sndsrc_move);
+                sndsrc_move = null;
             }
             ai.anim.CrossFade("stand", ai.props.GetFadeInTime("stand"));
         }

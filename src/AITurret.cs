@@ -96,6 +96,7 @@ public class AITurret : ActivatedObject {
 			bool pause = true;
 			// Each pass speeds the barrels up in their current direction; zero counts as positive.
 			float spinDir = barrelSpeed < 0 ? -1 : 1;
+			Timer t = new Timer(fireDelay);
 			
 			for(;;)
 			{
@@ -120,9 +121,6 @@ public class AITurret : ActivatedObject {
 				else
 				{
 					rangeLight.intensity = rangeLightIntensity;
-					// This timer is rebuilt every frame from the current time, so expired is true
-					// only when fireDelay is zero or less.
-					Timer t = new Timer(fireDelay);
 					if(t.expired)
 					{
 						break;

@@ -43,8 +43,8 @@ public class CharacterStatus : MonoBehaviour, StatusScript {
     
     private void Start() {
         damageModifier = GetComponent<CharacterDamageModifier>();
-        // Only the player's pools are scaled by the game setting, before any damage can be taken.
-        if (characterType == CharacterType.player) {
+        // Only an enemy's pools are scaled by the game setting, before any damage can be taken.
+        if (characterType == CharacterType.enemy) {
             float mod = GameSettings.GetHitpointModifier();
 
             health *= mod;

@@ -63,6 +63,7 @@ public class NavigationSystem : MonoBehaviour {
 			return;
 		}
 
+		gameObject.SetActive(true);
 		// Stopping by name first keeps two fades from fighting over _compassAlpha.
 		StopCoroutine("FadeCompass");
 		StartCoroutine("FadeCompass", compassAlpha);

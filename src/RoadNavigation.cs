@@ -143,7 +143,7 @@ public class RoadNavigation : MonoBehaviour {
 				NavigationPoint mergePoint = GetMergePoint(targets[i].name + "- internal lane merge - ", root, mergePos, rn, targets[i], internals);
 				// The lane depends on how many steps round the sorted ring the target is, e.g. 4
 				// targets, me at 1, target 3: (3+4-1)%4-1 = 1.
-				int startLane = Mathf.Clamp((i + targets.Count - myNumberInList) % targets.Count - 1, 0, crossPoint.laneCount);
+				int startLane = Mathf.Clamp((i + targets.Count - myNumberInList) % targets.Count - 1, 0, crossPoint.laneCount - 1);
 				connections.Add(new NavigationConnection(crossPoint, mergePoint, crossPoint.controlVector, mergePoint.controlVector, startLane, mergePoint.laneCount - 1));
 			}
 		}
