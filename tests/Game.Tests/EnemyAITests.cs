@@ -413,20 +413,37 @@ public class EnemyAITests : HostTest
 	public void FlockMembersWithinInfluenceRangeMoveApart()
 	{
 		AINavigation[] members = null;
-		World(new Vector3(10, 0, 10), () =>
+		RoadblockManager roadblock = null;
+		RoadblockSpawnGroup group = null;
+		World(new Vector3(40, 0, 70), () =>
 		{
 			new GameObject("FlockManager").AddComponent<FlockManager>();
 			Transform flock = new GameObject("Flock").AddComponent<FlockCreator>().transform;
-			members = new[] { 40f, 41f }.Select(x => Part("Member", flock, new Vector3(x, 0, 40), typeof(AINavigation)).GetComponent<AINavigation>()).ToArray();
+			members = new[] { 40f, 41f }.Select(x => Part("Member", flock, new Vector3(x, 0, 10), typeof(AINavigation)).GetComponent<AINavigation>()).ToArray();
 			foreach (AINavigation m in members)
 			{
 				m.SetSpeeds(1, 1);
 				m.isActive = true;
 			}
+
+			// A roadblock that sends two melee enemies from spawn points a metre apart at the player.
+			AIObject rusher = Enemy(Vector3.zero, AIState.idle, typeof(AIHostileMeleeMovement), typeof(AIMeleeCombat));
+			rusher.transform.parent = prefabs.transform;
+			rusher.GetComponent<AIHostileMeleeMovement>().meleeRange = 2;
+			rusher.GetComponent<AIMeleeCombat>().weapon = Part("Weapon", rusher.transform, Vector3.forward);
+			group = Part("Group", null, new Vector3(40, 0, 40), typeof(RoadblockSpawnGroup)).GetComponent<RoadblockSpawnGroup>();
+			Part("Spawn", group.transform, Vector3.zero, typeof(SpawnPoint));
+			Part("Spawn", group.transform, Vector3.right, typeof(SpawnPoint));
+			roadblock = new GameObject("Roadblock").AddComponent<RoadblockManager>();
+			SpawnSet set = new SpawnSet { target = group, prefabsToSpawn = new[] { rusher.gameObject, rusher.gameObject } };
+			roadblock.waves = new[] { new RoadblockWave { spawnSets = new[] { set } } };
 		});
-		EngineHost.Run(1f);
+		roadblock.Spawn();
+		EngineHost.Run(6f);
 		Assert.InRange(Vector3.Distance(members[0].position, members[1].position), 2.2f, 2.5f);
 		Assert.True(members[0].position.x < 40 && members[1].position.x > 41);
+		Assert.True(group.spawned.All(e => Vector3.Distance(e.transform.position, player.transform.position) < 3));
+		Assert.True(Vector3.Distance(group.spawned[0].transform.position, group.spawned[1].transform.position) > 1.5f);
 		Assert.Empty(EngineHost.errors);
 	}
 
