@@ -79,7 +79,12 @@ public class MeshConnector : MonoBehaviour {
 		sets.Add(first);
 
 		for (int i = 0; i < sets.Count; ++i) {
-			rm0.CreateMeshObject(vertices, texCoords, sets[i], rm0.defaultMaterials[i], rm0.defaultTags[i]);
+			GameObject go = rm0.CreateMeshObject(vertices, texCoords, sets[i], rm0.defaultMaterials[i], rm0.defaultTags[i]);
+			// Named and kept under this connector, so Clean finds it and RoadMesh.Clean leaves it.
+			if (go != null) {
+				go.name = meshObjectName;
+				go.transform.parent = transform;
+			}
 		}
 	}
 

@@ -373,11 +373,11 @@ public partial class RoadMesh : MonoBehaviour {
         mf.sharedMesh.uv2 = uv2;
     }
 
-    public void CreateMeshObject(List<Vector3> vertices, List<Vector2> texCoords, TriangleSet ts, Material m, string tag) {
+    public GameObject CreateMeshObject(List<Vector3> vertices, List<Vector2> texCoords, TriangleSet ts, Material m, string tag) {
         // A set with fewer than one triangle's worth of indices makes no object. Its material and
         // tag slot is still used up by Generate.
         if (ts.triangles.Count < 3)
-            return;
+            return null;
 
         GameObject go = new GameObject(meshObjectName);
 
@@ -421,6 +421,7 @@ public partial class RoadMesh : MonoBehaviour {
         mc.material = defaultPhysicsMaterial;
         mc.sharedMesh = mf.sharedMesh;
         mc.smoothSphereCollisions = true;
+        return go;
     }
 
     void Generate() {
