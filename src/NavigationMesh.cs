@@ -16,6 +16,7 @@ public class NavigationMesh : MonoBehaviour
 	private List<NavigationPolygon> polygons;
 	private List<PolygonEdge> outerEdges;
 	private List<Navigator> navigators;
+	// In the mesh's local space, like its corners.
 	private Vector3 centre;
 	
 	/// <summary>
@@ -23,7 +24,7 @@ public class NavigationMesh : MonoBehaviour
 	/// </summary>
 	public Vector3 playerPosition
 	{
-		get { return centre; }
+		get { return transform.TransformPoint(centre); }
 	}
 	
 	void Awake()
@@ -51,7 +52,7 @@ public class NavigationMesh : MonoBehaviour
 			if (cornerOf[i] < 0)
 			{
 				cornerOf[i] = corners.Count;
-				corners.Add(new NavigationVertex(p));
+				corners.Add(new NavigationVertex(transform, points[i]));
 				long cell = Cell(Mathf.FloorToInt(p.x * 100), Mathf.FloorToInt(p.y * 100), Mathf.FloorToInt(p.z * 100));
 				if (!cells.ContainsKey(cell)) cells[cell] = new List<int>();
 				cells[cell].Add(cornerOf[i]);
@@ -97,7 +98,7 @@ public class NavigationMesh : MonoBehaviour
 				if (edge.polygon == null) outerEdges.Add(edge);
 			}
 		}
-		centre = totalArea > 0 ? weighted / totalArea : transform.position;
+		centre = transform.InverseTransformPoint(totalArea > 0 ? weighted / totalArea : transform.position);
 	}
 	
 	void OnDestroy()

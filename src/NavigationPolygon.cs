@@ -17,20 +17,26 @@ public class NavigationPolygon : AStarNode
 	public NavigationVertex[] vertices;
 	public PolygonEdge[] edges;
 	private List<AStarNode> linked = new List<AStarNode>();
-	private Vector3 centre;
+	// The corners' mean, read as they are now.
+	private Vector3 centre
+	{
+		get
+		{
+			Vector3 sum = Vector3.zero;
+			foreach (NavigationVertex v in vertices) sum += v.position;
+			return sum / vertices.Length;
+		}
+	}
 
 	public NavigationPolygon(NavigationMesh owner, NavigationVertex[] corners, float winding)
 	{
 		mesh = owner;
 		vertices = corners;
 		edges = new PolygonEdge[corners.Length];
-		centre = Vector3.zero;
 		for (int i = 0; i < corners.Length; ++i)
 		{
 			edges[i] = new PolygonEdge(this, corners[i], corners[(i + 1) % corners.Length], winding);
-			centre += corners[i].position;
 		}
-		centre /= corners.Length;
 	}
 	
 	public List<AStarNode> neighbours

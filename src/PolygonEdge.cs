@@ -12,16 +12,20 @@ public class PolygonEdge
 	public NavigationPolygon polygon;
 	public PolygonEdge weld;
 	
-	// Points out of the owner on the XZ plane; its length is the edge's.
-	internal Vector3 outward;
+	private float winding;
+	
+	// Points out of the owner on the XZ plane, turning with its corners; its length is the edge's.
+	internal Vector3 outward
+	{
+		get { Vector3 d = to.position - from.position; return new Vector3(d.z, 0, -d.x) * winding; }
+	}
 
 	public PolygonEdge(NavigationPolygon own, NavigationVertex a, NavigationVertex b, float winding)
 	{
 		owner = own;
 		from = a;
 		to = b;
-		Vector3 d = b.position - a.position;
-		outward = new Vector3(d.z, 0, -d.x) * winding;
+		this.winding = winding;
 	}
 	
 	/// <summary>
