@@ -42,7 +42,7 @@ public class CamerasTests : HostTest
 	{
 		GameObject go = new GameObject(name);
 		go.transform.position = at;
-		return go.AddComponent<T>();
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
 	static Transform Child(Transform parent, string name, Vector3 local)
@@ -281,5 +281,291 @@ public class CamerasTests : HostTest
 		}
 		Assert.True(lifted);
 		AssertNoErrorsButMissingTranslations();
+	}
+
+	[Fact]
+	public void CutSceneScriptsPoseTheCamera()
+	{
+		CameraLookAt look = null;
+		CameraFollowSpline spline = null;
+		StartCompositor(() =>
+		{
+			spot.transform.position = new Vector3(1, 2, 3);
+			spot.transform.rotation = Quaternion.Euler(0, 90, 0);
+			look = Make<CameraLookAt>("Look");
+			look.target = new GameObject("Target").transform;
+			CurveObject road = Make<CurveObject>("Road");
+			road.circular = false;
+			road.privatePoints = new[] { new PointHandle(Vector3.zero), new PointHandle(new Vector3(10, 0, 0)), new PointHandle(new Vector3(20, 0, 0)) };
+			spline = Camera.main.gameObject.AddComponent<CameraFollowSpline>();
+			spline.curve = road;
+			spline.player = Make<Transform>("Runner", new Vector3(5, 0, 4));
+		});
+		// The fixed spot keeps the pose it woke with.
+		spot.transform.position = new Vector3(9, 9, 9);
+		EngineHost.Step();
+		AssertNear(new Vector3(1, 2, 3), cameraPose.position);
+		AssertNear(Vector3.right, cameraPose.forward);
+
+		control.HardSwitchTo(fly);
+		EngineHost.Step();
+		AssertNear(new Vector3(8, 0, 0), cameraPose.position);
+		AssertNear(Vector3.forward, cameraPose.forward);
+
+		control.HardSwitchTo(look);
+		EngineHost.Step();
+		AssertNear(new Vector3(8, 0, 0), cameraPose.position);
+		AssertNear(-Vector3.right, cameraPose.forward);
+
+		// The spline camera starts at the curve point nearest the runner and follows it there in
+		// steps of at most maxDelta.
+		control.HardSwitchTo(spline);
+		spline.player.position = new Vector3(15, 0, 4);
+		EngineHost.Step();
+		AssertNear(new Vector3(5.5f, 0, 0), cameraPose.position);
+		for (int frame = 0; frame < 120; frame++)
+		{
+			float x = cameraPose.position.x;
+			EngineHost.Step();
+			Assert.InRange(cameraPose.position.x - x, 0f, 0.5001f);
+		}
+		AssertNear(new Vector3(15, 0, 0), cameraPose.position, 0.01f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void StandAloneDriversPoseTheirCamerasAndClampTheZoom()
+	{
+		CameraManager manager = null;
+		Camera3rdPerson follower = null;
+		StartScene(() =>
+		{
+			spot = Make<CameraFixedSpot>("Spot", new Vector3(1, 2, 3));
+			manager = Make<CameraManager>("Manager");
+			follower = Make<Camera3rdPerson>("Follower");
+			follower.target = Make<Transform>("Target", new Vector3(0, 0, 10));
+			follower.nearRange = new Vector3(0, 1, -3);
+			follower.farRange = new Vector3(0, 5, -15);
+			follower.allowZoom = true;
+			follower.zoomSpeed = 10;
+		});
+		manager.script = spot;
+		EngineHost.Step();
+		Assert.Equal(new Vector3(1, 2, 3), manager.transform.position);
+		AssertNear(new Vector3(0, 1, 7), follower.transform.position);
+		AssertNear(new Vector3(0, -1, 3).normalized, follower.transform.forward);
+
+		// Scrolling back zooms out to the far range and no further, forward back to the near one.
+		EngineHost.Axis("Mouse ScrollWheel", -1);
+		EngineHost.Run(1f);
+		Assert.Equal(5f, follower.transform.position.y, 3);
+		EngineHost.Axis("Mouse ScrollWheel", 1);
+		EngineHost.Run(1f);
+		Assert.Equal(1f, follower.transform.position.y, 3);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// The batcave camera's animation with the menu's four fly-through clips, 2 s each, clamped at
+	// their end.
+	static Animation FlyThroughs()
+	{
+		Animation anim = null;
+		StartScene(() =>
+		{
+			anim = Make<Animation>("BatcaveCamera");
+			foreach (string name in new[] { "from_start_to_computer", "from_start_to_customize", "from_start_to_training", "from_computer_to_customize" })
+			{
+				AnimationClip clip = new AnimationClip { name = name, length = 2, wrapMode = WrapMode.ClampForever };
+				anim.AddClip(clip, name);
+			}
+		});
+		return anim;
+	}
+
+	// Waits on a camera move as BatcaveMenuSystem.GotoScreen does; done[0] is set when it ends.
+	static bool[] Move(CameraAnimation move, Animation anim)
+	{
+		bool[] done = { false };
+		Coroutines.Run(Then(Coroutines.Run(move.PlayAndWait(anim)), () => done[0] = true));
+		return done;
+	}
+
+	static IEnumerator Then(Coroutine wait, Action after)
+	{
+		yield return wait;
+		after();
+	}
+
+	// Steps until the move ends (at most 3 s) and gives its clip's normalized time.
+	static float Finish(bool[] done, AnimationState state)
+	{
+		for (int frame = 0; frame < 180 && !done[0]; frame++) EngineHost.Step();
+		Assert.True(done[0]);
+		return state.normalizedTime;
+	}
+
+	[Fact]
+	public void FlyThroughPlaysForwardThenBackFromItsEnd()
+	{
+		Animation anim = FlyThroughs();
+		AnimationState state = anim["from_start_to_customize"];
+		bool[] there = Move(new CameraAnimation("from_start_to_customize", false), anim);
+		EngineHost.Run(1f);
+		Assert.False(there[0]);
+		Assert.InRange(state.normalizedTime, 0.45f, 0.55f);
+		Assert.InRange(Finish(there, state), 1f, 1.02f);
+
+		bool[] back = Move(new CameraAnimation("from_start_to_customize", true), anim);
+		EngineHost.Step();
+		Assert.InRange(state.normalizedTime, 0.98f, 1f);
+		Assert.InRange(Finish(back, state), -0.02f, 0f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void ForwardFlyThroughEndsAfterItsReverseTwin()
+	{
+		Animation anim = FlyThroughs();
+		AnimationState state = anim["from_computer_to_customize"];
+		Finish(Move(new CameraAnimation("from_computer_to_customize", true), anim), state);
+		Assert.InRange(Finish(Move(new CameraAnimation("from_computer_to_customize", false), anim), state), 1f, 1.02f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void AnaglyphCameraRendersTwoOffsetEyesIntoTexturesUntilDisabled()
+	{
+		AnaglyphCamera anaglyph = null;
+		StartScene(() =>
+		{
+			anaglyph = MainCamera().gameObject.AddComponent<AnaglyphCamera>();
+			anaglyph.transform.position = new Vector3(0, 1, 0);
+			anaglyph.transform.rotation = Quaternion.Euler(0, 90, 0);
+			anaglyph.camera.depth = 5;
+		});
+		EngineHost.Step();
+		Camera main = anaglyph.camera, left = GameObject.Find("leftEye").camera, right = GameObject.Find("rightEye").camera;
+		Assert.Equal(0, main.cullingMask);
+		AssertNear(new Vector3(0, 1, 0.03f), left.transform.position);
+		AssertNear(new Vector3(0, 1, -0.03f), right.transform.position);
+		Assert.Equal(3f, left.depth);
+		Assert.Equal(4f, right.depth);
+		foreach (Camera eye in new[] { left, right })
+		{
+			Assert.Equal(Screen.width, eye.targetTexture.width);
+			Assert.Equal(Screen.height, eye.targetTexture.height);
+			Assert.Same(anaglyph.transform, eye.transform.parent);
+		}
+		Assert.NotSame(left.targetTexture, right.targetTexture);
+		// Off-axis: the two frusta lean toward each other.
+		Assert.True(left.projectionMatrix.m02 > 0);
+		Assert.Equal(-left.projectionMatrix.m02, right.projectionMatrix.m02, 6);
+
+		anaglyph.enabled = false;
+		Assert.Equal(-1, main.cullingMask);
+		Assert.False(left.enabled);
+		anaglyph.enabled = true;
+		EngineHost.Step();
+		Assert.Equal(0, main.cullingMask);
+		Assert.True(right.enabled);
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(Camera)).Length);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void LODCameraSplitsItsLayersIntoDepthBands()
+	{
+		int[] layers = { LayerMask.NameToLayer("Surface"), LayerMask.NameToLayer("Obstacle") };
+		int lodMask = (1 << layers[0]) | (1 << layers[1]);
+		Camera host = null;
+		StartScene(() =>
+		{
+			host = MainCamera();
+			host.farClipPlane = 100;
+			host.depth = 1;
+			host.gameObject.AddComponent<LODCamera>().lodLayers = lodMask;
+		});
+		EngineHost.Step();
+		Assert.Equal(0, host.cullingMask);
+		for (int i = 0; i < 2; i++)
+		{
+			Camera band = GameObject.Find("LOD Camera: " + LayerMask.LayerToName(layers[i])).camera;
+			// Bands of the near-plus-far range, squared: 0 to 1/4, then 1/4 to 1.
+			Assert.Equal(0.3f + 100.3f * i * i / 4f, band.nearClipPlane, 3);
+			Assert.Equal(0.3f + 100.3f * (i + 1) * (i + 1) / 4f, band.farClipPlane, 3);
+			Assert.Equal(101f - i, band.depth);
+			Assert.Equal(~lodMask | (1 << layers[i]), band.cullingMask);
+			Assert.Same(host.transform, band.transform.parent);
+		}
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// Three rooms along x, 10 wide, each an occlusion group (its bounds local, raised by 5) with a
+	// wall and a lamp: the first lists the second as its neighbour, so does the third. A door
+	// trigger forces a re-check in the third room; the player starts in the first.
+	OcclusionGroup[] StartRooms()
+	{
+		OcclusionGroup[] rooms = new OcclusionGroup[3];
+		StartScene(() =>
+		{
+			player = Player();
+			player.gameObject.AddComponent<CharacterController>();
+			for (int i = 0; i < 3; i++)
+			{
+				rooms[i] = Make<OcclusionGroup>("Room", new Vector3(10 * i, -5, 0));
+				rooms[i].center = new Vector3(0, 5, 0);
+				rooms[i].size = new Vector3(10, 10, 10);
+				rooms[i].affectedRenderers.Add(Make<MeshRenderer>("Wall"));
+				rooms[i].affectedLights.Add(Make<Light>("Lamp"));
+			}
+			rooms[0].neighbours.Add(rooms[1]);
+			rooms[2].neighbours.Add(rooms[1]);
+			BoxCollider door = Make<BoxCollider>("Door", new Vector3(22, 0, 0));
+			door.isTrigger = true;
+			door.gameObject.AddComponent<ForceOcclusion>();
+		});
+		EngineHost.Step();
+		return rooms;
+	}
+
+	static void AssertLit(OcclusionGroup[] rooms, params bool[] lit)
+	{
+		for (int i = 0; i < rooms.Length; i++)
+		{
+			Assert.Equal(lit[i], rooms[i].affectedRenderers[0].enabled);
+			Assert.Equal(lit[i], rooms[i].affectedLights[0].enabled);
+		}
+	}
+
+	[Fact]
+	public void OcclusionShowsOnlyThePlayersRoomAndItsNeighbours()
+	{
+		OcclusionGroup[] rooms = StartRooms();
+		AssertLit(rooms, true, true, false);
+		Assert.Contains(rooms[0], rooms[1].neighbours);
+
+		// Into the middle room: seen at the next 2 s poll.
+		player.transform.position = new Vector3(10, 0, 0);
+		EngineHost.Run(1f);
+		AssertLit(rooms, true, true, false);
+		EngineHost.Run(1.1f);
+		AssertLit(rooms, true, true, true);
+
+		// Through the door the check comes at once.
+		player.transform.position = new Vector3(22, 0, 0);
+		EngineHost.Step(3);
+		AssertLit(rooms, false, true, true);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void OcclusionDoorIgnoresAllButThePlayer()
+	{
+		OcclusionGroup[] rooms = StartRooms();
+		player.transform.position = new Vector3(18, 0, 0);
+		Make<CharacterController>("Crate", new Vector3(22, 0, 0));
+		EngineHost.Step(3);
+		AssertLit(rooms, true, true, false);
+		Assert.Empty(EngineHost.errors);
 	}
 }
