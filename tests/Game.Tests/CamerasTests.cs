@@ -568,4 +568,276 @@ public class CamerasTests : HostTest
 		AssertLit(rooms, true, true, false);
 		Assert.Empty(EngineHost.errors);
 	}
+
+	// A right triangle, one unit along x and z.
+	static Mesh Triangle()
+	{
+		Mesh mesh = new Mesh();
+		mesh.vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward };
+		mesh.triangles = new[] { 0, 1, 2 };
+		return mesh;
+	}
+
+	static MeshRenderer Part(string name, Transform parent, Vector3 at, params Material[] materials)
+	{
+		MeshRenderer part = Make<MeshRenderer>(name, at);
+		part.transform.parent = parent;
+		part.gameObject.AddComponent<MeshFilter>().sharedMesh = Triangle();
+		part.sharedMaterials = materials;
+		return part;
+	}
+
+	static void AssertTriangles(Mesh mesh, params Vector3[] at)
+	{
+		Vector3[] vertices = mesh.vertices;
+		Assert.Equal(3 * at.Length, vertices.Length);
+		for (int i = 0; i < vertices.Length; i++)
+			AssertNear(at[i / 3] + Triangle().vertices[i % 3], vertices[i]);
+	}
+
+	[Fact]
+	public void BatchersMergeMeshesOfOneMaterialInWorldSpace()
+	{
+		Material stone = new Material(Shader.Find("Diffuse")) { name = "Stone" }, glass = new Material(Shader.Find("Diffuse"));
+		CombineChildren group = null;
+		MeshCombiner combiner = null;
+		List<MeshRenderer> parts = new List<MeshRenderer>(), rocks = new List<MeshRenderer>();
+		StartScene(() =>
+		{
+			group = Make<CombineChildren>("Group", new Vector3(0, 0, 10));
+			foreach (float x in new[] { 0f, 5f, 9f })
+				parts.Add(Part("Part", group.transform, new Vector3(x, 0, 10), x == 9 ? new[] { stone, glass } : new[] { stone }));
+			// Three rocks close together, one far off, one of two materials.
+			combiner = Make<MeshCombiner>("Combiner");
+			foreach (float x in new[] { 0f, 1f, 2f, 100f, 1.5f })
+			{
+				rocks.Add(Part("Rock", null, new Vector3(x, 0, -10), x == 1.5f ? new[] { stone, glass } : new[] { stone }));
+				rocks[rocks.Count - 1].tag = "MeshCombine";
+			}
+		});
+		EngineHost.Step();
+
+		AssertTriangles(group.transform.Find("combine_for_Stone").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, 10), new Vector3(5, 0, 10));
+		Assert.Equal(new[] { false, false, true }, parts.ConvertAll(p => p.enabled));
+
+		Transform merged = combiner.transform.Find("CombinedMesh - Stone");
+		Assert.Equal(1, Children(combiner.transform, null));
+		AssertTriangles(merged.Find("CombinedMesh").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, -10), new Vector3(1, 0, -10), new Vector3(2, 0, -10));
+		Assert.Equal(new[] { false, false, false, true, true }, rocks.ConvertAll(p => p.enabled));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// A road (with the four materials and tags of its profile's runs) through nodes at the given
+	// places, each linked to the next.
+	static RoadMesh Road(string name, params Vector3[] at)
+	{
+		RoadMesh road = Make<RoadMesh>(name);
+		road.defaultMaterials = new Material[4];
+		road.defaultTags = new[] { "Untagged", "Untagged", "Untagged", "Untagged" };
+		RoadNode previous = null;
+		foreach (Vector3 p in at)
+		{
+			RoadNode node = Make<RoadNode>("Node", p);
+			node.transform.parent = road.transform;
+			node.neighbours = previous != null ? new[] { previous } : new RoadNode[0];
+			previous = node;
+		}
+		return road;
+	}
+
+	static RoadNode[] Nodes(params RoadMesh[] roads)
+	{
+		List<RoadNode> nodes = new List<RoadNode>();
+		foreach (RoadMesh road in roads) nodes.AddRange(road.GetComponentsInChildren<RoadNode>());
+		return nodes.ToArray();
+	}
+
+	// The node calls, made as the editor makes them.
+	static void Connect(RoadNode[] nodes)
+	{
+		foreach (RoadNode n in nodes) n.Init();
+		foreach (RoadNode n in nodes) n.Expand();
+		for (int i = 0; i < nodes.Length; ++i) nodes[i].CalculateConnects(i);
+	}
+
+	static int Children(Transform parent, string name)
+	{
+		int count = 0;
+		foreach (Transform child in parent) if (name == null || child.name == name) count++;
+		return count;
+	}
+
+	[Fact]
+	public void ConnectorBridgesEachOutsideLinkOnceAndCleansItsBridgesAlone()
+	{
+		RoadMesh west = null, east = null;
+		MeshConnector connector = null;
+		StartScene(() =>
+		{
+			west = Road("West", Vector3.zero, new Vector3(30, 0, 0));
+			east = Road("East", new Vector3(60, 0, 0), new Vector3(90, 0, 0));
+			RoadNode[] ends = Nodes(west, east);
+			ends[1].neighbours = new[] { ends[0], ends[2] };
+			connector = Make<MeshConnector>("Connector");
+		});
+		Connect(Nodes(west, east));
+		west.GenerateMesh();
+		east.GenerateMesh();
+		int roadParts = Children(west.transform, "RoadMesh") + Children(east.transform, "RoadMesh");
+
+		connector.GenerateMeshes();
+		// The profile's three runs, across the gap between the ends' connection points.
+		Assert.Equal(3, Children(connector.transform, "Connection Mesh"));
+		foreach (Transform bridge in connector.transform)
+		{
+			Bounds bounds = bridge.GetComponent<MeshFilter>().sharedMesh.bounds;
+			Assert.Equal(40f, bounds.min.x, 3);
+			Assert.Equal(50f, bounds.max.x, 3);
+		}
+		Assert.Equal(roadParts, Children(west.transform, "RoadMesh") + Children(east.transform, "RoadMesh"));
+
+		west.Clean();
+		east.Clean();
+		Assert.Equal(3, Children(connector.transform, null));
+		connector.Clean();
+		Assert.Equal(0, Children(connector.transform, null));
+		connector.GenerateMeshes();
+		Assert.Equal(3, Children(connector.transform, "Connection Mesh"));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void RoadNodesLinkAndNameThemselvesAndALoopMakesItsRoadRuns()
+	{
+		RoadMesh loop = null;
+		RoadNode[] star = new RoadNode[4];
+		StartScene(() =>
+		{
+			loop = Road("Loop", Vector3.zero, new Vector3(60, 0, 0), new Vector3(60, 0, 60), new Vector3(0, 0, 60));
+			RoadNode[] corners = Nodes(loop);
+			corners[0].neighbours = new[] { corners[3], corners[0], corners[3] };
+			corners[2].type = RoadCurveType.straight;
+			for (int i = 0; i < 4; i++) star[i] = Make<RoadNode>("Star", new Vector3(200 + 30 * (i % 2), 0, 30 * (i / 2)));
+			star[0].neighbours = new[] { star[1], star[2], star[3] };
+		});
+		RoadNode[] nodes = Nodes(loop);
+		Connect(nodes);
+		Connect(star);
+		// Itself and the repeat are dropped; each link is made both ways.
+		Assert.Equal(new[] { nodes[3], nodes[1] }, nodes[0].connections);
+		Assert.Equal(new[] { nodes[2], nodes[0] }, nodes[3].connections);
+		Assert.Equal("Curve 0", nodes[0].name);
+		Assert.Equal("Cross-road 0", star[0].name);
+		Assert.Equal("End Point 3", star[3].name);
+
+		loop.GenerateMesh();
+		Assert.Equal(3, Children(loop.transform, "RoadMesh"));
+		loop.Clean();
+		Assert.Equal(0, Children(loop.transform, "RoadMesh"));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// Twice the signed area of a triangle of the points.
+	static float Cross(Vector2[] p, int[] t, int i)
+	{
+		Vector2 a = p[t[i]], b = p[t[i + 1]], c = p[t[i + 2]];
+		return (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
+	}
+
+	[Fact]
+	public void TriangulatorCutsAConcavePolygonInEitherWinding()
+	{
+		// An L: 3 by 2 less its top right 2 by 1, area 4.
+		Vector2[] l = { new Vector2(0, 0), new Vector2(3, 0), new Vector2(3, 1), new Vector2(1, 1), new Vector2(1, 2), new Vector2(0, 2) };
+		Vector2[] reversed = (Vector2[])l.Clone();
+		Array.Reverse(reversed);
+		foreach (Vector2[] points in new[] { l, reversed })
+		{
+			int[] triangles = new Triangulator(points).Triangulate();
+			Assert.Equal(3 * (points.Length - 2), triangles.Length);
+			float area = 0, sign = Mathf.Sign(Cross(points, triangles, 0));
+			for (int i = 0; i < triangles.Length; i += 3)
+			{
+				Assert.Equal(sign, Mathf.Sign(Cross(points, triangles, i)));
+				area += Mathf.Abs(Cross(points, triangles, i)) / 2;
+			}
+			Assert.Equal(4f, area, 4);
+		}
+	}
+
+	[Fact]
+	public void TriangulatorGivesNothingForFewerThanThreePoints()
+	{
+		Assert.Empty(new Triangulator(new[] { Vector2.zero, new Vector2(1, 1) }).Triangulate());
+	}
+
+	[Fact]
+	public void CurveStartsAtItsFirstStartPointAndEndsThereOnlyWhenCircular()
+	{
+		CurveObject curve = null;
+		StartScene(() =>
+		{
+			curve = Make<CurveObject>("Curve");
+			curve.privatePoints = new[] { new PointHandle(Vector3.zero), new PointHandle(new Vector3(10, 0, 0)), new PointHandle(new Vector3(10, 0, 10)) };
+		});
+		Vector3 start = curve.curve.Evaluate(0), end = curve.curve.Evaluate(1);
+		AssertNear(curve.first.startPoint, start);
+		AssertNear(start, end);
+		Assert.True((curve.curve.Evaluate(0.5f) - start).magnitude > 5);
+
+		curve.circular = false;
+		curve.dirty = true;
+		start = curve.curve.Evaluate(0);
+		end = curve.curve.Evaluate(1);
+		AssertNear(curve.first.startPoint, start);
+		AssertNear(curve.last.endPoint, end);
+		Assert.True((end - start).magnitude > 5);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// A level piece with a 2 by 1 navigation floor and a connector on its local -x or +x side,
+	// facing out.
+	static PrefabConnector Piece(Vector3 at, float yaw, bool right)
+	{
+		Connectable piece = Make<Connectable>("Piece", at);
+		piece.transform.rotation = Quaternion.Euler(0, yaw, 0);
+		Mesh floor = new Mesh();
+		floor.vertices = new[] { Vector3.zero, new Vector3(2, 0, 0), Vector3.forward, new Vector3(2, 0, 1) };
+		floor.triangles = new[] { 0, 2, 3, 0, 3, 1 };
+		Transform navigation = Child(piece.transform, "Navigation", Vector3.zero);
+		navigation.localRotation = Quaternion.identity;
+		navigation.gameObject.AddComponent<MeshFilter>().sharedMesh = floor;
+		navigation.gameObject.AddComponent<NavigationMesh>();
+		Transform connector = Child(piece.transform, "Connector", new Vector3(right ? 2 : 0, 0, 0.5f));
+		connector.localRotation = Quaternion.Euler(0, right ? 90 : -90, 0);
+		return connector.gameObject.AddComponent<PrefabConnector>();
+	}
+
+	[Fact]
+	public void SnappingAPieceMovesItOntoTheOtherAndWeldsTheirFloors()
+	{
+		PrefabConnector a = null, b = null;
+		StartScene(() =>
+		{
+			b = Piece(Vector3.zero, 0, true);
+			a = Piece(new Vector3(10, 0, 5), 90, false);
+		});
+		NavigationMesh floorA = a.parent.GetComponentInChildren<NavigationMesh>(), floorB = b.parent.GetComponentInChildren<NavigationMesh>();
+		Assert.False(PrefabConnector.CanConnect(a, b));
+
+		a.parent.Connect(a, b);
+		AssertNear(b.transform.position, a.transform.position);
+		AssertNear(-b.transform.forward, a.transform.forward);
+		Assert.Same(b, a.connectedTo);
+		Assert.Same(a, b.connectedTo);
+		Assert.True(NavigationMesh.AreConnected(floorA, floorB));
+		Assert.False(PrefabConnector.CanConnect(a, b));
+
+		a.parent.Break(a);
+		Assert.Null(a.connectedTo);
+		Assert.Null(b.connectedTo);
+		Assert.False(NavigationMesh.AreConnected(floorA, floorB));
+		Assert.True(PrefabConnector.CanConnect(a, b));
+		Assert.Empty(EngineHost.errors);
+	}
 }
