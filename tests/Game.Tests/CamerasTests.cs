@@ -149,7 +149,7 @@ public class CamerasTests : HostTest
 	[Fact]
 	public void CrossFadeBlendsByItsCurveThenHandsOverToTheNewScript()
 	{
-		StartCompositor(() => Camera.main.GetComponent<CameraControl>().fadeType = FadeType.cubic);
+		StartCompositor(() => control.fadeType = FadeType.cubic);
 		float start = Time.time;
 		control.CrossFadeTo(fly, 1f);
 		EngineHost.Run(0.5f);
@@ -201,13 +201,13 @@ public class CamerasTests : HostTest
 	[Fact]
 	public void OrbitCameraCirclesTheFootHelperAndShowsItsHelpUntilTheFadeAway()
 	{
-		StartRig(() => Camera.main.GetComponent<CameraCircle>().speed = 30);
+		StartRig(() => circle.speed = 30);
 		Assert.Same(circle, control.currentScript);
 		EngineHost.Step(20);
 		Vector3 around = Quaternion.Euler(0, Time.time * 30, 0) * new Vector3(0, 2, -5);
 		AssertNear(Vector3.up + around, cameraPose.position);
 		AssertNear(-around.normalized, cameraPose.forward);
-		Assert.Contains("MoveHelpText", EngineHost.drawnText);
+		Assert.Contains(EngineHost.drawn, d => d.text == "MoveHelpText" && d.rect.Equals(Master2D.Rectangle("START_HELP_TEXT")));
 
 		PressAKey();
 		Assert.Equal(1, player.moving);
@@ -244,8 +244,9 @@ public class CamerasTests : HostTest
 	public void CameraBoxCountsOverlapsAndIgnoresItsLayersAndTheTerrain()
 	{
 		int obstacle = LayerMask.NameToLayer("Obstacle");
-		StartRig(() => Camera.main.GetComponent<Camera3rdPersonRestricted>().boxIgnoreLayers = 1 << obstacle);
+		StartRig(() => restricted.boxIgnoreLayers = 1 << obstacle);
 		control.HardSwitchTo(restricted);
+		// The ground overlaps the box throughout, unseen.
 		EngineHost.Step(3);
 		Wall(new Vector3(0, 0, -2.5f)).gameObject.layer = obstacle;
 		EngineHost.Step(3);
@@ -838,6 +839,324 @@ public class CamerasTests : HostTest
 		Assert.Null(b.connectedTo);
 		Assert.False(NavigationMesh.AreConnected(floorA, floorB));
 		Assert.True(PrefabConnector.CanConnect(a, b));
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// A body with a "Center" bone and a "Spine" under it, and its foot helper.
+	static Transform[] Bones(Transform root)
+	{
+		Child(root, "L_Foot Helper", Vector3.up);
+		Transform center = Child(root, "Center", new Vector3(0, 1, 0));
+		return new[] { center, Child(center, "Spine", new Vector3(0, 0.5f, 0)) };
+	}
+
+	[Fact]
+	public void RagdollTakesThePlayersLaterPoseAndMotion()
+	{
+		DecoratePlayer decorate = null;
+		Transform[] bones = null;
+		StartScene(() =>
+		{
+			circle = MainCamera().gameObject.AddComponent<CameraCircle>();
+			player = Player();
+			bones = Bones(player.transform);
+			GameObject ragdoll = new GameObject("Ragdoll");
+			foreach (Transform bone in Bones(ragdoll.transform)) bone.gameObject.AddComponent<Rigidbody>();
+			decorate = Make<DecoratePlayer>("Decorate");
+			decorate.player = player.gameObject;
+			decorate.ragdollPrefab = ragdoll;
+		});
+		EngineHost.Step();
+		decorate.GetRagdoll(player.gameObject);
+		player.transform.position += new Vector3(0, 0, 0.5f);
+		bones[1].Rotate(0, 30, 0);
+		EngineHost.Step();
+
+		Transform rag = DecoratePlayer.ragdollObject.transform;
+		Transform[] ragBones = { rag.Find("Center"), rag.Find("Center/Spine") };
+		for (int i = 0; i < 2; i++)
+		{
+			AssertNear(bones[i].position, ragBones[i].position);
+			Assert.True(Quaternion.Angle(bones[i].rotation, ragBones[i].rotation) < 0.01f);
+			// 0.5 forward in one frame.
+			AssertNear(new Vector3(0, 0, 30), ragBones[i].rigidbody.velocity, 0.01f);
+		}
+		// The orbit camera circles the ragdoll now.
+		Vector3 pos = Vector3.zero, forward = Vector3.zero;
+		circle.GetPositionAndLookVector(ref pos, ref forward);
+		AssertNear(rag.Find("L_Foot Helper").position, pos);
+		AssertNoErrorsButMissingTranslations();
+	}
+
+	static AudioClip Silent(string name) { return AudioClip.Create(name, 4410, 1, 44100, false, false); }
+
+	[Fact]
+	public void EnemyRagdollFallsFromTheBoneRootAndZapsItsMaterials()
+	{
+		Transform root = null;
+		GameObject prefab = null;
+		StartScene(() =>
+		{
+			ManagedAudio audio = Make<ManagedAudio>("ManagedAudio");
+			foreach (string name in new[] { "enemycapturewarp", "freezerloop" })
+				audio.audioClips.Add(new AudioElement { name = name, clip = Silent("sfx_" + name) });
+			root = Child(Make<Transform>("Enemy", new Vector3(5, 0, 5)), "Villain01", Vector3.up);
+			root.rotation = Quaternion.Euler(0, 45, 0);
+			Child(root, "Hips", new Vector3(0, 0.5f, 0)).localRotation = Quaternion.Euler(10, 0, 0);
+
+			prefab = new GameObject("EnemyRagdoll");
+			prefab.AddComponent<RagdollControl>().zapMaterial = new Material("Shader \"FX/Zap\" { Properties { _Zap (\"Zap\", Color) = (1,1,1,0) _Alpha (\"Alpha\", Color) = (1,1,1,0) } }");
+			Transform hips = Child(prefab.transform, "Hips", Vector3.zero);
+			hips.gameObject.AddComponent<Rigidbody>();
+			hips.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+		});
+		EngineHost.Step();
+		RagdollControl ragdoll = RagdollControl.Create(root.parent, prefab, "Villain01");
+		ragdoll.AnimateDeath();
+
+		AssertNear(root.position, ragdoll.transform.position);
+		Assert.True(Quaternion.Angle(root.rotation, ragdoll.transform.rotation) < 0.01f);
+		Transform hipsCopy = ragdoll.transform.Find("Hips");
+		AssertNear(root.Find("Hips").position, hipsCopy.position);
+		Assert.InRange(hipsCopy.rigidbody.velocity.y, -7f, -4f);
+		Material[] materials = hipsCopy.renderer.sharedMaterials;
+		Assert.Equal(new[] { "FX/Zap", "Diffuse" }, Array.ConvertAll(materials, m => m.shader.name));
+		Assert.Equal(1f, materials[0].GetColor("_Zap").a);
+		Assert.Equal(1f, materials[0].GetColor("_Alpha").a);
+		// The zap's sound plays, its fade runs and it stops.
+		EngineHost.Run(1.5f);
+		Assert.False(Zap.active);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	// A character with the 2 s clip "walk" (or the one given) and a 1 s "idle", its
+	// AnimationProperties filled by Reload as the inspector fills them, and its listener.
+	static AnimationProperties Character(string name, AnimationClip walk = null)
+	{
+		Animation anim = Make<Animation>(name);
+		anim.gameObject.AddComponent<Listener>();
+		anim.AddClip(walk ?? new AnimationClip { name = "walk", length = 2 }, "walk");
+		anim.AddClip(new AnimationClip { name = "idle", length = 1 }, "idle");
+		AnimationProperties props = anim.gameObject.AddComponent<AnimationProperties>();
+		props.Reload();
+		return props;
+	}
+
+	// Edits the walk entry as the inspector does: a Footstep halfway through.
+	static AnimationEntry Footsteps(AnimationProperties props)
+	{
+		AnimationEntry walk = props.propertyList.Find(e => e.name == "walk");
+		walk.events.Add(new EventTrigger { name = "Footstep", normalizedTime = 0.5f });
+		return walk;
+	}
+
+	[Fact]
+	public void AnimationPropertiesApplyTheirEntriesAtStart()
+	{
+		AnimationEntry.clipLookup.Clear();
+		AnimationProperties props = null;
+		StartScene(() =>
+		{
+			props = Character("Character");
+			AnimationEntry walk = Footsteps(props);
+			walk._speed = 2;
+			walk._layer = 1;
+			walk._mixingTransform = Child(props.transform, "Spine", Vector3.up);
+			walk.fadeInTime = 0.2f;
+		});
+		EngineHost.Step();
+		Animation anim = props.animation;
+		Assert.Equal(2f, anim["walk"].speed);
+		Assert.Equal(1, anim["walk"].layer);
+		Assert.Equal(1f, anim["idle"].speed);
+		Assert.Equal(0.2f, props.GetFadeInTime("walk"));
+		Assert.Equal(0.3f, props.GetFadeInTime("idle"));
+
+		// At twice the speed the clip's second 1 is reached 0.5 s after the start.
+		float start = Time.time;
+		anim.Play("walk");
+		EngineHost.Run(0.75f);
+		Listener listener = props.GetComponent<Listener>();
+		Assert.Single(listener.steps);
+		Assert.InRange(listener.steps[0] - start, 0.49f, 0.53f);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void AnimationEventsOfASharedClipAreAddedOnceAndUnknownStatesThrow()
+	{
+		AnimationEntry.clipLookup.Clear();
+		AnimationClip walk = new AnimationClip { name = "walk", length = 2 };
+		AnimationProperties first = null;
+		StartScene(() =>
+		{
+			first = Character("First", walk);
+			Footsteps(first);
+			Footsteps(Character("Second", walk));
+		});
+		EngineHost.Step();
+		first.animation.Play("walk");
+		EngineHost.Run(2f);
+		Assert.Single(first.GetComponent<Listener>().steps);
+
+		Exception e = Assert.ThrowsAny<Exception>(() => first.GetFadeInTime("run"));
+		Assert.Contains("'run'", e.Message);
+		Assert.Contains("First", e.Message);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void IKReachesItsTargetAndTheGhostFollowsTheCharacter()
+	{
+		Transform[] leg = new Transform[3];
+		Animation character = null;
+		GhostOriginal ghost = null;
+		StartScene(() =>
+		{
+			// A leg bent at the knee, 2 long from hip to foot.
+			leg[0] = Make<Transform>("Hip", new Vector3(0, 2, 0));
+			leg[1] = Child(leg[0], "Knee", new Vector3(0.2f, -1, 0));
+			leg[2] = Child(leg[1], "Foot", new Vector3(-0.2f, -1, 0));
+			character = Make<Animation>("Character", new Vector3(3, 0, 0));
+			character.AddClip(new AnimationClip { name = "run", length = 1, wrapMode = WrapMode.Loop }, "run");
+			ghost = Make<Animation>("Ghost").gameObject.AddComponent<GhostOriginal>();
+			ghost.character = character.gameObject;
+			ghost.offset = new Vector3(0, 0, -1);
+		});
+		Vector3 target = new Vector3(0.5f, 0.6f, 0.3f);
+		new IKSimple().Solve(leg, target);
+		AssertNear(target, leg[2].position, 0.01f);
+
+		character.Play("run");
+		EngineHost.Run(0.5f);
+		AssertNear(new Vector3(3, 0, -1), ghost.transform.position);
+		ghost.Synch();
+		AnimationState copy = ghost.animation["run"];
+		Assert.True(copy.enabled);
+		Assert.Equal(character["run"].time, copy.time);
+		Assert.Equal(character["run"].weight, copy.weight);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	static IEnumerator Frames(int[] count)
+	{
+		while (true)
+		{
+			count[0]++;
+			yield return null;
+		}
+	}
+
+	static IEnumerator Wait(float seconds) { yield return new WaitForSeconds(seconds); }
+
+	[Fact]
+	public void UtilitiesRunWaitEaseEmitAnimateAndLerp()
+	{
+		Listener listener = null;
+		MeshRenderer sheet = null;
+		StartScene(() => { });
+		EngineHost.AddScene("_Next", () =>
+		{
+			listener = Make<Listener>("Listener");
+			sheet = Make<MeshRenderer>("Sheet");
+			sheet.sharedMaterial = new Material(Shader.Find("Diffuse"));
+		});
+		// The global runner keeps its routines through a scene load.
+		int[] frames = { 0 };
+		Coroutines.Run(Frames(frames));
+		Application.LoadLevel("_Next");
+		EngineHost.Step(2);
+		Assert.Equal("_Next", EngineHost.loadedScene);
+		int before = frames[0];
+		EngineHost.Step();
+		Assert.Equal(before + 1, frames[0]);
+
+		// A set's wait ends with its last routine.
+		CoroutineSet set = new CoroutineSet();
+		set.Run(Wait(0.5f));
+		set.Run(Wait(1f));
+		bool[] done = { false };
+		Coroutines.Run(Then(set.WaitForCompletion(), () => done[0] = true));
+		EngineHost.Run(0.95f);
+		Assert.False(done[0]);
+		EngineHost.Run(0.1f);
+		Assert.True(done[0]);
+
+		Assert.Equal(0.5f, EasingFunction.easeInOut.Ease(0.5f), 3);
+		Assert.True(EasingFunction.easeOut.Ease(0.25f) > 0.25f);
+		Assert.True(EasingFunction.easeIn.Ease(0.25f) < 0.25f);
+
+		// Two subscriptions of one object: one message.
+		MessageCenter.Subscribe("Ping", listener);
+		MessageCenter.Subscribe("Ping", listener.transform);
+		MessageCenter.Emit("Ping", "hello");
+		Assert.Equal(1, listener.pings);
+
+		// A 2 by 2 sheet: one cell's scale, frame 0 at the top left, the step onto frame 3 the last.
+		TextureAnimator animator = new TextureAnimator(2, 2, sheet);
+		Assert.Equal(new Vector2(0.5f, 0.5f), sheet.material.mainTextureScale);
+		Assert.Equal(new Vector2(0, 0.5f), sheet.material.mainTextureOffset);
+		Assert.Equal(new[] { false, false, true }, new[] { animator.NextFrame(), animator.NextFrame(), animator.NextFrame() });
+		Assert.Equal(new Vector2(0.5f, 0), sheet.material.mainTextureOffset);
+
+		// 0.6 of five entries: 0.4 of the way from the third to the fourth.
+		Color[] colors = Array.ConvertAll(new[] { 0f, 0.1f, 0.2f, 0.7f, 0.9f }, r => new Color(r, 0, 0, 1));
+		Assert.Equal(0.4f, Utils.LerpColorArray(colors, 0.6f).r, 4);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void EmptyCoroutineSetEndsAfterAFrameAndDestroyedSubscribersAreSkipped()
+	{
+		Listener kept = null, gone = null;
+		StartScene(() =>
+		{
+			kept = Make<Listener>("Kept");
+			gone = Make<Listener>("Gone");
+		});
+		bool[] done = { false };
+		Coroutines.Run(Then(new CoroutineSet().WaitForCompletion(), () => done[0] = true));
+		Assert.False(done[0]);
+		EngineHost.Step();
+		Assert.True(done[0]);
+
+		MessageCenter.Subscribe("Ping", gone);
+		MessageCenter.Subscribe("Ping", kept);
+		UnityEngine.Object.DestroyImmediate(gone.gameObject);
+		MessageCenter.Emit("Ping", "hello");
+		Assert.Equal(1, kept.pings);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void SceneHelpersHideAlignHandleAndSwitchOffImageEffects()
+	{
+		MeshRenderer decal = null, target = null;
+		KeepCameraAligned sprite = null;
+		ObjectHandle handle = null;
+		ImageEffectBase effect = null;
+		Material stone = new Material(Shader.Find("Diffuse")), glass = new Material(Shader.Find("Diffuse"));
+		StartScene(() =>
+		{
+			MainCamera().transform.position = new Vector3(5, 0, 0);
+			effect = Camera.main.gameObject.AddComponent<ImageEffectBase>();
+			decal = Make<MeshRenderer>("Decal");
+			decal.gameObject.AddComponent<HideOnAwake>();
+			sprite = Make<KeepCameraAligned>("Sprite");
+			target = Part("Target", null, Vector3.zero, stone, glass);
+			Part("Part", target.transform, Vector3.zero, glass);
+			handle = Make<ObjectHandle>("Handle", new Vector3(1, 2, 3));
+			handle.target = target.transform;
+		});
+		Assert.False(decal.enabled);
+		EngineHost.Step(2);
+		// The sprite's up turns toward the camera, its forward kept.
+		AssertNear(Vector3.right, sprite.transform.up);
+		AssertNear(Vector3.forward, sprite.transform.forward);
+		Assert.Equal(new[] { stone, glass }, handle.renderer.sharedMaterials);
+		AssertNear(new Vector3(1, 2, 3), target.transform.position);
+		// The stand-in reports no image effects.
+		Assert.False(effect.enabled);
 		Assert.Empty(EngineHost.errors);
 	}
 }
