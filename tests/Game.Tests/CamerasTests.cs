@@ -169,7 +169,7 @@ public class CamerasTests : HostTest
 	}
 
 	[Fact]
-	public void CompositorRules()
+	public void CompositorNeedsACameraLeavesNoBlendAfterAHardSwitchAndChainsAdditives()
 	{
 		// No camera anywhere: Awake throws.
 		StartScene(() => new GameObject("Control").AddComponent<CameraControl>());
