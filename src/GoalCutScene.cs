@@ -16,6 +16,12 @@ public class GoalCutScene : MissionGoal {
 	public float timePerCharacter = 0.1f;
 	public string textID = "GroddText_Mission2";
 
+	public override void OnActivate() {
+		ctrl = Camera.main.GetComponent<CameraControl>();
+		alpha = 1;
+		StartCoroutine("CutScene");
+	}
+
 	/// <summary>
 	/// Runs the whole intro: locks input, swaps to the cut-scene camera, types the text, then waits
 	/// until a click or key press sets completed before handing control back.
@@ -79,7 +85,7 @@ public class GoalCutScene : MissionGoal {
 		
 		// Scale in the grey panel
 		t.Reset();
-		scale = new Vector2(Screen.width, 0);
+		scale = new Vector2(1, 0);
 		while(!t.expired) {
 			// The height starts at 0.1 of full size and reaches 1 when the timer ends; at half
 			// time it is 0.1 + 0.9 * (0.5 - 0.1) / 0.9 = 0.5.

@@ -37,6 +37,7 @@ public class GoalMissionResult : MissionGoal {
 				yield return 0;
 			}
 		}
+		else alpha = 1;
 		
 		// Reuses one timer for all three phases, changing its duration and restarting it each time.
 		t.duration = upTime;
@@ -45,7 +46,7 @@ public class GoalMissionResult : MissionGoal {
 		
 		t.duration = fadeOutTime;
 		t.Reset();
-		// Without fading, alpha stays at its last value, so the text may never show.
+		// Without fading, the text shows at full alpha until the hold ends.
 		if(useFade) {
 			while(!t.expired) {
 				alpha = 1 - t.progress;
@@ -53,6 +54,7 @@ public class GoalMissionResult : MissionGoal {
 			}
 		}
 		
+		alpha = 0;
 		completed = true;
 	}
 	

@@ -14,6 +14,7 @@ public class GoalMonitorHealth : MissionGoal {
 	}
 	
 	void FixedUpdate() {
+		if(!running) return;
 		if(!completed) timePassed = Mathf.Floor(Time.time - startTime);
 		// Death wins over victory when both happen in the same step.
 		if(status.statusMode == StatusMode.dead) failed = true;

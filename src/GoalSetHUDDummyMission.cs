@@ -28,10 +28,14 @@ public class GoalSetHUDDummyMission : MissionGoal
         StartCoroutine("Show");
     }
 
+    public override void OnDeactivate()
+    {
+        StopCoroutine("Show");
+    }
+
     private IEnumerator Show()
     {
-        // Runs every frame and keeps going after the goal stops running, since OnDeactivate is not
-        // overridden.
+        // Runs every frame until OnDeactivate stops it.
         while (true)
         {
             // Accuracy is shown as a whole percentage, e.g. 0.756 gives "76"; remaining time is
