@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The mission flow: the goal chain and its goals, roadblock waves, triggers, the barrel pool,
 // pickups and the boss fight, in mission scenes built in code as the game's scenes hold them.
@@ -16,8 +17,9 @@ public class MissionTests : HostTest
 	// Counts the "Respawn" messages a pooled object gets.
 	class Respawns : MonoBehaviour { public int count; void Respawn() { count++; } }
 
-	// No translation tables ship, so each subject's download fails once and its keys show as
-	// they are; they are fetched before each test, which then starts with none pending.
+	// No translation tables ship, so each subject's download fails once (a logged error) and its
+	// keys show as they are. The translators outlive the scenes; they are fetched before each
+	// test, which then starts with no download pending and no error logged.
 	class Fetch : MonoBehaviour
 	{
 		public static bool done;
@@ -31,6 +33,9 @@ public class MissionTests : HostTest
 
 	public MissionTests()
 	{
+		// A download still pending when an earlier test reset the world never counts itself out,
+		// which would keep every wait for the translators waiting.
+		typeof(Languages).GetField("runCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		Fetch.done = false;
 		StartScene(() => Add<Fetch>("Fetch"));
 		for (int i = 0; !Fetch.done && i < 10000; i++) { Thread.Sleep(1); EngineHost.Step(); }
@@ -148,11 +153,11 @@ public class MissionTests : HostTest
 			hud.tag = "HUD";
 			hud.AddComponent<InGameHUD>().border = new Texture2D(4, 4);
 
-			Mesh floor = new Mesh();
-			floor.vertices = new[] { new Vector3(-100, 0, -100), new Vector3(100, 0, -100), new Vector3(-100, 0, 100), new Vector3(100, 0, 100) };
-			floor.triangles = new[] { 0, 2, 3, 0, 3, 1 };
-			new GameObject("Floor").AddComponent<MeshFilter>().sharedMesh = floor;
-			GameObject.Find("Floor").AddComponent<NavigationMesh>();
+			MeshFilter floor = Add<MeshFilter>("Floor");
+			floor.sharedMesh = new Mesh();
+			floor.sharedMesh.vertices = new[] { new Vector3(-100, 0, -100), new Vector3(100, 0, -100), new Vector3(-100, 0, 100), new Vector3(100, 0, 100) };
+			floor.sharedMesh.triangles = new[] { 0, 2, 3, 0, 3, 1 };
+			floor.gameObject.AddComponent<NavigationMesh>();
 			Add<FlockManager>("Flocks");
 			Add<RangeSystem>("Range");
 			Add<VisibilitySystem>("Visibility");
@@ -164,7 +169,7 @@ public class MissionTests : HostTest
 
 	static void NoErrors() { Assert.True(EngineHost.errors.Count == 0, string.Join("\n", EngineHost.errors)); }
 
-	// Keys of a subject, as its table would give them.
+	// Keys of a subject, as its table would give them (its translator is shared by every test).
 	static void Translate(string subject, string pairs)
 	{
 		Languages.GetTranslator(subject).LoadDictionary("{\"language\":\"english\",\"subject\":\"" + subject + "\",\"dictionary\":{" + pairs + "}}", subject);
@@ -581,7 +586,7 @@ public class MissionTests : HostTest
 	GameObject grodd;
 
 	// The boss fight: the battle with Grodd's sounds, and Grodd with his animations (their events
-	// sent to GroddAnimationEvents), standing still, who has just seen the player.
+	// sent to GroddAnimationEvents), disabled and standing still, with the player as his target.
 	void Boss(Action more)
 	{
 		Mission(() =>
@@ -603,7 +608,10 @@ public class MissionTests : HostTest
 			grodd.AddComponent<AIMovement>();
 			grodd.AddComponent<AIGroddMeleeCombat>();
 			grodd.AddComponent<AIEyes>();
-			grodd.AddComponent<AIObject>().state = AIState.disabled;
+			AIObject ai = grodd.AddComponent<AIObject>();
+			ai.state = AIState.disabled;
+			ai.realTargetEyes = ai.currentTargetEyes = player.GetComponentInChildren<PlayerEyesAndRange>();
+			ai.targetNavigator = player.GetComponent<RobotMovement>();
 			grodd.AddComponent<AIGroddDisabled>();
 			grodd.AddComponent<AIGroddMelee>();
 			grodd.AddComponent<AIGroddLeash>().patrolRange = 1;
@@ -613,7 +621,6 @@ public class MissionTests : HostTest
 			more();
 		});
 		EngineHost.Step();
-		grodd.GetComponent<AIObject>().OnTargetAcquired(player.GetComponentInChildren<PlayerEyesAndRange>());
 	}
 
 	[Fact]
@@ -730,12 +737,12 @@ public class MissionTests : HostTest
 			{
 				Assert.Same(player, e.GetComponent<AIObject>().currentTarget);
 				spawned.Add(e.GetComponent<AINavigation>());
-				UnityEngine.Object.Destroy(e);
+				Object.Destroy(e);
 			}
 		}
 		EngineHost.Run(0.5f);
 		Assert.True(goal.completed);
-		List<Flock> flocks = (List<Flock>)typeof(FlockManager).GetField("impl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UnityEngine.Object.FindObjectOfType(typeof(FlockManager)));
+		List<Flock> flocks = (List<Flock>)typeof(FlockManager).GetField("impl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType(typeof(FlockManager)));
 		Assert.Single(flocks);
 		Assert.Equal(spawned, flocks[0].members, ReferenceEqualityComparer.Instance);
 		NoErrors();
@@ -854,7 +861,7 @@ public class MissionTests : HostTest
 		CyclicPrefabSpawner pool = CyclicPrefabSpawner.GetCyclicPrefabSpawner();
 		pool.SetMaximum(crate, 1);
 		GameObject first = pool.SpawnPrefab(crate, Vector3.zero, Quaternion.identity);
-		UnityEngine.Object.DestroyImmediate(first);
+		Object.DestroyImmediate(first);
 		GameObject second = pool.SpawnPrefab(crate, Vector3.one, Quaternion.identity);
 		Assert.True(second);
 		Assert.NotSame(first, second);
@@ -925,7 +932,7 @@ public class MissionTests : HostTest
 		Assert.True(battle.GroddInvulnerable);
 		List<GameObject> spawned = battle.waves[0].waves[0].spawnSets[0].target.spawned;
 		Assert.Single(spawned);
-		UnityEngine.Object.Destroy(spawned[0]);
+		Object.Destroy(spawned[0]);
 		EngineHost.Run(1.5f);
 		Assert.True(run.completed);
 		Assert.False(battle.GroddInvulnerable);
