@@ -669,8 +669,12 @@ public class MissionTests : HostTest
 		MissionStateGroddPhaseMelee melee = null;
 		MissionStateGroddPhasePlayerVictory victory = null;
 		MissionStateGroddPhaseDefeated defeated = null;
+		GameObject soldier = null;
 		Boss(() =>
 		{
+			soldier = new GameObject("Soldier", typeof(AIEyes), typeof(AIGroddDisabled), typeof(AIGroddDead));
+			soldier.tag = "Enemy";
+			soldier.AddComponent<AIObject>().state = AIState.disabled;
 			melee = Goal<MissionStateGroddPhaseMelee>("Melee");
 			victory = Goal<MissionStateGroddPhasePlayerVictory>("PlayerVictory");
 			defeated = Goal<MissionStateGroddPhaseDefeated>("Defeated");
@@ -688,12 +692,14 @@ public class MissionTests : HostTest
 		EngineHost.Step(2);
 		Assert.True(melee.completed);
 		Assert.True(victory.running);
+		Assert.True(soldier);
 
 		health.Damage(60);
 		EngineHost.Step(2);
 		Assert.True(defeated.running);
 		Assert.False(combat.enabled);
 		Assert.False(hud.active);
+		Assert.False(soldier);
 		EngineHost.Run(1f);
 		Assert.Contains(grodd.GetComponents<AudioSource>(), s => s.clip.name == "sfx_groddfalldead" && s.isPlaying);
 		EngineHost.Run(3f);
@@ -779,9 +785,11 @@ public class MissionTests : HostTest
 	}
 
 	[Fact]
-	public void ActivatedCarSlideOpensItsGateAndPushesAndThePlayerBlowsUpTheCars()
+	public void ActivatedCarSlideOpensItsGateAndPushesAndThePlayerBlowsUpTheCarsAndSwitchesABlockOnce()
 	{
 		GoalActivateObjects goal = null;
+		GoalDeactivateRoadblock off = null;
+		ActivatedObject block = null;
 		CarSlide slide = null;
 		GameObject gate = null;
 		Rigidbody car = null;
@@ -799,6 +807,10 @@ public class MissionTests : HostTest
 			goal.objectRoots.Add(slide.gameObject);
 			car.gameObject.AddComponent<ObjectExplode>().destroyedPrefab = Prefab("Wreck");
 			Trigger<TriggerCarExplosion>(-20).carsToExplode = new[] { car.gameObject };
+			block = Add<ActivatedObject>("Block");
+			Trigger<TriggerActivatedObjects>(-20).objectsToActivate = new[] { block };
+			off = Goal<GoalDeactivateRoadblock>("Off");
+			off.objectRoots.Add(block.gameObject);
 		});
 		EngineHost.Step();
 		goal.running = true;
@@ -815,6 +827,14 @@ public class MissionTests : HostTest
 		EngineHost.Run(1f);
 		Assert.False(car);
 		Assert.Equal(at.z, GameObject.Find("Wreck(Clone)").transform.position.z, 0);
+		Assert.True(block.activated);
+		off.running = true;
+		Assert.False(block.activated);
+		At(player.transform, 20);
+		EngineHost.Step(2);
+		At(player.transform, -20);
+		EngineHost.Step(2);
+		Assert.False(block.activated);
 		NoErrors();
 	}
 
