@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	// An HTTP GET (or a file:// read) started at construction on a background task; a coroutine that yields it resumes
-	// once isDone is true.
+	// An HTTP GET started at construction on a background task, or a file:// read done at construction, so
+	// that a local page's data never waits on the wall clock; a coroutine that yields it resumes once isDone is true.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -20,7 +20,8 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			address = url;
-			Task.Run(Get);
+			if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.IsFile) Get().Wait();
+			else Task.Run(Get);
 		}
 
 		async Task Get()
@@ -31,7 +32,7 @@ namespace UnityEngine
 				Uri uri = new Uri(address);
 				if (uri.IsFile)
 				{
-					body = await System.IO.File.ReadAllBytesAsync(uri.LocalPath);
+					body = System.IO.File.ReadAllBytes(uri.LocalPath);
 					done = true;
 					return;
 				}
