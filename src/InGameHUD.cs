@@ -76,7 +76,7 @@ public class InGameHUD : MonoBehaviour
     private IEnumerator FadeName() {
         Timer displayTimer = new Timer(3f);
  
-        while (messageAlpha < 1f) {
+        while (messageAlpha < 0.999f) {
             messageAlpha = Mathf.Lerp(messageAlpha, 1, Time.deltaTime * 4f);
             yield return null;
         }
@@ -87,10 +87,12 @@ public class InGameHUD : MonoBehaviour
             yield return null;
         }
  
-        while (messageAlpha > 0f) {
+        while (messageAlpha > 0.001f) {
             messageAlpha = Mathf.Lerp(messageAlpha, 0, Time.deltaTime * 4f);
             yield return null;
         }
+ 
+        messageAlpha = 0f;
     }
  
     /// <summary>
@@ -148,9 +150,9 @@ public class InGameHUD : MonoBehaviour
             displayTimer = new Timer(2f);
         }
  
-        // Lerp approaches 1 without reaching it in most frames, so the loop ends on a large frame
-        // step or the next line snaps it. The fade-out below relies on Lerp reaching 0.
-        while (weaponMessageAlpha < 1f) {
+        // Lerp only approaches its target, so each fade ends a small step short of it and snaps
+        // there.
+        while (weaponMessageAlpha < 0.999f) {
             weaponMessageAlpha = Mathf.Lerp(weaponMessageAlpha, 1, Time.deltaTime * fadeSpeed);
             yield return null;
         }
@@ -161,10 +163,12 @@ public class InGameHUD : MonoBehaviour
             yield return null;
         }
  
-        while (weaponMessageAlpha > 0f) {
+        while (weaponMessageAlpha > 0.001f) {
             weaponMessageAlpha = Mathf.Lerp(weaponMessageAlpha, 0, Time.deltaTime * fadeSpeed);
             yield return null;
         }
+ 
+        weaponMessageAlpha = 0f;
     }
  
     private void RenderItem() {

@@ -44,7 +44,7 @@ public class LoadingScreen : MonoBehaviour {
 	private Texture2D[] movieTex;
 
 	// The story text
-	private string mainText;
+	private string mainText = "";
 
 	// The text actually displayed (becomes more revealed overtime)
 	private string realText;
@@ -159,6 +159,7 @@ public class LoadingScreen : MonoBehaviour {
 			// If we've found a match, record the index
 			if(scene.Equals(this.settings[i].name) == true) {
 				nextScene = i;
+				mainText = this.settings[i].storyText;
 				break;
 			}
 		}
@@ -371,10 +372,6 @@ public class LoadingScreen : MonoBehaviour {
 	}
 
 	IEnumerator Animation() {
-		// Start the fade-in
-		Fader.Maxxed();
-		yield return Fader.FadeIn(0.3f);
-
 		// Scale the story background into place
 		yield return StartCoroutine("ScaleIn");
 
