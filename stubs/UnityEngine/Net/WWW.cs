@@ -6,8 +6,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	// An HTTP GET started at construction on a background task, or a file:// read done at construction, so
-	// that a local page's data never waits on the wall clock; a coroutine that yields it resumes once isDone is true.
+	// An HTTP GET started at construction on a background task; a file:// read, or the failure of an address that is
+	// no URL, is done at construction, so that a local page never waits on the wall clock. A coroutine that yields it
+	// resumes once isDone is true.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -20,8 +21,8 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			address = url;
-			if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && uri.IsFile) Get().Wait();
-			else Task.Run(Get);
+			if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && !uri.IsFile) Task.Run(Get);
+			else Get().Wait();
 		}
 
 		async Task Get()
