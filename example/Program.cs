@@ -52,7 +52,7 @@ public static class IntroScene
 		screen.timePerCharacter = 0.05f;
 	}
 
-	public static void Element(string identifier, Rect rect, string text, Texture2D image)
+	public static Element2D Element(string identifier, Rect rect, string text, Texture2D image)
 	{
 		GameObject go = new GameObject(identifier);
 		go.tag = "Element2D";
@@ -63,6 +63,7 @@ public static class IntroScene
 		e.content.image = image;
 		e.screenWidth = Screen.width;
 		e.screenHeight = Screen.height;
+		return e;
 	}
 
 	// Missing art: a blank placeholder texture.

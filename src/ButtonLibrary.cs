@@ -200,7 +200,10 @@ public class ButtonLibrary : MonoBehaviour {
 			currentRect = r;
 			StopCoroutine("AnimatePress");
 			if(!isPressed)
+			{
+				moClip.PlayOnce();
 				StartCoroutine("AnimateHover");
+			}
 			else
 				frame = moWidth*moHeight-1;
 			isHovering = true;
@@ -214,6 +217,7 @@ public class ButtonLibrary : MonoBehaviour {
 		{
 			currentRect = r;
 			StopCoroutine("AnimateHover");
+			pClip.PlayOnce();
 			StartCoroutine("AnimatePress");
 			isPressed = true;
 			isHovering = false;

@@ -123,6 +123,7 @@ public class ServicesTests : HostTest
 			ButtonLibrary buttons = new GameObject("ButtonLibrary").AddComponent<ButtonLibrary>();
 			buttons.smallButtonMouseOverAnim = new Texture2D(8, 64);
 			buttons.smallButtonPressedAnim = new Texture2D(8, 64);
+			Sounds("buttonmouseover", "buttonpress");
 
 			objective = Goal<Objective>("Objective");
 			GoalMissionStatsEnd results = Goal<GoalMissionStatsEnd>("Results");
@@ -286,6 +287,7 @@ public class ServicesTests : HostTest
 			ButtonLibrary buttons = new GameObject("ButtonLibrary").AddComponent<ButtonLibrary>();
 			buttons.smallButtonMouseOverAnim = new Texture2D(8, 64);
 			buttons.smallButtonPressedAnim = PressedSheet();
+			Sounds("buttonmouseover", "buttonpress");
 			new GameObject("Menu").AddComponent<PressMe>();
 		});
 		EngineHost.Step();
