@@ -6,8 +6,9 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	// An HTTP GET (or a file:// read) started at construction on a background task; a coroutine that yields it resumes
-	// once isDone is true.
+	// An HTTP GET started at construction on a background task; a file:// read, or the failure of an address that is
+	// no URL, is done at construction, so that a local page never waits on the wall clock. A coroutine that yields it
+	// resumes once isDone is true.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -20,7 +21,8 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			address = url;
-			Task.Run(Get);
+			if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && !uri.IsFile) Task.Run(Get);
+			else Get().Wait();
 		}
 
 		async Task Get()
@@ -31,7 +33,7 @@ namespace UnityEngine
 				Uri uri = new Uri(address);
 				if (uri.IsFile)
 				{
-					body = await System.IO.File.ReadAllBytesAsync(uri.LocalPath);
+					body = System.IO.File.ReadAllBytes(uri.LocalPath);
 					done = true;
 					return;
 				}
