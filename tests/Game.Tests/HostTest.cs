@@ -19,6 +19,9 @@ public abstract class HostTest : IDisposable
 
 	public void Dispose()
 	{
+		// A translation table fetched in the test's last frame counts itself done in the next
+		// one; the tables outlive the reset.
+		EngineHost.Step();
 		EngineHost.Reset();
 		File.Delete(prefs);
 	}

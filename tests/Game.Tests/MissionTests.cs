@@ -33,9 +33,6 @@ public class MissionTests : HostTest
 
 	public MissionTests()
 	{
-		// A download still pending when an earlier test reset the world never counts itself out,
-		// which would keep every wait for the translators waiting.
-		typeof(Languages).GetField("runCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		Fetch.done = false;
 		StartScene(() => Add<Fetch>("Fetch"));
 		for (int i = 0; !Fetch.done && i < 10000; i++) { Thread.Sleep(1); EngineHost.Step(); }
