@@ -39,6 +39,7 @@ public class BatcaveArea : MonoBehaviour
 		if (!focused)
 		{
 			focused = true;
+			areaLight.enabled = true;
 
 			// Halts any fade still running, so two fades never write intensity at once.
 			StopAllCoroutines();
@@ -66,7 +67,7 @@ public class BatcaveArea : MonoBehaviour
 			areaLight.intensity = Mathf.Lerp(
 				fadein ? 0 : lightIntensity,
 				fadein ? lightIntensity : 0,
-				fadein ? fadeTimer.progress : 1 - fadeTimer.progress
+				fadeTimer.progress
 				);
 
 			yield return null;

@@ -46,7 +46,7 @@ public class BatcaveSubscene : MonoBehaviour {
 		if (handleSelf && focused) DoGUI();
 	}
 	
-	void OnUpdate() {
+	void Update() {
 		if (handleSelf && focused) DoUpdate();
 	}
 	

@@ -47,6 +47,7 @@ public struct HSLAColor {
 		// Each of the six sectors covers one sixth of the hue, so pure green (0,1,0) gives 2/6 ≈
 		// 0.333.
 		h /= 6;
+		if (h < 0f) h += 1f;
 		
 		a = c.a;
 	}

@@ -212,7 +212,7 @@ public class MaterialEditor : MonoBehaviour {
 		// Static flag shared by every editor; OnGUI greys out and ignores input while any job
 		// runs.
 		running = true;
-		yield return StartCoroutine(hueResult.CreateTexture(shiftHue, shiftLit, pattern, 10));
+		yield return StartCoroutine(hueResult.CreateTexture(baseHue+shiftHue, baseLightness+shiftLit, pattern, 10));
 		// Waits for end of frame before reading back the result texture.
 		yield return new WaitForEndOfFrame();
 		newMaterial.mainTexture = hueResult.ToRGB();

@@ -190,7 +190,7 @@ public class MissionMenu : BatcaveSubscene {
 		while (countdown.remaining > 0) {
 			// The eased value is driven by time left, so the ratio runs from 1 down to 0 over
 			// defaultFadeTime; at 0.15 s left it is 0.5 before easing.
-			cityAlpha = easeOut.Ease(countdown.remaining/defaultFadeTime);
+			cityAlpha = 1.0f - easeOut.Ease(countdown.remaining/defaultFadeTime);
 			yield return null;
 		}
 	}

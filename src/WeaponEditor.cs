@@ -249,13 +249,8 @@ public class WeaponEditor : MonoBehaviour
 	/// </summary>
 	private bool dragging = false;
 	
-	// Use this for initialization
-	void Start () 
+	void Awake ()
 	{
-		installWeaponAudio = ManagedClip.CreateClip(installWeapon, 0.2f, 1f);
-		weaponClickAudio = ManagedClip.CreateClip(weaponClick, 1f, 1f);
-		weaponErrorAudio = ManagedClip.CreateClip(weaponError, 1f, 1f);
-		
 		// Forced weapons take the first slots in order; more forced entries than numberOfSlots
 		// throws an index error.
 		slots = new WeaponSettings[numberOfSlots];
@@ -266,6 +261,14 @@ public class WeaponEditor : MonoBehaviour
 			f.mode = SelectMode.forced;
 			inserter++;
 		}
+	}
+	
+	// Use this for initialization
+	void Start () 
+	{
+		installWeaponAudio = ManagedClip.CreateClip(installWeapon, 0.2f, 1f);
+		weaponClickAudio = ManagedClip.CreateClip(weaponClick, 1f, 1f);
+		weaponErrorAudio = ManagedClip.CreateClip(weaponError, 1f, 1f);
 		
 		trans = Languages.GetTranslator("weapons");
 		
@@ -289,7 +292,7 @@ public class WeaponEditor : MonoBehaviour
 	/// </param>
 	public void InitializeFromSettings(WeaponSettings[] wp)
 	{
-		// Starts at slot 0 and does not clear the slots first, so anything Start placed there is
+		// Starts at slot 0 and does not clear the slots first, so anything Awake placed there is
 		// overwritten by position. Each id in wp is matched against both lists, and every match
 		// takes the next slot.
 		int inserter = 0;

@@ -222,8 +222,8 @@ public class ServicesTests : HostTest
 		EngineHost.Step();
 
 		// A preset, as the customize menu applies it: green (hue 1/3) at the suit's own lightness
-		// (the preset's lightness of 1 is 0.5 above the red suit's brightest, 0.5).
-		editor.ApplyPresetData(1f / 3f, 1f, 0, -1);
+		// (the red suit's brightest, 0.5).
+		editor.ApplyPresetData(1f / 3f, 0.5f, 0, -1);
 		EngineHost.Run(1f);
 		Assert.False(MaterialEditor.running);
 
