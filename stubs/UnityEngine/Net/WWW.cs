@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	// An HTTP GET (or a file:// read) started at construction on a background task; a coroutine that yields it resumes
-	// once isDone is true.
+	// An HTTP GET started at construction on a background task, or a file:// read done at once; a coroutine that
+	// yields it resumes once isDone is true.
 	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -20,7 +20,10 @@ namespace UnityEngine
 		public WWW(string url)
 		{
 			address = url;
-			Task.Run(Get);
+			// A file on this machine (or an address naming none) is done by the next frame, however
+			// busy the machine is.
+			if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && !uri.IsFile) Task.Run(Get);
+			else Get().Wait();
 		}
 
 		async Task Get()
