@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
@@ -19,8 +20,22 @@ public class BatcaveTests : HostTest
 	static readonly Rect corner = new Rect(1000, 740, 10, 10);
 	static readonly Vector2 weaponsTab = new Vector2(750, 35), back = new Vector2(125, 720);
 
+	// Waits for Languages' downloads, as the mission screen does.
+	class Fetch : MonoBehaviour
+	{
+		public bool done;
+		IEnumerator Start() { yield return Languages.WaitForTranslator(); done = true; }
+	}
+
 	public BatcaveTests()
 	{
+		// The screens' translations are fetched once a run, by the first script that asks, and a
+		// reset during a fetch would leave Languages waiting for it for good; so they are fetched
+		// to their end here (a failed fetch logs its error here), before the test's clean start.
+		foreach (string subject in new[] { "missions", "customization", "weapons" }) Languages.GetTranslator(subject);
+		Fetch fetch = new GameObject("Fetch").AddComponent<Fetch>();
+		StepUntil(() => fetch.done);
+		EngineHost.Reset();
 		root = null;
 		runCustomizer = false;
 		menu = null;
@@ -289,7 +304,7 @@ public class BatcaveTests : HostTest
 		EngineHost.Step();
 	}
 
-	// Steps frames until the condition holds, giving the page's downloads time between them.
+	// Steps frames until the condition holds, giving downloads time between them.
 	static void StepUntil(Func<bool> done)
 	{
 		for (Stopwatch wait = Stopwatch.StartNew(); !done() && wait.ElapsedMilliseconds < 20000; )
@@ -337,12 +352,6 @@ public class BatcaveTests : HostTest
 
 	static bool Drawn(string image) { return EngineHost.drawn.Exists(d => d.texture != null && d.texture.name == image); }
 
-	// A translation the page doesn't serve is logged as an error by Languages; nothing else may be.
-	static void AssertNoErrorsButMissingTranslations()
-	{
-		Assert.All(EngineHost.errors, e => Assert.StartsWith("Error downloading translator", e));
-	}
-
 	static void AssertColor(Color expected, Color actual)
 	{
 		Assert.Equal(expected.r, actual.r, 2);
@@ -373,7 +382,7 @@ public class BatcaveTests : HostTest
 		Assert.True(move.enabled && move.speed < 0f);
 		EngineHost.Run(1f);
 		Assert.False(mission);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -384,7 +393,7 @@ public class BatcaveTests : HostTest
 		EngineHost.Key(KeyCode.Escape, true);
 		EngineHost.Run(1f);
 		Assert.Equal("_BatcaveTrainerObstacles", EngineHost.loadedScene);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -410,7 +419,7 @@ public class BatcaveTests : HostTest
 		EngineHost.Run(1f);
 		Assert.Equal("_LoadingScreen", EngineHost.loadedScene);
 		Assert.Equal("_Mission 1", LoadingScreen.scene);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -431,7 +440,7 @@ public class BatcaveTests : HostTest
 		EngineHost.Click(new Vector2(375, 620));
 		EngineHost.Run(1.5f);
 		Assert.Equal("_Training", EngineHost.loadedScene);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -452,7 +461,7 @@ public class BatcaveTests : HostTest
 		Assert.Equal("_LoadingScreen", EngineHost.loadedScene);
 		Assert.Equal(2, PlayerPrefs.GetString("_m").Split('?').Length);
 		Assert.Equal(new[] { "F", "W3" }, Loadout());
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -476,7 +485,7 @@ public class BatcaveTests : HostTest
 		Assert.False(computer.areaLight.enabled);
 		EngineHost.Run(0.3f);
 		Assert.True(computer.areaLight.enabled);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -495,7 +504,7 @@ public class BatcaveTests : HostTest
 		Assert.False(MaterialEditor.running);
 		Assert.NotSame(original, preview.sharedMaterial.mainTexture);
 		Assert.Same(custom.materialA.newMaterial.mainTexture, preview.sharedMaterial.mainTexture);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -516,7 +525,7 @@ public class BatcaveTests : HostTest
 		custom.weaponEditor.Commit();
 		Assert.Equal(new[] { "F", "W0", "W1" }, Loadout());
 		Assert.Equal("equipped", WeaponEditor.mainSummary);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -536,7 +545,7 @@ public class BatcaveTests : HostTest
 		EngineHost.Key(KeyCode.Escape, true);
 		EngineHost.Step();
 		Assert.True(Screen.showCursor);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -605,6 +614,7 @@ public class BatcaveTests : HostTest
 		EngineHost.MouseUp(Vector2.zero);
 		EngineHost.Run(0.4f);
 		Assert.True(computer.areaLight.intensity < 0.2f);
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -637,7 +647,7 @@ public class BatcaveTests : HostTest
 		editor.ApplyPresetData(1f / 3f, 0.5f, 0, 1);
 		EngineHost.Run(1f);
 		AssertColor(Color.green, ((Texture2D)suit.sharedMaterials[0].mainTexture).GetPixels()[0]);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -649,6 +659,7 @@ public class BatcaveTests : HostTest
 		Assert.True(Playing("weaponerror"));
 		custom.weaponEditor.Commit();
 		Assert.Equal(new[] { "F" }, Loadout());
+		Assert.Empty(EngineHost.errors);
 	}
 
 	[Fact]
@@ -668,6 +679,6 @@ public class BatcaveTests : HostTest
 		StepUntil(() => move.speed < 0f);
 		StepUntil(() => mission && !mission.HandleSelf);
 		Assert.Equal(BatcaveMenuSystem.Screen.Customize, mission.LastScreen);
-		AssertNoErrorsButMissingTranslations();
+		Assert.Empty(EngineHost.errors);
 	}
 }
