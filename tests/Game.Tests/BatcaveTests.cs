@@ -245,6 +245,7 @@ public class BatcaveTests : HostTest
 	{
 		Subscene("Customize");
 		if (!Camera.main) Cam();
+		Sounds("buttonmouseover", "buttonpress");
 		AudioClip click = Silent("sfx_click");
 		GameObject bot = Batbot("Suit");
 		suit = bot.renderer;

@@ -131,7 +131,7 @@ public class MissionTests : HostTest
 
 			ManagedAudio audio = Add<ManagedAudio>("ManagedAudio");
 			foreach (string c in clips)
-				audio.audioClips.Add(new AudioElement { name = c, clip = AudioClip.Create("sfx_" + c, c == "groddfalldead" ? 44100 * 5 : 4410, 1, 44100, false, false) });
+				audio.audioClips.Add(new AudioElement { name = c, clip = AudioClip.Create((c.StartsWith("BattleBot") ? "music_" : "sfx_") + c, c == "groddfalldead" ? 44100 * 5 : 4410, 1, 44100, false, false) });
 			Add<GameMusic>("Music");
 
 			player = At(Add<CharacterController>("Player"), 20).gameObject;
