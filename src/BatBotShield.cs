@@ -80,6 +80,7 @@ public class BatbotShield : MonoBehaviour {
 			transform.rotation = rot;
 			
 			this.gameObject.SetActiveRecursively(true);
+			Show(true);
 			
 			StartCoroutine("IgnoreColliders");
 		}
@@ -97,13 +98,18 @@ public class BatbotShield : MonoBehaviour {
 		
 	}
 	
+	void Show(bool on) {
+		foreach(Renderer r in GetComponentsInChildren<Renderer>()) r.enabled = on;
+		foreach(Collider c in GetComponentsInChildren<Collider>()) c.enabled = on;
+	}
+	
 	IEnumerator AnimateIn() {
 		// Example with defaults: the shield shrinks from topScale to 1 over 0.3 s, grows back to
 		// topScale over 0.2 s, then settles to 1 and fades to clear over 0.1 s.
 		running = true;
 		shielded = true;
 		clip_shieldSound.PlayOnce();
-		var timer = new Timer(activeTime);
+		var timer = remaining = new Timer(activeTime);
 		var counter = timer.remaining;
 		var oversize = scaleInTime + scaleBackTime + postFadeTime;
 		
@@ -153,8 +159,8 @@ public class BatbotShield : MonoBehaviour {
 			}
 		}
 		
-		// Deactivate
-		this.gameObject.SetActiveRecursively(false);
+		// Hide; deactivating the object here would end this coroutine
+		Show(false);
 		col = null;
 		
 		// Handle recharge timing
@@ -175,6 +181,7 @@ public class BatbotShield : MonoBehaviour {
 	
 	
 	IEnumerator RechargeSound() {
+		remaining = new Timer(clip_recharge.clip.length + cooldown + 1f);
 		clip_recharge.PlayOnce();
 		yield return new WaitForSeconds(clip_recharge.clip.length);		
 		rech = clip_rechargeLoop.PlayLooping();

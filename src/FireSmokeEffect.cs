@@ -6,12 +6,13 @@ public class FireSmokeEffect : MonoBehaviour {
 	public float destVolume = 0.7f;
 	
 	private ManagedClip effectSound;
+	private AudioSource effectSource;
 	private ParticleEmitter[] emitters;
 	private FireFlicker[] fires;
 	
 	void Awake(){
 		effectSound = ManagedAudio.GetClip(effectSoundID);
-		effectSound.PlayLooping(gameObject);
+		effectSource = effectSound.PlayLooping(gameObject);
 		emitters = gameObject.GetComponentsInChildren<ParticleEmitter>();
 		fires = gameObject.GetComponentsInChildren<FireFlicker>();
 		StartCoroutine(Fade(0, destVolume, false));
@@ -31,7 +32,7 @@ public class FireSmokeEffect : MonoBehaviour {
 			float a = t.progress;
 			
 			//CROSS FADE SOUND
-			effectSound.channel.FadeSingleSource(effectSound, effectSound.source, startVol, destVol, effectSound.clip.length);
+			effectSound.channel.FadeSingleSource(effectSound, effectSource, startVol, destVol, effectSound.clip.length);
 			yield return 1;
 		}
 		
@@ -47,7 +48,7 @@ public class FireSmokeEffect : MonoBehaviour {
 				fire.light.enabled = false;
 			}
 			yield return new WaitForSeconds(1);
-			effectSound.CleanUp(effectSound.source);
+			effectSound.CleanUp(effectSource);
 			
 			Destroy(gameObject);
 		}

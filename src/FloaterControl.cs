@@ -20,6 +20,12 @@ public class FloaterControl : MonoBehaviour
     private Camera cam;
     private Timer timer;
 
+    private void Start()
+    {
+        cam = Camera.main;
+        timer = new Timer(timeOut);
+    }
+
     private void OnGUI()
     {
         if (Event.current.type == EventType.Repaint)
@@ -34,10 +40,10 @@ public class FloaterControl : MonoBehaviour
             // Points behind the camera are not drawn.
             if (screenPoint.z < 0) return;
 
-            // Alpha is 1 until progress reaches fadeAt, then falls to 0 at progress 1; e.g. fadeAt
-            // 0.8 and progress 0.9 gives 0.5. Values above 1 are possible before fadeAt.
+            // Alpha is 1 until fadeAt seconds, then falls to 0 at timeOut; e.g. fadeAt 1.6 of 2.0
+            // s at 1.8 s gives 0.5. Values above 1 are possible before fadeAt.
             Color color = new Color(1.0f, 1.0f, 1.0f,
-                        1.0f - ((timer.progress - fadeAt) / (1.0f - fadeAt)));
+                        1.0f - ((timer.time - fadeAt) / (timeOut - fadeAt)));
 
             GUI.color = color;
 

@@ -71,6 +71,8 @@ public class ForceField : ActivatedInventoryItem {
 	
 	IEnumerator FadeOut(){
 		yield return 1;
+		firing = false;
+		Utils.SafeDestroy(gameObject);
 	}
 	
 	CharacterStatus GetCharacterStatus(Collider c){

@@ -32,8 +32,9 @@ private bool isActive = true;
 		Eyes targetEyes = ai.currentTargetEyes;
 		AIState originalState = ai.state;
 		ai.AttemptStateSwitch(AIState.disabled);
-		// The stun lasts until isActive turns false; stunTime plays no part here.
-		while (isActive) {
+		// The stun lasts stunTime seconds, or until isActive turns false.
+		Timer stun = new Timer(stunTime);
+		while (isActive && stun) {
 			yield return null;
 		}
 		// The enemy may have been destroyed while stunned, so it is checked before being restored.

@@ -9,10 +9,11 @@ public class LaserDecal : MonoBehaviour {
 	public float fadeInTime = 0.3f;
 	
 	IEnumerator Start () {
+		myProjector = GetComponent<Projector>();
 		Color initialColor = Color.black;
 		Material mat = GetComponent<Renderer>().material;
 		float t = Random.value * Mathf.PI * 2.0f;
-		Timer timer = new Timer();
+		Timer timer = new Timer(fadeInTime);
 		while (timer.time < fadeInTime) {
 			float ratio = timer.time / fadeInTime;
 			// The colour fades from black to white as ratio goes from 0 to 1.

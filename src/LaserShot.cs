@@ -31,6 +31,7 @@ public class LaserShot : Weapon {
 		spawner = CyclicPrefabSpawner.GetCyclicPrefabSpawner();
 		// At most 15 decals exist at once, and older ones are reused by the spawner.
 		spawner.SetMaximum(decalPrefab, 15);
+		spawner.SetRespawnMessage(decalPrefab, true);
 		flare.enabled = false;
 		flareLight.enabled = false;
 		

@@ -150,6 +150,7 @@ public class MissionStats
     {
         // Offset cycles 0, 1, 2 so quick captures stack floaters at heights 1, 2 and 3 instead of
         // overlapping.
+        Floater.text = ((int)(10 * GameSettings.GetScoreModifier())).ToString();
         Floater.Spawn(position + Vector3.up * (1 + offset), 1);
         offset = (offset + 1) % 3;
         // Score and floater happen even when stats are not running; only the count is gated.

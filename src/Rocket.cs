@@ -37,6 +37,7 @@ public class Rocket : MonoBehaviour
 	public virtual void Init(Collider[] src, LayerMask m)
 	{
 		GetComponent<BulletControl>().layerMask = m;
+		mask = m;
 		_src = src;
         foreach (var s in src)
         {
