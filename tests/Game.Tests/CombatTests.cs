@@ -26,6 +26,7 @@ public class CombatTests : HostTest
 		WeaponEditor.currentWeapons.Clear();
 		MissionStats.Reset(600f);
 		GameSettings.difficulty = GameSettings.DifficultySetting.Normal;
+		CustomizeMenu.materialMap.Clear();
 		Screen.lockCursor = true;
 	}
 
@@ -48,10 +49,12 @@ public class CombatTests : HostTest
 			new GameObject("HUD").AddComponent<InGameHUD>().border = new Texture2D(4, 4);
 			prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
-			player = new GameObject("Player", typeof(CapsuleCollider));
+			player = new GameObject("Player", typeof(CharacterController));
+			((CharacterController)player.collider).center = Vector3.up;
 			player.tag = "Player";
 			player.layer = 8;
 			status = player.AddComponent<CharacterStatus>();
+			status.health = status.maxHealth = 100f;
 			player.AddComponent<Inventory>();
 			combat = player.AddComponent<PlayerCombat>();
 			combat.ignoreLayers = 1 << 8;
@@ -61,19 +64,19 @@ public class CombatTests : HostTest
 		EngineHost.Step();
 	}
 
-	GameObject Prefab(string name, params Type[] parts)
+	static GameObject Child(GameObject parent, string name, params Type[] parts)
 	{
-		GameObject p = new GameObject(name, parts);
-		p.transform.parent = prefabs.transform;
-		return p;
+		GameObject c = new GameObject(name, parts);
+		c.transform.parent = parent.transform;
+		return c;
 	}
+
+	GameObject Prefab(string name, params Type[] parts) { return Child(prefabs, name, parts); }
 
 	// A weapon under the player; its settings join the loadout (damage 10, no heat).
 	T Weapon<T>(string id, params Type[] parts) where T : Weapon
 	{
-		GameObject go = new GameObject(id, parts);
-		go.transform.parent = player.transform;
-		T w = go.AddComponent<T>();
+		T w = Child(player, id, parts).AddComponent<T>();
 		w.weaponID = id;
 		w.shieldCollider = player.collider;
 		WeaponEditor.currentWeapons.Add(new WeaponSettings { id = id, damage = 10, cooldownSize = 0 });
@@ -91,7 +94,7 @@ public class CombatTests : HostTest
 	MachineGun Gun()
 	{
 		MachineGun gun = Weapon<MachineGun>("MachineGun");
-		new GameObject("Flare", typeof(MeshRenderer), typeof(Light)).transform.parent = gun.transform;
+		Child(gun.gameObject, "Flare", typeof(MeshRenderer), typeof(Light));
 		gun.dustPrefab = Prefab("Dust");
 		gun.bulletHolePrefab = Prefab("BulletHole");
 		gun.shotQuad = Line<MachineGunTrail>("Trail");
@@ -103,8 +106,7 @@ public class CombatTests : HostTest
 	LaserShot Laser()
 	{
 		LaserShot laser = Weapon<LaserShot>("Laser");
-		GameObject flare = new GameObject("Flare", typeof(MeshRenderer), typeof(Light));
-		flare.transform.parent = laser.transform;
+		GameObject flare = Child(laser.gameObject, "Flare", typeof(MeshRenderer), typeof(Light));
 		laser.flare = flare.renderer;
 		laser.flareLight = flare.light;
 		laser.dustPrefab = Prefab("Dust");
@@ -120,6 +122,40 @@ public class CombatTests : HostTest
 		s.swooshSounds = s.impactSounds = new[] { "impactmelee" };
 		s.collider.isTrigger = true;
 		return s;
+	}
+
+	// An explosion prefab of the given range, without debris.
+	GameObject Blast(float range)
+	{
+		Explosion e = Prefab("Explosion").AddComponent<Explosion>();
+		e.range = range;
+		e.numberOfDebris = 0;
+		return e.gameObject;
+	}
+
+	static int Explosions() { return Object.FindObjectsOfType(typeof(Explosion)).Length; }
+
+	// A rocket: a small box flying without gravity, exploding (range 2) where it is.
+	T Rocket<T>() where T : Rocket
+	{
+		GameObject p = Prefab("Rocket", typeof(Rigidbody), typeof(BoxCollider), typeof(BulletControl));
+		p.rigidbody.useGravity = false;
+		((BoxCollider)p.collider).size = Vector3.one * 0.3f;
+		T r = p.AddComponent<T>();
+		r.destroyTime = 10f;
+		r.explosionOffset = Vector3.zero;
+		r.explosionPrefab = Blast(2f);
+		r.decalPrefab = Prefab("RocketDecal");
+		return r;
+	}
+
+	// The ground: its top at height 0, on layer Surface.
+	static void Floor()
+	{
+		GameObject f = new GameObject("Floor", typeof(BoxCollider));
+		f.layer = 10;
+		f.transform.position = new Vector3(0f, -0.5f, 0f);
+		f.transform.localScale = new Vector3(100f, 1f, 100f);
 	}
 
 	// A character tagged Enemy: a unit box at the position.
@@ -337,6 +373,301 @@ public class CombatTests : HostTest
 		EngineHost.Step();
 		Assert.Equal(16f, combat.shotsFired);
 		Assert.True(decal.renderer.material.color.r < 0.1f);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void HeatSeekersSteerToTheTargetOrToAnEnemyTheyFind()
+	{
+		CharacterStatus enemy = null;
+		Scene(() =>
+		{
+			HeatSeekingRocket rocket = Rocket<HeatSeekingRocket>();
+			rocket.power = 100f;
+			rocket.rigidbody.drag = 5f;
+			rocket.selfAcquireTime = 0.3f;
+			Weapon<HeatSeekingLauncher>("Rockets").rocketPrefab = rocket.gameObject;
+			enemy = Target(new Vector3(0f, 2f, 10f));
+		});
+		player.SendMessage("StartMoving");
+		EngineHost.Step(2);
+		EngineHost.Click(Centre);
+		// The target in sight steps aside; the rocket follows it and explodes once.
+		enemy.transform.position = new Vector3(1.5f, 2f, 10f);
+		EngineHost.Run(1.5f);
+		Assert.Equal(90f, enemy.health);
+		Assert.Equal(1, Explosions());
+
+		// Out of sight the rocket flies at the aim point, then takes the enemy near its path.
+		enemy.transform.position = new Vector3(2f, 2f, 8f);
+		EngineHost.Step(2);
+		EngineHost.Click(Centre);
+		EngineHost.Run(0.4f);
+		BulletControl control = (BulletControl)Object.FindObjectOfType(typeof(BulletControl));
+		Assert.Equal(~(1 << 8), control.layerMask.value);
+		EngineHost.Run(1f);
+		Assert.Equal(80f, enemy.health);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ASuperMissileExplodesALookAheadAfterSightingItsMark()
+	{
+		CharacterStatus enemy = null;
+		Scene(() =>
+		{
+			RocketExtreme rocket = Rocket<RocketExtreme>();
+			rocket.ignoreLayers = 1 << 8;
+			Weapon<SuperMissileLauncher>("Missile").rocketPrefab = rocket.gameObject;
+			// A trigger: the missile meets it only by its look-ahead ray.
+			enemy = Target(new Vector3(0f, 2f, 10f));
+			enemy.collider.isTrigger = true;
+		});
+		// A damage of 0 leaves the rocket its own 20.
+		WeaponEditor.currentWeapons[0].damage = 0;
+		player.SendMessage("StartMoving");
+		EngineHost.Click(Centre);
+		EngineHost.Run(2.5f);
+		Assert.Equal(80f, enemy.health);
+		Assert.Equal(1, Explosions());
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AScatterGrenadeBurstsIntoFragmentsThatExplodeOnContact()
+	{
+		GameObject grenade = null;
+		Scene(() =>
+		{
+			Floor();
+			// No collider: only the look-ahead ray meets the ground.
+			grenade = Prefab("Grenade", typeof(Rigidbody));
+			ScatterGrenade g = grenade.AddComponent<ScatterGrenade>();
+			g.primer = grenade.transform;
+			g.explosionPrefab = Blast(1f);
+			g.scatterCount = 4;
+			g.launchSpeed = 3f;
+			g.fragmentPrefab = Prefab("Fragment", typeof(Rigidbody), typeof(BoxCollider));
+			((BoxCollider)g.fragmentPrefab.collider).size = Vector3.one * 0.2f;
+			g.fragmentPrefab.AddComponent<ScatterFragment>().explosionPrefab = g.explosionPrefab;
+		});
+		GameObject thrown = (GameObject)Object.Instantiate(grenade, new Vector3(0f, 3f, 10f), Quaternion.identity);
+		thrown.rigidbody.velocity = new Vector3(0f, -5f, 0f);
+		EngineHost.Run(0.6f);
+		Assert.True(thrown == null);
+		Assert.Equal(1, Explosions());
+		Assert.Equal(4, Object.FindObjectsOfType(typeof(ScatterFragment)).Length);
+		EngineHost.Run(2f);
+		Assert.Equal(5, Explosions());
+		Assert.Empty(Object.FindObjectsOfType(typeof(ScatterFragment)));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheGlueGunsPuddleStunsAnEnemyForItsStunTime()
+	{
+		GameObject glueGun = null;
+		AIObject ai = null;
+		Scene(() =>
+		{
+			Floor();
+			GlueBlob blob = Prefab("Blob", typeof(Rigidbody), typeof(BoxCollider)).AddComponent<GlueBlob>();
+			((BoxCollider)blob.collider).size = Vector3.one * 0.2f;
+			blob.explosionPrefab = Blast(1f);
+			blob.puddlePrefab = Prefab("Puddle", typeof(Rigidbody), typeof(BoxCollider), typeof(GluePuddle));
+			blob.puddlePrefab.tag = "GluePuddle";
+			blob.puddlePrefab.rigidbody.isKinematic = true;
+			blob.puddlePrefab.collider.isTrigger = true;
+			((BoxCollider)blob.puddlePrefab.collider).size = Vector3.one * 4f;
+			blob.puddlePrefab.GetComponent<GluePuddle>().stunTime = 1f;
+			GlueGunLauncher launcher = Weapon<GlueGunLauncher>("Glue");
+			launcher.blobPrefab = blob.gameObject;
+			launcher.transform.position = Vector3.up;
+			glueGun = Prefab("GlueGun", typeof(GlueGun));
+			new GameObject("Systems", typeof(RangeSystem), typeof(VisibilitySystem));
+			GameObject enemy = new GameObject("Enemy", typeof(BoxCollider), typeof(AIObject), typeof(AIEyes), typeof(AIAsleep), typeof(AIDisabled), typeof(AnimationProperties));
+			enemy.tag = "Enemy";
+			enemy.transform.position = new Vector3(0f, 1f, 8f);
+			enemy.transform.localScale = new Vector3(1f, 4f, 1f);
+			ai = enemy.GetComponent<AIObject>();
+		});
+		Inventory inventory = player.GetComponent<Inventory>();
+		inventory.canContain.Add(glueGun);
+		inventory.Pickup(glueGun, "GlueGun");
+		Press("UseItem");
+		EngineHost.Run(1f);
+		Assert.Equal(AIState.disabled, ai.state);
+		EngineHost.Run(1f);
+		Assert.Equal(AIState.asleep, ai.state);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheSwordHurtsAnEnemyItTouchesWithinASwing()
+	{
+		Sword sword = null;
+		CharacterStatus enemy = null;
+		Scene(() =>
+		{
+			sword = Blade("Sword");
+			sword.transform.position = new Vector3(0f, 1f, 1f);
+			enemy = Target(new Vector3(0f, 1f, 5f));
+			enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		});
+		player.SendMessage("StartMoving");
+		EngineHost.Click(Centre);
+		enemy.transform.position = sword.transform.position;
+		EngineHost.Run(0.1f);
+		Assert.Equal(90f, enemy.health);
+
+		// Out and back in after the swing's 0.6 s: no harm.
+		enemy.transform.position = new Vector3(0f, 1f, 5f);
+		EngineHost.Run(0.6f);
+		enemy.transform.position = sword.transform.position;
+		EngineHost.Run(0.1f);
+		Assert.Equal(90f, enemy.health);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AnExplosionHurtsEachCharacterInReachOnceUnlessCoveredAndFadesItsEffects()
+	{
+		GameObject blast = null, crate = null;
+		CharacterStatus twoBoxes = null, covered = null;
+		DummyExplode dummy = null;
+		Scene(() =>
+		{
+			Explosion e = Prefab("Explosion", typeof(Light)).AddComponent<Explosion>();
+			e.pointLight = e.light;
+			e.reportHits = true;
+			e.numberOfDebris = 2;
+			e.debrisPrefab = Prefab("Debris", typeof(Rigidbody), typeof(ParticleEmitter), typeof(CleanupDebris));
+			Child(e.gameObject, "Flash", typeof(Light), typeof(ParticleEmitter), typeof(ExplosionParticles)).light.intensity = 4f;
+			Child(e.gameObject, "Scorch", typeof(Projector), typeof(ExplosionDecal)).GetComponent<Projector>().material = new Material(Shader.Find("Diffuse"));
+			blast = e.gameObject;
+			twoBoxes = Target(new Vector3(2f, 0f, 20f));
+			Child(twoBoxes.gameObject, "Arm", typeof(BoxCollider)).transform.localPosition = Vector3.right;
+			covered = Target(new Vector3(0f, 0f, 24f));
+			GameObject wall = new GameObject("Wall", typeof(BoxCollider));
+			wall.layer = 11;
+			wall.transform.position = new Vector3(0f, 0f, 22f);
+			crate = new GameObject("Crate", typeof(BoxCollider), typeof(Rigidbody));
+			crate.transform.position = new Vector3(-2f, 0f, 20f);
+			dummy = new GameObject("Dummy", typeof(BoxCollider), typeof(MeshFilter)).AddComponent<DummyExplode>();
+			dummy.transform.position = new Vector3(0f, 0f, 18f);
+			dummy.swapMesh = dummy.GetComponent<MeshFilter>();
+			dummy.newMesh = new Mesh();
+		});
+		GameObject boom = (GameObject)Object.Instantiate(blast, new Vector3(0f, 0f, 20f), Quaternion.identity);
+		EngineHost.Run(0.15f);
+		Assert.Equal(80f, twoBoxes.health);
+		Assert.Equal(100f, covered.health);
+		Assert.Equal(1, MissionStats.bulletsHit);
+		Assert.True(crate.rigidbody.velocity.x < -1f);
+		Assert.Same(dummy.newMesh, dummy.swapMesh.sharedMesh);
+		Object[] debris = Object.FindObjectsOfType(typeof(CleanupDebris));
+		Assert.Equal(2, debris.Length);
+		Light flash = boom.transform.Find("Flash").light;
+		Projector scorch = boom.GetComponentInChildren<Projector>();
+		Assert.InRange(scorch.material.color.a, 0.3f, 0.7f);
+		Assert.InRange(flash.intensity, 3f, 3.8f);
+		EngineHost.Run(0.5f);
+		Assert.False(flash.particleEmitter.emit);
+		Assert.InRange(boom.light.intensity, 0.3f, 0.6f);
+		EngineHost.Run(1.2f);
+		Assert.Equal(0f, boom.light.intensity);
+		Assert.Equal(0f, flash.intensity);
+		Assert.Equal(1f, scorch.material.color.a);
+		Assert.All(debris, d => Assert.False(((CleanupDebris)d).particleEmitter.emit));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void PropsBreakOnImpactOrOnTimeAndPiecesComeLoose()
+	{
+		GameObject barrel = null, piece = null;
+		Rigidbody limb = null;
+		CharacterStatus near = null;
+		Scene(() =>
+		{
+			Floor();
+			barrel = new GameObject("Barrel", typeof(BoxCollider), typeof(Rigidbody), typeof(ExplodeOnImpact));
+			barrel.transform.position = new Vector3(0f, 1f, 20f);
+			barrel.rigidbody.velocity = Vector3.up * -12f;
+			ObjectExplode props = barrel.AddComponent<ObjectExplode>();
+			props.explosionPrefab = Blast(1f);
+			props.destroyedPrefab = Prefab("Wreck");
+			props.explosionRange = 5f;
+			near = Target(new Vector3(3f, 1f, 20f));
+			GameObject dummy = new GameObject("Dummy", typeof(DummyExplode), typeof(ObjectExplodeAfterSeconds));
+			dummy.transform.position = new Vector3(10f, 1f, 20f);
+			dummy.GetComponent<ObjectExplodeAfterSeconds>().secondsToExplode = 0.5f;
+			limb = Child(dummy, "Limb", typeof(Rigidbody)).rigidbody;
+			limb.useGravity = false;
+			limb.transform.localPosition = Vector3.up;
+			piece = Child(limb.gameObject, "Piece", typeof(JointBreak));
+		});
+		// The fall breaks the barrel after its switch time: an explosion of its damage and range,
+		// and its wreck in its place.
+		EngineHost.Run(0.3f);
+		Assert.True(barrel);
+		EngineHost.Run(0.4f);
+		Assert.True(barrel == null);
+		Assert.NotNull(GameObject.Find("Wreck(Clone)"));
+		Assert.Equal(60f, near.health);
+
+		// The dummy's countdown sent Die once: its limb was pushed once.
+		Vector3 pushed = limb.velocity;
+		Assert.True(pushed.y > 1f);
+		EngineHost.Run(0.5f);
+		Assert.Equal(pushed, limb.velocity);
+		piece.SendMessage("OnJointBreak");
+		Assert.Null(piece.transform.parent);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void PoisonBarrelsBurstOnTheBatbotAndPoolsBurnWhileInside()
+	{
+		GameObject barrel = null;
+		CharacterStatus bot = null;
+		ParticleEmitter smoke = null;
+		Scene(() =>
+		{
+			barrel = Prefab("PoisonBarrel", typeof(Rigidbody), typeof(BoxCollider));
+			barrel.rigidbody.useGravity = false;
+			PoisonBarrel poison = barrel.AddComponent<PoisonBarrel>();
+			poison.useCyclicSpawner = true;
+			poison.explosionPrefab = Blast(1f);
+			poison.explosionDamage = 15f;
+			poison.explosionRange = 3f;
+			Child(barrel, "Drip", typeof(ParticleEmitter));
+			bot = Target(new Vector3(0f, 1f, 23f));
+			bot.gameObject.layer = 12;
+			PoisonPool pool = new GameObject("Pool", typeof(BoxCollider)).AddComponent<PoisonPool>();
+			pool.collider.isTrigger = true;
+			pool.damageType = DamageType.poison;
+			pool.transform.position = new Vector3(10f, 1f, 0f);
+			player.AddComponent<BatBotPoisonSmoke>();
+			smoke = Child(player, "Smoke", typeof(ParticleEmitter)).particleEmitter;
+			smoke.emit = false;
+		});
+		GameObject rolling = CyclicPrefabSpawner.GetCyclicPrefabSpawner().SpawnPrefab(barrel, new Vector3(0f, 1f, 20f), Quaternion.identity);
+		rolling.rigidbody.velocity = Vector3.forward * 5f;
+		EngineHost.Run(0.6f);
+		Assert.Equal(85f, bot.health);
+		Assert.False(rolling.active);
+		Assert.Null(GameObject.Find("Drip").transform.parent);
+
+		// Hurt on entering and every half second inside, smoking meanwhile.
+		player.transform.position = new Vector3(10f, 0f, 0f);
+		EngineHost.Run(1.2f);
+		Assert.Equal(70f, status.health);
+		Assert.True(smoke.emit);
+		player.transform.position = Vector3.zero;
+		EngineHost.Run(1.5f);
+		Assert.Equal(70f, status.health);
+		Assert.False(smoke.emit);
 		AssertNoErrors();
 	}
 }
