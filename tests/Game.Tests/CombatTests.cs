@@ -158,6 +158,30 @@ public class CombatTests : HostTest
 		f.transform.localScale = new Vector3(100f, 1f, 100f);
 	}
 
+	// The batbot's parts on the player: its model's animation with a property entry per clip, a
+	// meshed zap location and the zap prefab, and, after the animation, its movement.
+	BatbotAnimation Batbot()
+	{
+		Animation anim = Child(player, "Model", typeof(Animation), typeof(AnimationProperties)).animation;
+		foreach (string clip in ("stand run RunBackwards sidestep strafe_left Shoot_Rocket Shoot_Rocket_cut swordswing1 swordswing2 " +
+			"swordswing1_cut swordswing2_cut Preperation_Minigun Preperation_Minigun_cut Shoot_Minigun Shoot_Minigun_cut Death " +
+			"GetHit_LeftShoulder GetHit_RightShoulder GetHit_Heavy earthquake_jump").Split(' '))
+			anim.AddClip(new AnimationClip { name = clip, length = 1f }, clip);
+		anim.GetComponent<AnimationProperties>().Reload();
+		BatbotAnimation bot = player.AddComponent<BatbotAnimation>();
+		bot.zapPrefab = bot.laserZapPrefab = Prefab("Zap", typeof(ZapLocal));
+		bot.zapPrefab.GetComponent<ZapLocal>().verticesPerLine = 3;
+		Child(bot.zapPrefab, "Arc", typeof(LineRenderer));
+		bot.zapLocation = Child(player, "ZapLocation", typeof(MeshFilter)).transform;
+		bot.zapLocation.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.one } };
+		bot.megaJumpSoundId = "megajump";
+		bot.megaJumpPrefab = Prefab("Quake");
+		player.AddComponent<RobotMovement>().ignoreMesh = true;
+		return bot;
+	}
+
+	static ZapLocal Zap() { return (ZapLocal)Object.FindObjectOfType(typeof(ZapLocal)); }
+
 	// A character tagged Enemy: a unit box at the position.
 	static CharacterStatus Target(Vector3 at, float health = 100f)
 	{
@@ -668,6 +692,217 @@ public class CombatTests : HostTest
 		EngineHost.Run(1.5f);
 		Assert.Equal(70f, status.health);
 		Assert.False(smoke.emit);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheBatbotPlaysEachModesClipAndZapsWhileLasered()
+	{
+		BatbotAnimation bot = null;
+		Scene(() =>
+		{
+			Floor();
+			bot = Batbot();
+			Sword sword = Blade("Sword");
+			sword.animationType = CombatMode.sword;
+			sword.delay = 0.1f;
+		});
+		Animation anim = bot.GetComponentInChildren<Animation>();
+		player.SendMessage("StartMoving");
+		EngineHost.Key(KeyCode.W, true);
+		EngineHost.Step(3);
+		Assert.True(anim["run"].enabled);
+		EngineHost.Key(KeyCode.W, false);
+		EngineHost.Run(0.5f);
+		Assert.False(anim["run"].enabled);
+		Assert.True(anim["stand"].enabled);
+		EngineHost.Click(Centre);
+		Assert.True(anim["swordswing2"].enabled);
+		status.Damage(1f, DamageType.laser);
+		Assert.Contains(new[] { "GetHit_LeftShoulder", "GetHit_RightShoulder", "GetHit_Heavy" }, clip => anim[clip].enabled);
+
+		// The zap lasts until half a second after the last laser hit.
+		bot.LaserHitEffect();
+		EngineHost.Run(0.3f);
+		bot.LaserHitEffect();
+		EngineHost.Run(0.4f);
+		Assert.Same(bot.zapLocation, Zap().target);
+		EngineHost.Run(0.2f);
+		Assert.Null(Zap());
+
+		// Forced to stand, it plays no other clip.
+		player.SendMessage("ForceIdle");
+		EngineHost.Key(KeyCode.W, true);
+		EngineHost.Run(0.5f);
+		Assert.True(anim["stand"].enabled);
+		Assert.False(anim["run"].enabled);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void LaserFencesCycleTheirBeamsHurtingTheBatbotOnlyWhileFiring()
+	{
+		DeadlyLaserFence deadly = null;
+		BlockingLaserFence blocking = null;
+		Scene(() =>
+		{
+			Batbot();
+			deadly = new GameObject("Fence", typeof(BoxCollider)).AddComponent<DeadlyLaserFence>();
+			deadly.transform.position = new Vector3(10f, 1f, 0f);
+			deadly.startOffset = 0f;
+			deadly.firingDuration = deadly.idleDuration = 1f;
+			Child(deadly.gameObject, "Beam", typeof(MeshRenderer));
+			blocking = new GameObject("Gate", typeof(BoxCollider)).AddComponent<BlockingLaserFence>();
+			Child(blocking.gameObject, "Beam", typeof(MeshRenderer));
+		});
+		Renderer beam = deadly.GetComponentInChildren<Renderer>(), bar = blocking.GetComponentInChildren<Renderer>();
+		deadly.Initialize(new List<Renderer> { beam });
+		blocking.Initialize(new List<Renderer> { bar });
+		Assert.False(beam.enabled);
+		player.transform.position = new Vector3(10f, 0f, 0f);
+		EngineHost.Run(0.5f);
+		Assert.Equal(100f, status.health);
+		deadly.OnActivate();
+		EngineHost.Run(0.5f);
+		Assert.True(beam.enabled);
+		Assert.InRange(status.health, 70f, 80f);
+		Assert.NotNull(Zap());
+		EngineHost.Run(0.7f);
+		float health = status.health;
+		Assert.False(beam.enabled);
+		EngineHost.Run(0.7f);
+		Assert.Equal(health, status.health);
+
+		blocking.OnActivate();
+		Assert.True(bar.enabled);
+		Assert.False(blocking.collider.isTrigger);
+		blocking.OnDeactivate();
+		Assert.False(bar.enabled);
+		Assert.True(blocking.collider.isTrigger);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void HitsOnTheBatbotDamageByTypeAndDifficultyFlashAndTheShieldGrows()
+	{
+		GameSettings.difficulty = GameSettings.DifficultySetting.Easy;
+		GameObject body = null, club = null;
+		Light flash = null;
+		Scene(() =>
+		{
+			Batbot();
+			CharacterDamageModifier modifier = player.AddComponent<CharacterDamageModifier>();
+			modifier.modifier_machinegun = 2f;
+			modifier.modifier_sniper = 0.5f;
+			body = Child(player, "Body", typeof(BoxCollider), typeof(BulletImpactCollider), typeof(MeleeImpactCollider));
+			body.collider.isTrigger = true;
+			body.GetComponent<MeleeImpactCollider>().hitPrefab = Prefab("Spark");
+			flash = Child(player, "HitLight", typeof(Light)).light;
+			player.AddComponent<FlashOnHit>().hitLight = flash;
+			player.AddComponent<Shield>();
+			club = new GameObject("Club", typeof(BoxCollider), typeof(Rigidbody));
+			club.tag = "MeleeWeapon";
+			club.rigidbody.isKinematic = true;
+			club.transform.position = new Vector3(0f, 0f, 5f);
+		});
+		// Turret fire takes the type's modifier but not the difficulty's (0.6 on Easy).
+		body.SendMessage("TurretHit", Vector3.zero);
+		Assert.Equal(94f, status.health, 3);
+		Assert.True(flash.enabled);
+		body.SendMessage("MachineGunHit", Vector3.zero);
+		body.SendMessage("SniperRifleHit", Vector3.zero);
+		Assert.Equal(87.1f, status.health, 3);
+		// One laser hit per half second.
+		body.SendMessage("LaserHit");
+		body.SendMessage("LaserHit");
+		Assert.Equal(81.1f, status.health, 3);
+		EngineHost.Run(0.6f);
+		Assert.False(flash.enabled);
+		body.SendMessage("LaserHit");
+		Assert.Equal(75.1f, status.health, 3);
+		club.transform.position = body.transform.position;
+		EngineHost.Step(3);
+		Assert.Equal(73.3f, status.health, 3);
+		Assert.NotNull(GameObject.Find("Spark(Clone)"));
+		Assert.Equal(0f, status.shield);
+		EngineHost.Run(0.5f);
+		Assert.Equal(5f, status.shield);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ADeadBatbotZapsThenItsRagdollTakesItsPoseAndMotion()
+	{
+		BatbotAnimation bot = null;
+		CameraCircle circle = null;
+		Scene(() =>
+		{
+			bot = Batbot();
+			Child(player, "L_Foot Helper", typeof(MeshRenderer)).transform.localPosition = new Vector3(0.3f, 0.1f, 0f);
+			GameObject ragdoll = Prefab("Ragdoll");
+			Child(ragdoll, "L_Foot Helper", typeof(Rigidbody)).rigidbody.isKinematic = true;
+			Child(ragdoll, "ZapLocation");
+			DecoratePlayer decorate = new GameObject("Decorate").AddComponent<DecoratePlayer>();
+			decorate.player = player;
+			decorate.ragdollPrefab = ragdoll;
+			circle = GameObject.FindWithTag("MainCamera").AddComponent<CameraCircle>();
+		});
+		status.Damage(1000f);
+		Assert.True(bot.GetComponentInChildren<Animation>()["Death"].enabled);
+		EngineHost.Run(0.7f);
+		ZapLocal zap = Zap();
+		Assert.Same(bot.zapLocation, zap.target);
+
+		// Moving at 6 m/s when its ragdoll comes, 3 s after death.
+		EngineHost.Run(2.25f);
+		Transform foot = DecoratePlayer.ragdollObject.transform.Find("L_Foot Helper");
+		for (int i = 0; i < 20 && foot.position.y > 500f; i++)
+		{
+			player.transform.position += Vector3.forward * 0.1f;
+			EngineHost.Step();
+		}
+		Assert.Equal(player.transform.Find("L_Foot Helper").position, foot.position);
+		Assert.Equal(6f, foot.rigidbody.velocity.z, 2);
+		Assert.All(player.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
+		EngineHost.Step();
+		Assert.Same(DecoratePlayer.ragdollObject.transform.Find("ZapLocation"), zap.target);
+		Vector3 view = Vector3.zero, forward = Vector3.forward;
+		circle.GetPositionAndLookVector(ref view, ref forward);
+		Assert.Equal(foot.position, view);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AMegaJumpLandsAtFourFifthsOfItsClipHurtingWhatIsNearButNotTheIgnored()
+	{
+		GameObject item = null;
+		CharacterStatus near = null, far = null, ignored = null;
+		Scene(() =>
+		{
+			Batbot();
+			item = Prefab("MegaJump", typeof(MegaJump));
+			near = Target(new Vector3(0f, 1f, 10f));
+			far = Target(new Vector3(0f, 1f, 20f));
+			ignored = Target(new Vector3(5f, 1f, 0f));
+			ignored.gameObject.layer = 9;
+			combat.megaJumpIgnore = 1 << 9;
+		});
+		player.SendMessage("StartMoving");
+		RobotMovement movement = player.GetComponent<RobotMovement>();
+		Inventory inventory = player.GetComponent<Inventory>();
+		inventory.canContain.Add(item);
+		inventory.Pickup(item, "MegaJump");
+		Press("UseItem");
+		Assert.False(movement.enabled);
+		EngineHost.Run(0.7f);
+		Assert.Equal(100f, near.health);
+		EngineHost.Run(0.2f);
+		Assert.Equal(70f, near.health);
+		Assert.Equal(100f, far.health);
+		Assert.Equal(100f, ignored.health);
+		Assert.False(movement.enabled);
+		EngineHost.Run(1f);
+		Assert.True(movement.enabled);
 		AssertNoErrors();
 	}
 }
