@@ -43,8 +43,9 @@ public class CombatTests : HostTest
 			ManagedAudio audio = new GameObject("ManagedAudio").AddComponent<ManagedAudio>();
 			foreach (string id in Clips.Split(' '))
 				audio.audioClips.Add(new AudioElement { name = id, clip = AudioClip.Create("sfx_" + id, 4410, 1, 44100, false, false) });
-			foreach (string e in "SCORE SCORETITLE SCORENUMBER MISSIONGOAL ITEM_TITLE ITEM_SLOT_1 WEAPON_NAME WEAPON_STATE WEAPONS_TITLE WEAPON_SLOT_1 WEAPON_SLOT_2 WEAPON_SLOT_3 WEAPON_SLOT_EVEN_1 WEAPON_SLOT_EVEN_2".Split(' '))
-				IntroScene.Element(e.Replace('_', ' '), new Rect(10, 10, 300, 40), null, null);
+			foreach (string e in ("SCORE,SCORETITLE,SCORENUMBER,MISSIONGOAL,ITEM TITLE,ITEM SLOT 1,WEAPON NAME,WEAPON STATE,WEAPONS TITLE," +
+				"WEAPON SLOT 1,WEAPON SLOT 2,WEAPON SLOT 3,WEAPON SLOT EVEN 1,WEAPON SLOT EVEN 2,START_HELP_TEXT").Split(','))
+				IntroScene.Element(e, new Rect(10, 10, 300, 40), null, null);
 			new GameObject("Master2D").AddComponent<Master2D>();
 			new GameObject("HUD").AddComponent<InGameHUD>().border = new Texture2D(4, 4);
 			prefabs = new GameObject("Prefabs");
@@ -204,6 +205,11 @@ public class CombatTests : HostTest
 		EngineHost.Step();
 		EngineHost.Button(button, false);
 		EngineHost.Step();
+	}
+
+	static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 	}
 
 	static bool Playing(string clip) { return ManagedAudio.GetClip(clip).isRunning; }
@@ -903,6 +909,316 @@ public class CombatTests : HostTest
 		Assert.False(movement.enabled);
 		EngineHost.Run(1f);
 		Assert.True(movement.enabled);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void TheShieldStandsWhereTheBatbotAimsOnceAtATimeWhileItsBarDrainsAndRefills()
+	{
+		BatbotShield shield = null;
+		Transform bar = null;
+		Scene(() =>
+		{
+			Floor();
+			PlayerStatusBar bars = player.AddComponent<PlayerStatusBar>();
+			bars.head = Child(player, "Head").transform;
+			bars.head.localPosition = Vector3.up * 2f;
+			bars.shieldCastLayers = 1 << 10;
+			bars.blueBar = bar = Child(player, "Blue", typeof(MeshRenderer)).transform;
+			bar.renderer.material = new Material(Shader.Find("Diffuse"));
+			bars.redBar = Child(player, "Red").transform;
+			bars.fullRotation = new Vector3(0f, 0f, 90f);
+			shield = Child(player, "Shield", typeof(MeshRenderer), typeof(BoxCollider)).AddComponent<BatbotShield>();
+			shield.renderer.material = new Material(Shader.Find("Diffuse"));
+			shield.activeTime = shield.cooldown = 1f;
+		});
+		EngineHost.Step();
+		Assert.False(shield.gameObject.active);
+		Assert.Null(shield.transform.parent);
+		for (int use = 0; use < 2; use++)
+		{
+			Press("Use");
+			EngineHost.Run(0.5f);
+			Assert.True(shield.shielded);
+			Assert.True(shield.renderer.enabled);
+			Near(new Vector3(0f, 0f, 4f), shield.transform.position);
+			Assert.InRange(Quaternion.Angle(Quaternion.identity, bar.localRotation), 40f, 50f);
+			Press("Use");
+			Assert.Contains("ShieldActive", EngineHost.drawnText);
+			// Down after its second, then recharging for the sound, the cooldown and the fade.
+			EngineHost.Run(1.5f);
+			Assert.False(shield.shielded);
+			Assert.False(shield.renderer.enabled);
+			Assert.InRange(Quaternion.Angle(Quaternion.identity, bar.localRotation), 15f, 40f);
+			EngineHost.Run(2f);
+			Assert.Contains("ShieldRecharged", EngineHost.drawnText);
+			Assert.Equal(90f, Quaternion.Angle(Quaternion.identity, bar.localRotation), 1);
+		}
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AForceFieldHurtsEnemiesInsideAndInvisibilityHidesTheBatbotUntilTheyExpire()
+	{
+		GameObject field = null, cloak = null;
+		CharacterStatus enemy = null;
+		Renderer body = null;
+		Material suit = new Material(Shader.Find("Diffuse")), glass = new Material(Shader.Find("Diffuse"));
+		PlayerEyesAndRange eyes = null;
+		Scene(() =>
+		{
+			field = Prefab("ForceField", typeof(BoxCollider), typeof(ForceField));
+			field.collider.isTrigger = true;
+			field.transform.localScale = Vector3.one * 6f;
+			field.GetComponent<ForceField>().duration = 0.8f;
+			Child(field, "Bubble", typeof(MeshRenderer)).renderer.material = suit;
+			cloak = Prefab("Invisibility", typeof(Invisibility));
+			cloak.GetComponent<Invisibility>().duration = 1f;
+			cloak.GetComponent<Invisibility>().invisibilityMaterial = glass;
+			body = Child(player, "Body", typeof(MeshRenderer)).renderer;
+			body.tag = "Main Character Model";
+			body.sharedMaterial = suit;
+			eyes = player.AddComponent<PlayerEyesAndRange>();
+			Child(player, "AimTarget");
+			enemy = Target(new Vector3(0f, 1f, 2f));
+			enemy.gameObject.layer = 9;
+			enemy.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		});
+		Inventory inventory = player.GetComponent<Inventory>();
+		inventory.Pickup(field, "ForceField");
+		inventory.Pickup(cloak, "Invisibility");
+		Press("UseItem");
+		EngineHost.Run(0.7f);
+		Assert.Equal(80f, enemy.health);
+		EngineHost.Run(0.7f);
+		Assert.Equal(80f, enemy.health);
+		Assert.Single(inventory.currentSlots);
+
+		Press("UseItem");
+		Assert.Equal(new[] { glass }, body.sharedMaterials);
+		Assert.False(eyes.isActive);
+		EngineHost.Run(1.1f);
+		Assert.Equal(new[] { suit }, body.sharedMaterials);
+		Assert.True(eyes.isActive);
+		Assert.Empty(inventory.currentSlots);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void CustomizedMaterialsAreCopiedOntoTheBatbotsRenderers()
+	{
+		Material body = new Material(Shader.Find("Reflective/Diffuse")) { name = "Body" }, custom = new Material(Shader.Find("Diffuse"));
+		custom.color = Color.red;
+		CustomizeMenu.materialMap.Add(new MaterialMap { materialToModify = "Body", materialToUse = custom });
+		Cubemap cube = new Cubemap(4, TextureFormat.ARGB32, false);
+		Renderer bot = null;
+		StartScene(() =>
+		{
+			bot = new GameObject("Batbot", typeof(MeshRenderer)).renderer;
+			bot.tag = "BatcaveBatbotCustom";
+			bot.sharedMaterials = new[] { body, new Material(Shader.Find("Diffuse")) { name = "Eyes" } };
+			new GameObject("Replacer").AddComponent<BatbotMaterialReplacement>().useMap = cube;
+		});
+		EngineHost.Step();
+		Assert.Equal(Color.red, bot.sharedMaterials[0].color);
+		Assert.Same(cube, bot.sharedMaterials[0].GetTexture("_Cube"));
+		Assert.Equal(Color.white, bot.sharedMaterials[1].color);
+		Assert.Equal(Color.white, body.color);
+		Assert.Empty(EngineHost.errors);
+	}
+
+	[Fact]
+	public void AnEnemysRagdollFallsInItsPoseZapsAndFades()
+	{
+		GameObject enemy = null, ragdoll = null;
+		Scene(() =>
+		{
+			enemy = new GameObject("Enemy");
+			enemy.transform.position = new Vector3(0f, 0f, 10f);
+			GameObject root = Child(enemy, "Villain01");
+			root.transform.localPosition = Vector3.up;
+			Child(root, "Head").transform.localRotation = Quaternion.Euler(0f, 0f, 30f);
+			ragdoll = Prefab("Ragdoll", typeof(RagdollControl));
+			Child(ragdoll, "Head", typeof(Rigidbody), typeof(MeshRenderer)).renderer.material = new Material(Shader.Find("Diffuse"));
+			Material zap = new Material(Shader.Find("Zap"));
+			zap.SetColor("_Zap", new Color(1f, 1f, 1f, 0.2f));
+			zap.SetColor("_Alpha", new Color(1f, 1f, 1f, 0.2f));
+			ragdoll.GetComponent<RagdollControl>().zapMaterial = zap;
+		});
+		RagdollControl dead = RagdollControl.Create(enemy.transform, ragdoll, "Villain01");
+		dead.AnimateDeath();
+		Transform head = dead.transform.Find("Head");
+		Assert.Equal(new Vector3(0f, 1f, 10f), dead.transform.position);
+		Assert.Equal(30f, head.localRotation.eulerAngles.z, 3);
+		Assert.InRange(head.rigidbody.velocity.y, -7f, -4f);
+		Material[] materials = head.renderer.sharedMaterials;
+		Assert.Equal(new[] { "Zap", "Diffuse" }, Array.ConvertAll(materials, m => m.shader.name));
+		EngineHost.Run(0.2f);
+		Assert.InRange(materials[0].GetColor("_Alpha").a, 0.3f, 0.7f);
+		Assert.Equal(3, head.GetComponentsInChildren<LineRenderer>().Length);
+		EngineHost.Run(0.3f);
+		Assert.Equal(0.2f, materials[0].GetColor("_Alpha").a);
+		EngineHost.Run(0.6f);
+		Assert.Empty(head.GetComponentsInChildren<LineRenderer>());
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void EnemyBeamsAndTrailsSpanTheirPointsAndMuzzlesFlash()
+	{
+		GameObject beam = null, trail = null;
+		MuzzleFlash muzzle = null;
+		Scene(() =>
+		{
+			beam = Line<LaserBeam>("Beam");
+			trail = Prefab("Trail", typeof(MeshFilter), typeof(MeshRenderer), typeof(SniperTrail));
+			trail.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.forward * -0.5f, Vector3.forward * 0.5f } };
+			trail.renderer.material = new Material(Shader.Find("Diffuse"));
+			muzzle = new GameObject("Muzzle", typeof(MeshRenderer), typeof(Light)).AddComponent<MuzzleFlash>();
+			muzzle.muzzleFlash = muzzle.renderer;
+			muzzle.muzzleFlashLight = muzzle.light;
+			muzzle.renderer.material = new Material(Shader.Find("Diffuse"));
+		});
+		Vector3 from = new Vector3(0f, 1f, 10f), to = new Vector3(0f, 1f, 20f);
+		// The texture repeats 0.2 times a metre.
+		Assert.Equal(new Vector2(2f, 1f), LaserBeam.Create(beam, from, to).renderer.material.mainTextureScale);
+		SniperTrail.Create(trail, from, to);
+		EngineHost.Step();
+		Transform sniper = ((SniperTrail)Object.FindObjectOfType(typeof(SniperTrail))).transform;
+		Assert.Equal(new Vector3(0f, 1f, 15f), sniper.position);
+		Assert.Equal(Vector3.forward, sniper.forward);
+		Assert.Equal(10f, sniper.localScale.z, 3);
+		muzzle.OnShoot();
+		EngineHost.Step(2);
+		Assert.True(muzzle.renderer.enabled && muzzle.light.enabled);
+		EngineHost.Run(0.15f);
+		Assert.False(muzzle.renderer.enabled || muzzle.light.enabled);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void FiresBurnOutEachWithItsOwnSoundAndEffectsPulse()
+	{
+		GameObject[] fires = new GameObject[2];
+		FixedSpeedRandomDirectionEmitter sparks = null;
+		Scene(() =>
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				fires[i] = new GameObject("Fire", typeof(FireSmokeEffect));
+				Child(fires[i], "Smoke", typeof(ParticleEmitter));
+				Child(fires[i], "Glow", typeof(Light), typeof(FireFlicker));
+			}
+			DisableEffectAfterSeconds timer = fires[0].AddComponent<DisableEffectAfterSeconds>();
+			timer.objectToDisable = fires[0];
+			timer.secondsToRemoval = 0.5f;
+			sparks = new GameObject("Sparks", typeof(ParticleEmitter)).AddComponent<FixedSpeedRandomDirectionEmitter>();
+			sparks.particleEmitter.emit = false;
+			sparks.directionScale = Vector3.one;
+		});
+		Transform smoke = fires[0].transform.Find("Smoke");
+		AudioSource other = fires[1].GetComponent<AudioSource>();
+		Light glow = fires[1].GetComponentInChildren<Light>();
+		EngineHost.Run(1f);
+		Assert.Null(smoke.parent);
+		Assert.False(smoke.particleEmitter.emit);
+		Assert.NotEqual(1f, glow.intensity);
+		EngineHost.Run(2.5f);
+		Assert.True(fires[0] == null);
+		Assert.True(other.isPlaying);
+
+		// A listener is added only to a scene without one.
+		Object.DestroyImmediate(Camera.main.GetComponent<AudioListener>());
+		AddListenerIfNeeded first = new GameObject("A").AddComponent<AddListenerIfNeeded>();
+		new GameObject("B").AddComponent<AddListenerIfNeeded>();
+		EngineHost.Step();
+		Assert.Same(first.gameObject, ((AudioListener)Object.FindObjectOfType(typeof(AudioListener))).gameObject);
+		Assert.Single(Object.FindObjectsOfType(typeof(AudioListener)));
+		sparks.Pulse();
+		Assert.Equal(40, sparks.particleEmitter.particleCount);
+		Assert.All(sparks.particleEmitter.particles, p => Assert.Equal(4f, p.velocity.magnitude, 3));
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void ACaptureFloatsItsPointsUpThenFadesThem()
+	{
+		Scene(() => new GameObject("Floater").AddComponent<Floater>().textPrefab = Prefab("Label", typeof(FloaterControl)));
+		MissionStats.Capture(new Vector3(0f, 0f, 10f));
+		EngineHost.Step(2);
+		Func<GUIDraw> label = () => EngineHost.drawn.Find(d => d.text == "10" && d.rect.x > 100f);
+		float start = label().rect.y;
+		EngineHost.Run(1f);
+		Assert.True(label().rect.y < start - 10f);
+		Assert.True(label().color.a >= 1f);
+		EngineHost.Run(0.8f);
+		Assert.InRange(label().color.a, 0.2f, 0.8f);
+		EngineHost.Run(0.3f);
+		Assert.Null(label());
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void KeyboardControlsMoveAlongTheCamerasFlattenedAxesFacingTheWay()
+	{
+		KeyboardControls walker = null;
+		Scene(() =>
+		{
+			Floor();
+			Camera.main.transform.rotation = Quaternion.Euler(30f, 90f, 0f);
+			walker = new GameObject("Walker", typeof(CharacterController)).AddComponent<KeyboardControls>();
+			((CharacterController)walker.collider).center = Vector3.up;
+			walker.transform.position = new Vector3(5f, 0f, 0f);
+			walker.targetCam = Camera.main.transform;
+		});
+		EngineHost.Key(KeyCode.W, true);
+		EngineHost.Run(0.5f);
+		Assert.Equal(MovementMode.running, walker.movementMode);
+		Assert.InRange(walker.transform.position.x, 9.5f, 10.5f);
+		Near(Vector3.right, walker.transform.forward);
+		EngineHost.Key(KeyCode.W, false);
+		EngineHost.Key(KeyCode.A, true);
+		EngineHost.Run(0.5f);
+		Assert.InRange(walker.transform.position.z, 4.5f, 5.5f);
+		Near(Vector3.forward, walker.transform.forward);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void AnyKeyHandsControlToThePlayerAndDeathHandsItBack()
+	{
+		CameraControl control = null;
+		CameraCircle circle = null;
+		Camera3rdPersonRestricted follow = null;
+		GameObject intro = null, controls = null;
+		Scene(() =>
+		{
+			GameObject cam = Camera.main.gameObject;
+			Child(player, "L_Foot Helper");
+			circle = cam.AddComponent<CameraCircle>();
+			follow = cam.AddComponent<Camera3rdPersonRestricted>();
+			control = cam.AddComponent<CameraControl>();
+			SwitchControls handover = cam.AddComponent<SwitchControls>();
+			handover.cameraCircle = circle;
+			handover.camera3rdRestricted = follow;
+			handover.disable.Add(intro = new GameObject("Intro"));
+			handover.enable.Add(controls = new GameObject("Controls"));
+			controls.SetActive(false);
+		});
+		EngineHost.Step(2);
+		Assert.Same(circle, control.currentScript);
+		Assert.Contains("MoveHelpText", EngineHost.drawnText);
+		Assert.False(combat.enabled);
+		EngineHost.Key(KeyCode.Space, true);
+		EngineHost.Step();
+		Assert.True(combat.enabled);
+		Assert.False(intro.active);
+		Assert.True(controls.active);
+		EngineHost.Run(0.6f);
+		Assert.Same(follow, control.currentScript);
+		status.Damage(1000f);
+		EngineHost.Run(0.6f);
+		Assert.Same(circle, control.currentScript);
 		AssertNoErrors();
 	}
 }
