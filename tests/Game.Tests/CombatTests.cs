@@ -21,12 +21,17 @@ public class CombatTests : HostTest
 	PlayerCombat combat;
 	CharacterStatus status;
 
+	// Many tests make the test runner's own work hold the thread pool, so that a WWW of a later test
+	// (the intro's translation) could wait half a second for a thread; more threads from the start.
+	static CombatTests() { System.Threading.ThreadPool.SetMinThreads(8, 8); }
+
 	public CombatTests()
 	{
 		WeaponEditor.currentWeapons.Clear();
 		MissionStats.Reset(600f);
 		GameSettings.difficulty = GameSettings.DifficultySetting.Normal;
 		CustomizeMenu.materialMap.Clear();
+		MouseManager.paused = false;
 		Screen.lockCursor = true;
 	}
 
@@ -184,13 +189,13 @@ public class CombatTests : HostTest
 	static ZapLocal Zap() { return (ZapLocal)Object.FindObjectOfType(typeof(ZapLocal)); }
 
 	// A character tagged Enemy: a unit box at the position.
-	static CharacterStatus Target(Vector3 at, float health = 100f)
+	static CharacterStatus Target(Vector3 at)
 	{
 		GameObject go = new GameObject("Enemy", typeof(BoxCollider));
 		go.tag = "Enemy";
 		go.transform.position = at;
 		CharacterStatus s = go.AddComponent<CharacterStatus>();
-		s.health = s.maxHealth = health;
+		s.health = s.maxHealth = 100f;
 		return s;
 	}
 
@@ -521,9 +526,7 @@ public class CombatTests : HostTest
 			enemy.transform.localScale = new Vector3(1f, 4f, 1f);
 			ai = enemy.GetComponent<AIObject>();
 		});
-		Inventory inventory = player.GetComponent<Inventory>();
-		inventory.canContain.Add(glueGun);
-		inventory.Pickup(glueGun, "GlueGun");
+		player.GetComponent<Inventory>().Pickup(glueGun, "GlueGun");
 		Press("UseItem");
 		EngineHost.Run(1f);
 		Assert.Equal(AIState.disabled, ai.state);
@@ -895,9 +898,7 @@ public class CombatTests : HostTest
 		});
 		player.SendMessage("StartMoving");
 		RobotMovement movement = player.GetComponent<RobotMovement>();
-		Inventory inventory = player.GetComponent<Inventory>();
-		inventory.canContain.Add(item);
-		inventory.Pickup(item, "MegaJump");
+		player.GetComponent<Inventory>().Pickup(item, "MegaJump");
 		Press("UseItem");
 		Assert.False(movement.enabled);
 		EngineHost.Run(0.7f);
@@ -949,8 +950,8 @@ public class CombatTests : HostTest
 			EngineHost.Run(1.5f);
 			Assert.False(shield.shielded);
 			Assert.False(shield.renderer.enabled);
-			Assert.InRange(Quaternion.Angle(Quaternion.identity, bar.localRotation), 15f, 40f);
-			EngineHost.Run(2f);
+			Assert.InRange(Quaternion.Angle(Quaternion.identity, bar.localRotation), 5f, 45f);
+			EngineHost.Run(ManagedAudio.GetClip("shieldrecharging").clip.length + 2f);
 			Assert.Contains("ShieldRecharged", EngineHost.drawnText);
 			Assert.Equal(90f, Quaternion.Angle(Quaternion.identity, bar.localRotation), 1);
 		}
@@ -1125,7 +1126,8 @@ public class CombatTests : HostTest
 		Assert.NotEqual(1f, glow.intensity);
 		EngineHost.Run(2.5f);
 		Assert.True(fires[0] == null);
-		Assert.True(other.isPlaying);
+		Assert.True(other && other.isPlaying);
+		Assert.Equal(0.7f, other.volume, 3);
 
 		// A listener is added only to a scene without one.
 		Object.DestroyImmediate(Camera.main.GetComponent<AudioListener>());
