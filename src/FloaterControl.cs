@@ -40,8 +40,8 @@ public class FloaterControl : MonoBehaviour
             // Points behind the camera are not drawn.
             if (screenPoint.z < 0) return;
 
-            // Alpha is 1 until fadeAt seconds, then falls to 0 at timeOut; e.g. fadeAt 1.6 of 2.0
-            // s at 1.8 s gives 0.5. Values above 1 are possible before fadeAt.
+            // Alpha is 1 until fadeAt seconds, then falls to 0 at timeOut; e.g. fading from 1.6 s
+            // to 2.0 s, 1.8 s gives 0.5. Values above 1 are possible before fadeAt.
             Color color = new Color(1.0f, 1.0f, 1.0f,
                         1.0f - ((timer.time - fadeAt) / (timeOut - fadeAt)));
 
