@@ -21,10 +21,6 @@ public class CombatTests : HostTest
 	PlayerCombat combat;
 	CharacterStatus status;
 
-	// Many tests make the test runner's own work hold the thread pool, so that a WWW of a later test
-	// (the intro's translation) could wait half a second for a thread; more threads from the start.
-	static CombatTests() { System.Threading.ThreadPool.SetMinThreads(8, 8); }
-
 	public CombatTests()
 	{
 		WeaponEditor.currentWeapons.Clear();
@@ -60,6 +56,7 @@ public class CombatTests : HostTest
 			player.tag = "Player";
 			player.layer = 8;
 			status = player.AddComponent<CharacterStatus>();
+			status.characterType = CharacterType.player;
 			status.health = status.maxHealth = 100f;
 			player.AddComponent<Inventory>();
 			combat = player.AddComponent<PlayerCombat>();
