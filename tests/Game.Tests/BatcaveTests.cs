@@ -79,14 +79,8 @@ public class BatcaveTests : HostTest
 	// A layout element showing an image named as itself.
 	static Element2D El(string id, Rect rect)
 	{
-		GameObject go = Make(id);
-		go.tag = "Element2D";
-		Element2D e = go.AddComponent<Element2D>();
-		e.identifier = id;
-		e.rect = rect;
-		e.content.image = Blank(id);
-		e.screenWidth = Screen.width;
-		e.screenHeight = Screen.height;
+		Element2D e = IntroScene.Element(id, rect, null, Blank(id));
+		e.transform.parent = root;
 		return e;
 	}
 

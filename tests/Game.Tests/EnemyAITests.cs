@@ -98,8 +98,7 @@ public class EnemyAITests : HostTest
 		{
 			Floor(Vector3.zero, 10, 8f, (x, z) => false);
 			Box("Ground", new Vector3(40, -0.5f, 40), new Vector3(200, 1, 200), "Surface");
-			ManagedAudio audio = new GameObject("ManagedAudio").AddComponent<ManagedAudio>();
-			foreach (string s in sounds) audio.audioClips.Add(new AudioElement { name = s, clip = AudioClip.Create("sfx_" + s, 44100, 1, 44100, false, false) });
+			Sounds(sounds);
 			prefabs = new GameObject("Prefabs");
 			prefabs.SetActive(false);
 			trail = Prefab("Trail", typeof(LineRenderer), typeof(MachineGunTrail));

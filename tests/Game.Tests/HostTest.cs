@@ -26,6 +26,15 @@ public abstract class HostTest : IDisposable
 		File.Delete(prefs);
 	}
 
+	// A ManagedAudio with silent one-second clips under the given names. The clip registry outlives
+	// a test and the first clip of a name wins, so every test registers shared names alike.
+	protected static void Sounds(params string[] names)
+	{
+		ManagedAudio audio = new GameObject("ManagedAudio").AddComponent<ManagedAudio>();
+		foreach (string name in names)
+			audio.audioClips.Add(new AudioElement { name = name, clip = AudioClip.Create("sfx_" + name, 44100, 1, 44100, false, false) });
+	}
+
 	// Starts a first scene built by the given action.
 	protected static void StartScene(Action build)
 	{

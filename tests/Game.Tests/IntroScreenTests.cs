@@ -81,7 +81,7 @@ public class ScreenRuleTests : HostTest
 			ButtonLibrary buttons = new GameObject("ButtonLibrary").AddComponent<ButtonLibrary>();
 			buttons.smallButtonMouseOverAnim = new Texture2D(8, 64);
 			buttons.smallButtonPressedAnim = new Texture2D(8, 64);
-			ScreensTests.Sounds("buttonmouseover", "buttonpress");
+			Sounds("buttonmouseover", "buttonpress");
 			counter = new GameObject("Menu").AddComponent<ClickCounter>();
 		});
 		EngineHost.Step();

@@ -87,13 +87,7 @@ public class MissionTests : HostTest
 
 	static Element2D Element(string id, float x, float y, float w, float h)
 	{
-		Element2D e = Add<Element2D>(id);
-		e.tag = "Element2D";
-		e.identifier = id;
-		e.rect = new Rect(x, y, w, h);
-		e.screenWidth = Screen.width;
-		e.screenHeight = Screen.height;
-		return e;
+		return IntroScene.Element(id, new Rect(x, y, w, h), null, null);
 	}
 
 	static readonly string[] clips = {

@@ -31,14 +31,6 @@ public class ScreensTests : HostTest
 	// Every test runs in the page the translations come from.
 	public ScreensTests() { IntroScene.Page("Bruce"); }
 
-	// Silent one-second clips under the given names.
-	internal static void Sounds(params string[] names)
-	{
-		ManagedAudio audio = new GameObject("ManagedAudio").AddComponent<ManagedAudio>();
-		foreach (string name in names)
-			audio.audioClips.Add(new AudioElement { name = name, clip = AudioClip.Create("sfx_" + name, 44100, 1, 44100, false, false) });
-	}
-
 	// The translations and the given elements in a grid, each showing its identifier.
 	static void Layout(params string[] ids)
 	{

@@ -22,13 +22,6 @@ public class ServicesTests : HostTest
 
 	static AudioClip Silent(string name) { return AudioClip.Create(name, 4410, 1, 44100, false, false); }
 
-	static void Sounds(params string[] names)
-	{
-		ManagedAudio audio = new GameObject("ManagedAudio").AddComponent<ManagedAudio>();
-		foreach (string name in names)
-			audio.audioClips.Add(new AudioElement { name = name, clip = Silent("sfx_" + name) });
-	}
-
 	static Texture2D Pixels(params Color[] colors)
 	{
 		Texture2D t = new Texture2D(colors.Length, 1);
