@@ -150,11 +150,12 @@ public class MissionStats
     {
         // Offset cycles 0, 1, 2 so quick captures stack floaters at heights 1, 2 and 3 instead of
         // overlapping.
-        Floater.text = ((int)(10 * GameSettings.GetScoreModifier())).ToString();
+        int points = (int)(10 * GameSettings.GetScoreModifier());
+        Floater.text = points.ToString();
         Floater.Spawn(position + Vector3.up * (1 + offset), 1);
         offset = (offset + 1) % 3;
         // Score and floater happen even when stats are not running; only the count is gated.
-        Score.Add((int)(10 * GameSettings.GetScoreModifier()));
+        Score.Add(points);
         if (running)
         {
             _captureCount++;
