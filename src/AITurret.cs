@@ -332,14 +332,10 @@ public class AITurret : ActivatedObject {
 	IEnumerator Shoot()
 	{
 		Timer leadDelay = new Timer(fireDelay);
-		// A zero-length timer, so the wait below ends straight away and each round lasts one frame
-		// after the lead delay.
-		Timer fireInterval = new Timer(0);
+		Timer fireInterval = new Timer(fireDuration);
 		while(true)
 		{			
 			
-			// The lead delay is only waited for on the first round, because leadDelay is never
-			// reset.
 			while(!leadDelay.expired)
 			{
 				
@@ -347,6 +343,7 @@ public class AITurret : ActivatedObject {
 				
 			}
 			
+			fireInterval.Reset();
 			float flareMarker = flareTime;
 			Flare(true);
 			FireSound(true);
@@ -372,7 +369,8 @@ public class AITurret : ActivatedObject {
 			Flare(false);
 			FireSound(false);
 
-			yield return 0;
+			yield return new WaitForSeconds(fireDelay);
+			leadDelay.Reset();
 		}
 	}
 

@@ -560,6 +560,21 @@ public class EnemyAITests : HostTest
 		Assert.True(Quaternion.Angle(spin, turret.barrelA.localRotation) > 1);
 		Assert.True(Vector3.Angle(turret.rotator.forward, new Vector3(5, 0, -19)) < 1);
 
+		// The next round fires as the light dims: one burst of fireDuration, a DoFire (two trails)
+		// each shotInterval, under one fire sound; it ends as the light goes dark, and the rest is
+		// quiet.
+		trail.GetComponent<MachineGunTrail>().trailDuration = 10;
+		int trails = Count<MachineGunTrail>();
+		AudioClip fire = ManagedAudio.GetClip("batbotminigunfiresingle").clip;
+		HashSet<AudioSource> sources = new HashSet<AudioSource>();
+		Assert.True(Until(() => turret.smokeA.emit));
+		Assert.True(light.intensity < 1);
+		Assert.True(Until(() => { sources.UnionWith(((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource))).Where(s => s.clip == fire)); return !turret.smokeA.emit; }));
+		Assert.Equal(0f, light.intensity);
+		Assert.Single(sources);
+		Assert.True(Until(() => light.intensity >= 1));
+		Assert.Equal(2 * 3, Count<MachineGunTrail>() - trails);
+
 		Transform rotator = turret.rotator;
 		turret.SendMessage("Die");
 		Assert.Null(rotator.parent);
