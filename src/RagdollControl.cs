@@ -80,8 +80,6 @@ public class RagdollControl : MonoBehaviour
 			zap.SetColor("_Alpha",	newCol);
 			
 			// activate the Zap!
-			if (Zap.active != false)	yield break;
-			
 			// Uses zapMaterial directly; it was only added to the list when non-null, so reaching
 			// here otherwise depends on a "Zap" shader already being on the renderer.
 			Zap	z	= r.gameObject.AddComponent<Zap>().Init(zapMaterial.shader);

@@ -21,13 +21,6 @@ public class Zap: MonoBehaviour {
 	//Lines and vertices per line of a zap set up by Init
 	const int initLines = 3;
 	const int initVertices = 8;
-	//The zap set up by Init that runs now, if any
-	static Zap current;
-	
-	//True from Init until Disable (or until that zap is gone)
-	public static bool active {
-		get { return current != null; }
-	}
 	
 	//Bounding box
 	Bounds bbx;
@@ -126,7 +119,6 @@ public class Zap: MonoBehaviour {
 			line.transform.parent = transform;
 			line.AddComponent<LineRenderer>().material = new Material(shader);
 		}
-		current = this;
 		return this;
 	}
 	
@@ -134,7 +126,6 @@ public class Zap: MonoBehaviour {
 	Fades the arcs out over delay seconds, then removes the zap and its lines.
 	*/
 	public void Disable() {
-		current = null;
 		Fade(delay);
 		foreach (LineRenderer line in lines) {
 			Destroy(line.gameObject, delay);

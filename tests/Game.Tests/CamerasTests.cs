@@ -888,47 +888,6 @@ public class CamerasTests : HostTest
 		AssertNoErrorsButMissingTranslations();
 	}
 
-	static AudioClip Silent(string name) { return AudioClip.Create(name, 4410, 1, 44100, false, false); }
-
-	[Fact]
-	public void EnemyRagdollFallsFromTheBoneRootAndZapsItsMaterials()
-	{
-		Transform root = null;
-		GameObject prefab = null;
-		StartScene(() =>
-		{
-			ManagedAudio audio = Make<ManagedAudio>("ManagedAudio");
-			foreach (string name in new[] { "enemycapturewarp", "freezerloop" })
-				audio.audioClips.Add(new AudioElement { name = name, clip = Silent("sfx_" + name) });
-			root = Child(Make<Transform>("Enemy", new Vector3(5, 0, 5)), "Villain01", Vector3.up);
-			root.rotation = Quaternion.Euler(0, 45, 0);
-			Child(root, "Hips", new Vector3(0, 0.5f, 0)).localRotation = Quaternion.Euler(10, 0, 0);
-
-			prefab = new GameObject("EnemyRagdoll");
-			prefab.AddComponent<RagdollControl>().zapMaterial = new Material("Shader \"FX/Zap\" { Properties { _Zap (\"Zap\", Color) = (1,1,1,0) _Alpha (\"Alpha\", Color) = (1,1,1,0) } }");
-			Transform hips = Child(prefab.transform, "Hips", Vector3.zero);
-			hips.gameObject.AddComponent<Rigidbody>();
-			hips.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
-		});
-		EngineHost.Step();
-		RagdollControl ragdoll = RagdollControl.Create(root.parent, prefab, "Villain01");
-		ragdoll.AnimateDeath();
-
-		AssertNear(root.position, ragdoll.transform.position);
-		Assert.True(Quaternion.Angle(root.rotation, ragdoll.transform.rotation) < 0.01f);
-		Transform hipsCopy = ragdoll.transform.Find("Hips");
-		AssertNear(root.Find("Hips").position, hipsCopy.position);
-		Assert.InRange(hipsCopy.rigidbody.velocity.y, -7f, -4f);
-		Material[] materials = hipsCopy.renderer.sharedMaterials;
-		Assert.Equal(new[] { "FX/Zap", "Diffuse" }, Array.ConvertAll(materials, m => m.shader.name));
-		Assert.Equal(1f, materials[0].GetColor("_Zap").a);
-		Assert.Equal(1f, materials[0].GetColor("_Alpha").a);
-		// The zap's sound plays, its fade runs and it stops.
-		EngineHost.Run(1.5f);
-		Assert.False(Zap.active);
-		Assert.Empty(EngineHost.errors);
-	}
-
 	// A character with the 2 s clip "walk" (or the one given) and a 1 s "idle", its
 	// AnimationProperties filled by Reload as the inspector fills them, and its listener.
 	static AnimationProperties Character(string name, AnimationClip walk = null)

@@ -1036,28 +1036,34 @@ public class CombatTests : HostTest
 			GameObject root = Child(enemy, "Villain01");
 			root.transform.localPosition = Vector3.up;
 			Child(root, "Head").transform.localRotation = Quaternion.Euler(0f, 0f, 30f);
+			enemy.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
 			ragdoll = Prefab("Ragdoll", typeof(RagdollControl));
-			Child(ragdoll, "Head", typeof(Rigidbody), typeof(MeshRenderer)).renderer.material = new Material(Shader.Find("Diffuse"));
+			foreach (string part in new[] { "Head", "Body" })
+				Child(ragdoll, part, typeof(Rigidbody), typeof(MeshRenderer)).renderer.material = new Material(Shader.Find("Diffuse"));
 			Material zap = new Material(Shader.Find("Zap"));
 			zap.SetColor("_Zap", new Color(1f, 1f, 1f, 0.2f));
-			zap.SetColor("_Alpha", new Color(1f, 1f, 1f, 0.2f));
+			zap.SetColor("_Alpha", new Color(1f, 1f, 1f, 0.3f));
 			ragdoll.GetComponent<RagdollControl>().zapMaterial = zap;
 		});
 		RagdollControl dead = RagdollControl.Create(enemy.transform, ragdoll, "Villain01");
 		dead.AnimateDeath();
 		Transform head = dead.transform.Find("Head");
 		Assert.Equal(new Vector3(0f, 1f, 10f), dead.transform.position);
+		Assert.True(Quaternion.Angle(enemy.transform.rotation, dead.transform.rotation) < 0.01f);
 		Assert.Equal(30f, head.localRotation.eulerAngles.z, 3);
 		Assert.InRange(head.rigidbody.velocity.y, -7f, -4f);
-		Material[] materials = head.renderer.sharedMaterials;
-		Assert.Equal(new[] { "Zap", "Diffuse" }, Array.ConvertAll(materials, m => m.shader.name));
+		// Every part gets the zap material in front, with both alphas at 1, and its own arcs.
+		Renderer[] parts = { head.renderer, dead.transform.Find("Body").renderer };
+		Material[] zaps = Array.ConvertAll(parts, r => r.sharedMaterials[0]);
+		Assert.All(parts, r => Assert.Equal(new[] { "Zap", "Diffuse" }, Array.ConvertAll(r.sharedMaterials, m => m.shader.name)));
+		Assert.All(zaps, m => Assert.Equal(new[] { 1f, 1f }, new[] { m.GetColor("_Zap").a, m.GetColor("_Alpha").a }));
 		EngineHost.Run(0.2f);
-		Assert.InRange(materials[0].GetColor("_Alpha").a, 0.3f, 0.7f);
-		Assert.Equal(3, head.GetComponentsInChildren<LineRenderer>().Length);
+		Assert.All(zaps, m => Assert.InRange(m.GetColor("_Alpha").a, 0.3f, 0.7f));
+		Assert.All(parts, r => Assert.Equal(3, r.GetComponentsInChildren<LineRenderer>().Length));
 		EngineHost.Run(0.3f);
-		Assert.Equal(0.2f, materials[0].GetColor("_Alpha").a);
+		Assert.All(zaps, m => Assert.Equal(new[] { 0.2f, 0.3f }, new[] { m.GetColor("_Zap").a, m.GetColor("_Alpha").a }));
 		EngineHost.Run(0.6f);
-		Assert.Empty(head.GetComponentsInChildren<LineRenderer>());
+		Assert.All(parts, r => Assert.Empty(r.GetComponentsInChildren<LineRenderer>()));
 		AssertNoErrors();
 	}
 
