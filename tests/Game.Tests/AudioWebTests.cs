@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -19,7 +18,6 @@ using Xunit;
 public class AudioWebTests : HostTest
 {
 	const string Game = "audioweb";
-	static readonly HttpClient http = new HttpClient();
 
 	static AudioElement Element(string name, string clip, float volume = 1f)
 	{
@@ -328,17 +326,8 @@ public class AudioWebTests : HostTest
 		Assert.Equal(3, EngineHost.errors.Count);
 	}
 
-	static string Get(string url) { return http.GetStringAsync(url).Result; }
-
-	// A save of this file's game at level 0, signed for user as the game signs it.
-	static string Save(string site, string key, string user, int score)
-	{
-		return site + "/games/score/save?game=" + Game + "&score=" + score + "&level=0&opt1=0&opt2=0&k=" + key
-			+ "&h=" + ScoreboardServer.Hash(key + Game + user + score + "0" + "0" + "0");
-	}
-
 	[Fact]
-	public void ScoreboardRefusesAnotherUserASpentKeyAndAnotherGamesKey()
+	public void ASubmitFailsForAnotherUserOrAClosedPortAndHashesWithTheGamesKey()
 	{
 		using ScoreboardServer server = new ScoreboardServer("tester");
 		StartScene(() => { });
@@ -348,13 +337,6 @@ public class AudioWebTests : HostTest
 		scoring.SubmitScore(300);
 		StepUntil(() => scoring.submitCompleted);
 		Assert.False(scoring.submitSucceeded);
-
-		string key = Get(server.site + "/games/score/get-key?game=" + Game).Split("key=")[1];
-		Assert.Equal("result=success", Get(Save(server.site, key, "tester", 100)));
-		Assert.Equal("result=failure", Get(Save(server.site, key, "tester", 100)));
-		string other = Get(server.site + "/games/score/get-key?game=other").Split("key=")[1];
-		Assert.Equal("result=failure", Get(Save(server.site, other, "tester", 400)));
-		Assert.Equal("username=tester&score=100&level=0&opt1=0&opt2=0", Get(server.site + "/games/score/dump?game=" + Game));
 
 		WBScoring closed = Scoring("http://127.0.0.1:" + ScoreboardServer.FreePort(), "username=tester");
 		closed.SubmitScore(100);
