@@ -186,12 +186,15 @@ public class EnemyAITests : HostTest
 
 	static int Count<T>() { return Object.FindObjectsOfType(typeof(T)).Length; }
 
-	// How many sources play the named clip.
-	static int Playing(string name)
+	// The sources of the named clip.
+	static IEnumerable<AudioSource> Sources(string name)
 	{
 		AudioClip clip = ManagedAudio.GetClip(name).clip;
-		return ((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource))).Count(s => s.clip == clip && s.isPlaying);
+		return ((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource))).Where(s => s.clip == clip);
 	}
+
+	// How many sources play the named clip.
+	static int Playing(string name) { return Sources(name).Count(s => s.isPlaying); }
 
 	// Whether a coroutine has ended, as one that waits on it sees.
 	static Func<bool> Ended(Coroutine c)
@@ -565,11 +568,10 @@ public class EnemyAITests : HostTest
 		// quiet.
 		trail.GetComponent<MachineGunTrail>().trailDuration = 10;
 		int trails = Count<MachineGunTrail>();
-		AudioClip fire = ManagedAudio.GetClip("batbotminigunfiresingle").clip;
 		HashSet<AudioSource> sources = new HashSet<AudioSource>();
 		Assert.True(Until(() => turret.smokeA.emit));
 		Assert.True(light.intensity < 1);
-		Assert.True(Until(() => { sources.UnionWith(((AudioSource[])Object.FindObjectsOfType(typeof(AudioSource))).Where(s => s.clip == fire)); return !turret.smokeA.emit; }));
+		Assert.True(Until(() => { sources.UnionWith(Sources("batbotminigunfiresingle")); return !turret.smokeA.emit; }));
 		Assert.Equal(0f, light.intensity);
 		Assert.Single(sources);
 		Assert.True(Until(() => light.intensity >= 1));
