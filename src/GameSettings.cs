@@ -75,8 +75,7 @@ public class GameSettings : MonoBehaviour
 		// edited entries fail the check on load.
 		foreach(DifficultySetting s in Enum.GetValues(typeof(DifficultySetting))){
 			
-			// Assumes every level has a status in state, which Load provides only when stored
-			// hashes match.
+			// Every level has a status in state, as Load gives each one.
 			foreach(string key in LevelManager.levels)
 			{
 				string s1 = ((int)state[s].stati[key]).ToString();
@@ -116,19 +115,18 @@ public class GameSettings : MonoBehaviour
 			state.Add(s,c);
 			foreach(string key in LevelManager.levels)
 			{
-				
+				//Only set one button when initializing
+				MissionStatus initial = (MissionStatus)(Array.IndexOf(LevelManager.levels, key) != 0 ? 0 : 2);
 				if (!PlayerPrefs.HasKey(s.ToString() + key))
 				{
-					//Only set one button when initializing
-					c.stati.Add(key, (MissionStatus)(Array.IndexOf(LevelManager.levels, key) != 0 ? 0 : 2));
+					c.stati.Add(key, initial);
 				}
 				else
 				{
 					string data = "", hash = "", prefs = PlayerPrefs.GetString(s.ToString() + key);
 					GetVals(prefs, out data, out hash);			
-					// A hash mismatch leaves the level out of the dictionary entirely.
-					if (hash == Support.GetHash(s.ToString() + key + data))
-						c.stati.Add(key, (MissionStatus)int.Parse(data));
+					// A hash mismatch drops the stored value, so the level starts as if nothing were stored.
+					c.stati.Add(key, hash == Support.GetHash(s.ToString() + key + data) ? (MissionStatus)int.Parse(data) : initial);
 				}
 			}
 			string ppmats = PlayerPrefs.GetString(materialString, "");
@@ -160,7 +158,7 @@ public class GameSettings : MonoBehaviour
 	{
 		if (state == null)
 			Load();
-		// Throws if the level has no status, such as after a failed hash check.
+		// Throws for a name that is not one of LevelManager.levels.
 		return state[difficulty].stati[levelName];
 	}
 	

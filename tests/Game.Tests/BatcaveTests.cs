@@ -596,7 +596,10 @@ public class BatcaveTests : HostTest
 	{
 		PlayerPrefs.SetString("Normal_Mission 2", "2;0");
 		GameSettings.Load();
-		Assert.Throws<KeyNotFoundException>(() => GameSettings.GetMissionStatus("_Mission 2"));
+		Assert.Equal(MissionStatus.locked, GameSettings.GetMissionStatus("_Mission 2"));
+		GameSettings.Difficulty = GameSettings.DifficultySetting.Hard;
+		Assert.Equal("Hard", PlayerPrefs.GetString("difficulty"));
+		Assert.Equal("0;" + Support.GetHash("Normal_Mission 20"), PlayerPrefs.GetString("Normal_Mission 2"));
 	}
 
 	[Fact]
