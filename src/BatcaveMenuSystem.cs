@@ -247,9 +247,10 @@ public class BatcaveMenuSystem : MonoBehaviour {
 			subsceneObject.AcceptInput = false;
 		}
 
-		/* Do camera animation */
+		/* Do camera animation; a pair of screens with none switches in place */
 		sounds.Play("moveCamera");
-		yield return StartCoroutine(cameraAnimations[(int)a].PlayAndWait(anim));
+		if (a != CameraAnim.None)
+			yield return StartCoroutine(cameraAnimations[(int)a].PlayAndWait(anim));
 
 		/* Unset data on the last scene */
 		UnsetSceneData(subsceneObject);
@@ -283,9 +284,10 @@ public class BatcaveMenuSystem : MonoBehaviour {
 			subsceneObject.AcceptInput = false;
 		}
 
-		/* Do camera animation */
+		/* Do camera animation; a pair of screens with none switches in place */
 		sounds.Play("moveCamera");
-		yield return StartCoroutine(cameraAnimations[(int)a].PlayAndWait(anim));
+		if (a != CameraAnim.None)
+			yield return StartCoroutine(cameraAnimations[(int)a].PlayAndWait(anim));
 
 		/* Unset data on the last scene */
 		UnsetSceneData(subsceneObject);

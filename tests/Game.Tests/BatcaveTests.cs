@@ -377,6 +377,13 @@ public class BatcaveTests : HostTest
 		Assert.True(move.enabled && move.speed < 0f);
 		EngineHost.Run(1f);
 		Assert.False(mission);
+
+		// No camera move joins the computer to the training screen: the screens switch in place.
+		Enter(computer);
+		mission.TargetScreen = BatcaveMenuSystem.Screen.Training;
+		EngineHost.Step(2);
+		Assert.False(mission);
+		Assert.Equal(BatcaveMenuSystem.Screen.Computer, training.subsceneObject.LastScreen);
 		Assert.Empty(EngineHost.errors);
 	}
 
