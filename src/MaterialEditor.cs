@@ -69,7 +69,7 @@ public class MaterialEditor : MonoBehaviour {
 	
 	public float lightness {
 		get {
-			return (baseLightness+currentLitShift)%1.0f;
+			return baseLightness+currentLitShift;
 		}
 	}
 	
@@ -267,15 +267,16 @@ public class MaterialEditor : MonoBehaviour {
 	public void InitializeFromMap(MaterialMap map) {
 		currentHueShift=map.hueShift;
 		currentLitShift=map.lightnessShift;
-		// Indices past the end are clamped to the last entry; negative values are not checked.
+		// Indices past the end are clamped to the last entry; a negative one (as a preset leaves on
+		// the highlight, or an empty list) skips that step.
 		selectedPattern= (map.currentPattern<patterns.Length)? map.currentPattern: patterns.Length-1;
 		selectedMaterial= (map.currentMaterial<materialSettings.Length)? map.currentMaterial: materialSettings.Length-1;
-		if (patterns.Length>0)
+		if (selectedPattern>=0)
 			StartCoroutine(MergePattern(patterns[selectedPattern].pattern, patterns[selectedPattern].normal));
 		else
 			StartCoroutine(ShiftTexture(currentHueShift, currentLitShift));
-		// Throws if materialSettings is empty, since the clamp above then yields -1.
-		ApplyBaseMaterialSet(materialSettings[selectedMaterial]);
+		if (selectedMaterial>=0)
+			ApplyBaseMaterialSet(materialSettings[selectedMaterial]);
 	}
 	
 	public IEnumerator BuildFinalMaterialMap() {
@@ -283,11 +284,11 @@ public class MaterialEditor : MonoBehaviour {
 		// Starts from a fresh copy so the stored material does not carry edits from earlier
 		// previews.
 		newMaterial=new Material(materialToChange);
-		if (selectedPattern>=0)
+		if (selectedPattern>=0 && selectedPattern<patterns.Length)
 			yield return StartCoroutine(MergePattern(patterns[selectedPattern].pattern, patterns[selectedPattern].normal));
 		else
 			yield return StartCoroutine(ShiftTexture(currentHueShift, currentLitShift));
-		if (selectedMaterial>=0)
+		if (selectedMaterial>=0 && selectedMaterial<materialSettings.Length)
 			ApplyBaseMaterialSet(materialSettings[selectedMaterial]);
 			yield return new WaitForEndOfFrame();
 		map=new MaterialMap();

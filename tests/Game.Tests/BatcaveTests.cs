@@ -458,10 +458,14 @@ public class BatcaveTests : HostTest
 		EngineHost.Run(1f);
 		Assert.True(Camera.main.transform.position.z > 5f);
 
+		// A preset at full lightness, its pattern and material past the editor's lists.
+		custom.materialA.ApplyPresetData(0.6f, 1f, 2, 2);
+		EngineHost.Run(1f);
 		EngineHost.Click(back);
 		EngineHost.Run(2f);
 		Assert.Equal("_LoadingScreen", EngineHost.loadedScene);
 		Assert.Equal(2, PlayerPrefs.GetString("_m").Split('?').Length);
+		Assert.Equal("colorLight", CustomizeMenu.appearanceTextParam1);
 		Assert.Equal(new[] { "F", "W3" }, Loadout());
 		Assert.Empty(EngineHost.errors);
 	}
@@ -470,7 +474,8 @@ public class BatcaveTests : HostTest
 	public void InitPassRebuildsTheSavedSuitThenEnablesTheBatcave()
 	{
 		CustomizeMenu.materialMap.Add(new MaterialMap { materialToModify = "SuitA", hueShift = 0.25f, lightnessShift = -0.1f, currentMaterial = 1 });
-		CustomizeMenu.materialMap.Add(new MaterialMap { materialToModify = "SuitB", hueShift = 0.5f });
+		// Presets leave the highlight with no pattern, and with no material set where they give no effect.
+		CustomizeMenu.materialMap.Add(new MaterialMap { materialToModify = "SuitB", hueShift = 0.5f, currentPattern = -1, currentMaterial = -1 });
 		GameSettings.Save();
 		CustomizeMenu.materialMap = new List<MaterialMap>();
 		runCustomizer = true;
