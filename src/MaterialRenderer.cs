@@ -65,8 +65,9 @@ public class MaterialRenderer : MonoBehaviour {
                 glow.AddGlow(temp, (RenderTexture)mrd.editor.materialSettings[i].icon);
             }
 
-            // Second pass draws only the cleaner's layer into the same icon with a colour clear.
-            camera.clearFlags = CameraClearFlags.Color;
+            // Second pass draws only the cleaner's layer over the same icon, clearing depth only so
+            // the first pass stays.
+            camera.clearFlags = CameraClearFlags.Depth;
             camera.targetTexture = (RenderTexture)mrd.editor.materialSettings[i].icon;
             camera.cullingMask = Utils.GetLayer(cleaner.gameObject.layer);
 
