@@ -321,8 +321,8 @@ public class CustomizeMenu : BatcaveSubscene, CameraScript
 	IEnumerator ResetOrientation()
 	{
 		Quaternion q = menu.target.transform.rotation;
-		// Loops until the yaw is within 1 degree of 0, not of targetOrientation.
-		while(Mathf.Abs(q.eulerAngles.y) > 1.0f)
+		// Loops until the rotation is within 1 degree of targetOrientation.
+		while(Quaternion.Angle(q, Quaternion.Euler(0, targetOrientation, 0)) > 1.0f)
 		{
 			q = Quaternion.Lerp(q, Quaternion.Euler(0, targetOrientation, 0), Time.deltaTime);
 			menu.target.transform.rotation = q;

@@ -18,7 +18,7 @@ class PrefabCycle {
 	}
 
 	public void Destroy(GameObject spawn) {
-		spawn.BroadcastMessage("OnDestroy");
+		spawn.BroadcastMessage("OnDestroy", SendMessageOptions.DontRequireReceiver);
 		spawn.SetActiveRecursively(false);
 	}
 

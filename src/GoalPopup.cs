@@ -66,8 +66,7 @@ public class GoalPopup : MissionGoal
     {
         if (fadePopup)
         {
-            // Fade(1) runs from alpha 0 to 1, which is the change of 1 that selects fadeOutTime in
-            // Fade.
+            // Fade(1) runs from alpha 0 to 1 over fadeInTime.
             StartCoroutine("Fade", 1f);
         }
         else 
@@ -112,9 +111,8 @@ public class GoalPopup : MissionGoal
         // to 1.
         float from = 1f - targetAlpha;
         float to = targetAlpha;
-        // Every 0/1 target differs from its start by 1, so fadeOutTime is chosen both ways and
-        // fadeInTime only for a target near 0.5.
-        float time = Mathf.Abs(to - from) > 0.5f ? fadeOutTime : fadeInTime;
+        // A rising alpha fades in over fadeInTime, a falling one out over fadeOutTime.
+        float time = to > from ? fadeInTime : fadeOutTime;
         // A Timer runs on Time.time, so the fade follows game time.
         Timer timer = new Timer(time);
         while (!timer.expired)

@@ -594,7 +594,7 @@ public class WeaponEditor : MonoBehaviour
 	{
 		// draw all weapons to list
 		
-		for(int i = 0; i < 6; i++) {
+		for(int i = 0; i < weapons.Length; i++) {
 			GUI.color = Color.white;
 			GUI.DrawTexture(Master2D.RectangleRow("WEAPONS TABLE", i), rowBG);
 			GUI.color = GetColorFor(weapons[i]);
