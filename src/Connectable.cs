@@ -30,7 +30,7 @@ public class Connectable : MonoBehaviour
 			if (Vector3.Angle(forwardA,rightB) > 90)
 				rightB = -rightB;
 							
-			rotateAction = Quaternion.FromToRotation(forwardA,rightB) * Quaternion.FromToRotation(rightB,forwardB);	
+			rotateAction = Quaternion.FromToRotation(rightB,forwardB) * Quaternion.FromToRotation(forwardA,rightB);	
 		}
 		else 
 		{
@@ -39,7 +39,7 @@ public class Connectable : MonoBehaviour
 		
 		// The rotation is pushed to welded pieces before translating, so the whole chain turns as
 		// one.
-		transform.rotation *= rotateAction;
+		transform.rotation = rotateAction * transform.rotation;
 		
 		// Rotation done! 
 						

@@ -839,6 +839,14 @@ public class CamerasTests : HostTest
 		Assert.Null(b.connectedTo);
 		Assert.False(NavigationMesh.AreConnected(floorA, floorB));
 		Assert.True(PrefabConnector.CanConnect(a, b));
+
+		// A tilted piece whose connector faces more than a right angle away snaps onto a turned one.
+		b.parent.transform.rotation = Quaternion.Euler(0, 30, 0);
+		a.parent.transform.rotation = b.parent.transform.rotation * Quaternion.AngleAxis(60, new Vector3(-1, 1, 0)) * Quaternion.Euler(0, 90, 0);
+		Assert.True(Vector3.Angle(a.transform.forward, -b.transform.forward) > 90);
+		a.parent.Connect(a, b);
+		AssertNear(b.transform.position, a.transform.position);
+		AssertNear(-b.transform.forward, a.transform.forward);
 		Assert.Empty(EngineHost.errors);
 	}
 
