@@ -32,7 +32,7 @@ public class CameraFollowSpline : CameraBase
 		currentPos = Vector3.Lerp(currentPos, next, uclamp);
 
 		pos = currentPos;
-		forward = (player.position - transform.position).normalized;
+		forward = (player.position - pos).normalized;
 		float d = Vector3.Dot (forward, Vector3.up);
 		// A dot below minimumAngle means the view points down too steeply, so it is bent back
 		// toward the horizontal.

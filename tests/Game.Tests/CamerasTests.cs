@@ -319,13 +319,14 @@ public class CamerasTests : HostTest
 		AssertNear(-Vector3.right, cameraPose.forward);
 
 		// The spline camera starts at the curve point nearest the runner and follows it there in
-		// steps of at most maxDelta.
+		// steps of at most maxDelta, looking at the runner.
 		control.HardSwitchTo(spline);
 		spline.player.position = new Vector3(15, 0, 4);
 		EngineHost.Step();
 		AssertNear(new Vector3(5.5f, 0, 0), cameraPose.position);
 		for (int frame = 0; frame < 120; frame++)
 		{
+			AssertNear((spline.player.position - cameraPose.position).normalized, cameraPose.forward);
 			float x = cameraPose.position.x;
 			EngineHost.Step();
 			Assert.InRange(cameraPose.position.x - x, 0f, 0.5001f);
