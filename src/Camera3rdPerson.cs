@@ -23,6 +23,7 @@ public class Camera3rdPerson : MonoBehaviour
 		Vector3 p = Vector3.Lerp(nearRange, farRange, zoom);
 		Vector3 fwd = Quaternion.Euler(0,Input.GetAxis("Mouse X")*mouseTurnSpeed*Time.deltaTime,0)*transform.forward;
 		fwd.y = 0.0f;
+		fwd.Normalize();
 		
 		Vector3 pos = target.position + transform.right*p.x;
 		pos += fwd*p.z;

@@ -356,6 +356,9 @@ public class CamerasTests : HostTest
 		Assert.Equal(new Vector3(1, 2, 3), manager.transform.position);
 		AssertNear(new Vector3(0, 1, 7), follower.transform.position);
 		AssertNear(new Vector3(0, -1, 3).normalized, follower.transform.forward);
+		// Looking down, the follower keeps its range behind the target.
+		EngineHost.Step();
+		AssertNear(new Vector3(0, 1, 7), follower.transform.position);
 
 		// Scrolling back zooms out to the far range and no further, forward back to the near one.
 		EngineHost.Axis("Mouse ScrollWheel", -1);
