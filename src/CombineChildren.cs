@@ -54,8 +54,8 @@ public class CombineChildren : MonoBehaviour
 			go.tag = gameObject.tag;
 		
 			go.transform.parent = this.transform;
-			// The instance matrices already hold world positions, so the holder sits at the origin
-			// with no rotation to avoid applying the offset twice.
+			// The holder sits at the origin with no rotation, and the instance matrices are taken
+			// into its space, so neither this object's offset nor its scale is applied twice.
 			go.transform.position = Vector3.zero;
 			go.transform.rotation = Quaternion.identity;
 			go.transform.localScale = Vector3.one;
@@ -69,7 +69,7 @@ public class CombineChildren : MonoBehaviour
 			for (int i=0;i<kp.Value.Count;i++)
 			{				
 				ci[i].mesh = kp.Value[i].mesh;
-				ci[i].transform = kp.Value[i].transform.localToWorldMatrix;
+				ci[i].transform = go.transform.localToWorldMatrix.inverse * kp.Value[i].transform.localToWorldMatrix;
 				
 				// The source renderer is hidden so its geometry is not drawn a second time by the
 				// combined mesh.

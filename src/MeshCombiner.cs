@@ -98,6 +98,8 @@ public class MeshCombiner : MonoBehaviour
 		for (int i=0;i<combine.Length;i++)
 		{
 			combine[i] = ci[i].ToInstance();
+			// Taken into the holder's space, so a scale of this object is not applied twice.
+			combine[i].transform = go.transform.localToWorldMatrix.inverse * combine[i].transform;
 			// With debug on, the source renderers stay visible next to the combined mesh.
 			ci[i].renderer.enabled = debug;
 		}

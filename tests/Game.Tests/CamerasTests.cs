@@ -592,12 +592,13 @@ public class CamerasTests : HostTest
 		return part;
 	}
 
-	static void AssertTriangles(Mesh mesh, params Vector3[] at)
+	// The merged mesh holds the sources' triangles where they are in the world.
+	static void AssertMerged(MeshFilter merged, params MeshRenderer[] sources)
 	{
-		Vector3[] vertices = mesh.vertices;
-		Assert.Equal(3 * at.Length, vertices.Length);
+		Vector3[] vertices = merged.sharedMesh.vertices;
+		Assert.Equal(3 * sources.Length, vertices.Length);
 		for (int i = 0; i < vertices.Length; i++)
-			AssertNear(at[i / 3] + Triangle().vertices[i % 3], vertices[i]);
+			AssertNear(sources[i / 3].transform.TransformPoint(Triangle().vertices[i % 3]), merged.transform.TransformPoint(vertices[i]));
 	}
 
 	[Fact]
@@ -609,11 +610,14 @@ public class CamerasTests : HostTest
 		List<MeshRenderer> parts = new List<MeshRenderer>(), rocks = new List<MeshRenderer>();
 		StartScene(() =>
 		{
+			// Both batchers are scaled.
 			group = Make<CombineChildren>("Group", new Vector3(0, 0, 10));
+			group.transform.localScale = new Vector3(2, 1, 2);
 			foreach (float x in new[] { 0f, 5f, 9f })
 				parts.Add(Part("Part", group.transform, new Vector3(x, 0, 10), x == 9 ? new[] { stone, glass } : new[] { stone }));
 			// Three rocks close together, one far off, one of two materials.
 			combiner = Make<MeshCombiner>("Combiner");
+			combiner.transform.localScale = new Vector3(2, 1, 2);
 			foreach (float x in new[] { 0f, 1f, 2f, 100f, 1.5f })
 			{
 				rocks.Add(Part("Rock", null, new Vector3(x, 0, -10), x == 1.5f ? new[] { stone, glass } : new[] { stone }));
@@ -622,12 +626,12 @@ public class CamerasTests : HostTest
 		});
 		EngineHost.Step();
 
-		AssertTriangles(group.transform.Find("combine_for_Stone").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, 10), new Vector3(5, 0, 10));
+		AssertMerged(group.transform.Find("combine_for_Stone").GetComponent<MeshFilter>(), parts[0], parts[1]);
 		Assert.Equal(new[] { false, false, true }, parts.ConvertAll(p => p.enabled));
 
 		Transform merged = combiner.transform.Find("CombinedMesh - Stone");
 		Assert.Equal(1, Children(combiner.transform, null));
-		AssertTriangles(merged.Find("CombinedMesh").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, -10), new Vector3(1, 0, -10), new Vector3(2, 0, -10));
+		AssertMerged(merged.Find("CombinedMesh").GetComponent<MeshFilter>(), rocks[0], rocks[1], rocks[2]);
 		Assert.Equal(new[] { false, false, false, true, true }, rocks.ConvertAll(p => p.enabled));
 		Assert.Empty(EngineHost.errors);
 	}
