@@ -95,7 +95,7 @@ public class RoundaboutMeshGenerator : RoadMeshGenerator {
 			//do semi circle
 			int m = SemiCircle(center, endStart, endEnd, ref currentTex, l, node.segments);
 			//second straight
-			int u = SemiSplit(connections[next] + toNorm, endEnd, connections[next], ref currentTex, false);
+			int u = SemiSplit(connections[next] + toVec, endEnd, connections[next], ref currentTex, false);
 			//connect last
 			target.ConnectSemi(m, u);
 		}

@@ -746,6 +746,32 @@ public class CamerasTests : HostTest
 		Assert.Empty(EngineHost.errors);
 	}
 
+	[Fact]
+	public void RoundaboutRoadReachesItsConnectionPointsAndNoFurther()
+	{
+		RoadMesh ring = null;
+		RoadNode[] nodes = new RoadNode[5];
+		StartScene(() =>
+		{
+			// A roundabout of size 30 at the origin; four spokes 100 away along the axes, on no road.
+			ring = Road("Ring", Vector3.zero);
+			nodes[4] = ring.GetComponentInChildren<RoadNode>();
+			nodes[4].type = RoadCurveType.roundabout;
+			nodes[4].size = 30;
+			for (int i = 0; i < 4; i++) nodes[i] = Make<RoadNode>("Spoke", Quaternion.Euler(0, 90 * i, 0) * Vector3.forward * 100);
+			nodes[4].neighbours = new[] { nodes[0], nodes[1], nodes[2], nodes[3] };
+		});
+		Connect(nodes);
+		ring.GenerateMesh();
+		foreach (MeshFilter part in ring.GetComponentsInChildren<MeshFilter>())
+		{
+			Bounds bounds = part.sharedMesh.bounds;
+			AssertNear(new Vector3(30, 0, 30), new Vector3(bounds.max.x, 0, bounds.max.z));
+			AssertNear(new Vector3(-30, 0, -30), new Vector3(bounds.min.x, 0, bounds.min.z));
+		}
+		Assert.Empty(EngineHost.errors);
+	}
+
 	// Twice the signed area of a triangle of the points.
 	static float Cross(Vector2[] p, int[] t, int i)
 	{
