@@ -178,5 +178,6 @@ public class CurveObject : MonoBehaviour
 	public void OnClear()
 	{
 		privatePoints = new PointHandle[0];
+		dirty = true;
 	}
 }

@@ -827,6 +827,10 @@ public class CamerasTests : HostTest
 		AssertNear(curve.first.startPoint, start);
 		AssertNear(curve.last.endPoint, end);
 		Assert.True((end - start).magnitude > 5);
+
+		// Cleared, the curve has nothing left.
+		curve.OnClear();
+		Assert.Equal(0f, curve.curve.length);
 		Assert.Empty(EngineHost.errors);
 	}
 
