@@ -881,9 +881,9 @@ public static class Utils
 		if(Mathf.Abs (forward.x) < .01f && Mathf.Abs (forward.z) < .01f)
 			arbitraryVector = - Vector3.forward;
 		
-		// Nothing is normalised. Forward (0,0,1) gives right (1,0,0) and up (0,1,0), but a tilted
-		// unit forward yields shorter vectors.
-		right = Vector3.Cross (forward, arbitraryVector);
+		// Right is normalised, so a unit forward gives unit vectors. Forward (0,0,1) gives right
+		// (1,0,0) and up (0,1,0).
+		right = Vector3.Cross (forward, arbitraryVector).normalized;
 		up = Vector3.Cross (forward, right);
 	}
 	

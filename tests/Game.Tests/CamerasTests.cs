@@ -1107,6 +1107,12 @@ public class CamerasTests : HostTest
 		// 0.6 of five entries: 0.4 of the way from the third to the fourth.
 		Color[] colors = Array.ConvertAll(new[] { 0f, 0.1f, 0.2f, 0.7f, 0.9f }, r => new Color(r, 0, 0, 1));
 		Assert.Equal(0.4f, Utils.LerpColorArray(colors, 0.6f).r, 4);
+
+		// A tilted unit forward gets a unit right and up.
+		Vector3 up, right;
+		Utils.ComputeOrthonormalBasis(new Vector3(0, 1, 1).normalized, out up, out right);
+		Assert.Equal(1f, up.magnitude, 4);
+		Assert.Equal(1f, right.magnitude, 4);
 		Assert.Empty(EngineHost.errors);
 	}
 
