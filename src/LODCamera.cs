@@ -35,8 +35,8 @@ public class LODCamera : MonoBehaviour
 		cam.clearFlags = CameraClearFlags.Depth;
 
 		// Set clipping properties
-		float distance = camera.farClipPlane + camera.nearClipPlane;
-		// Example: near 0.3, far 1000, two layers, lodPower 2: bands 0.3–250.4 and 250.4–1000.6.
+		float distance = camera.farClipPlane - camera.nearClipPlane;
+		// Example: near 0.3, far 1000, two layers, lodPower 2: bands 0.3–250.2 and 250.2–1000.
 		cam.nearClipPlane = camera.nearClipPlane + distance * start;
 		cam.farClipPlane = camera.nearClipPlane + distance * end;
 

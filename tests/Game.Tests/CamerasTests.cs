@@ -495,9 +495,9 @@ public class CamerasTests : HostTest
 		for (int i = 0; i < 2; i++)
 		{
 			Camera band = GameObject.Find("LOD Camera: " + LayerMask.LayerToName(layers[i])).camera;
-			// Bands of the near-plus-far range, squared: 0 to 1/4, then 1/4 to 1.
-			Assert.Equal(0.3f + 100.3f * i * i / 4f, band.nearClipPlane, 3);
-			Assert.Equal(0.3f + 100.3f * (i + 1) * (i + 1) / 4f, band.farClipPlane, 3);
+			// Bands of the near-to-far range, squared: 0 to 1/4, then 1/4 to 1.
+			Assert.Equal(0.3f + 99.7f * i * i / 4f, band.nearClipPlane, 3);
+			Assert.Equal(0.3f + 99.7f * (i + 1) * (i + 1) / 4f, band.farClipPlane, 3);
 			Assert.Equal(101f - i, band.depth);
 			Assert.Equal(~lodMask | (1 << layers[i]), band.cullingMask);
 			Assert.Same(host.transform, band.transform.parent);
