@@ -108,7 +108,7 @@ public class PointHandle
 				{
 					return -directionToPrevious;
 				}
-				return Vector3.up;
+				return Vector3.right;
 			}
 			return (_next.position - position).normalized;
 		}
