@@ -136,11 +136,11 @@ public class Camera3rdPersonRestricted : CameraBase
 
 		// obstruct is 1 for the near position and 0 for the obstructed one.
 		pos = Vector3.Lerp(op, p, obstruct);
-		forward = CalculateLookDirection(fwd, nearRange);
+		forward = CalculateLookDirection(fwd, Vector3.Lerp(obstructRange, nearRange, obstruct));
 
 		// The box follows the unobstructed position, so it detects when the view has cleared.
 		box.transform.position = p;
-		box.transform.forward = forward;
+		box.transform.forward = CalculateLookDirection(fwd, nearRange);
 	}
 
 	void Update ()
