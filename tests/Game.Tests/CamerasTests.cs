@@ -319,13 +319,14 @@ public class CamerasTests : HostTest
 		AssertNear(-Vector3.right, cameraPose.forward);
 
 		// The spline camera starts at the curve point nearest the runner and follows it there in
-		// steps of at most maxDelta.
+		// steps of at most maxDelta, looking at the runner.
 		control.HardSwitchTo(spline);
 		spline.player.position = new Vector3(15, 0, 4);
 		EngineHost.Step();
 		AssertNear(new Vector3(5.5f, 0, 0), cameraPose.position);
 		for (int frame = 0; frame < 120; frame++)
 		{
+			AssertNear((spline.player.position - cameraPose.position).normalized, cameraPose.forward);
 			float x = cameraPose.position.x;
 			EngineHost.Step();
 			Assert.InRange(cameraPose.position.x - x, 0f, 0.5001f);
@@ -355,6 +356,9 @@ public class CamerasTests : HostTest
 		Assert.Equal(new Vector3(1, 2, 3), manager.transform.position);
 		AssertNear(new Vector3(0, 1, 7), follower.transform.position);
 		AssertNear(new Vector3(0, -1, 3).normalized, follower.transform.forward);
+		// Looking down, the follower keeps its range behind the target.
+		EngineHost.Step();
+		AssertNear(new Vector3(0, 1, 7), follower.transform.position);
 
 		// Scrolling back zooms out to the far range and no further, forward back to the near one.
 		EngineHost.Axis("Mouse ScrollWheel", -1);
@@ -491,9 +495,9 @@ public class CamerasTests : HostTest
 		for (int i = 0; i < 2; i++)
 		{
 			Camera band = GameObject.Find("LOD Camera: " + LayerMask.LayerToName(layers[i])).camera;
-			// Bands of the near-plus-far range, squared: 0 to 1/4, then 1/4 to 1.
-			Assert.Equal(0.3f + 100.3f * i * i / 4f, band.nearClipPlane, 3);
-			Assert.Equal(0.3f + 100.3f * (i + 1) * (i + 1) / 4f, band.farClipPlane, 3);
+			// Bands of the near-to-far range, squared: 0 to 1/4, then 1/4 to 1.
+			Assert.Equal(0.3f + 99.7f * i * i / 4f, band.nearClipPlane, 3);
+			Assert.Equal(0.3f + 99.7f * (i + 1) * (i + 1) / 4f, band.farClipPlane, 3);
 			Assert.Equal(101f - i, band.depth);
 			Assert.Equal(~lodMask | (1 << layers[i]), band.cullingMask);
 			Assert.Same(host.transform, band.transform.parent);
@@ -588,12 +592,13 @@ public class CamerasTests : HostTest
 		return part;
 	}
 
-	static void AssertTriangles(Mesh mesh, params Vector3[] at)
+	// The merged mesh holds the sources' triangles where they are in the world.
+	static void AssertMerged(MeshFilter merged, params MeshRenderer[] sources)
 	{
-		Vector3[] vertices = mesh.vertices;
-		Assert.Equal(3 * at.Length, vertices.Length);
+		Vector3[] vertices = merged.sharedMesh.vertices;
+		Assert.Equal(3 * sources.Length, vertices.Length);
 		for (int i = 0; i < vertices.Length; i++)
-			AssertNear(at[i / 3] + Triangle().vertices[i % 3], vertices[i]);
+			AssertNear(sources[i / 3].transform.TransformPoint(Triangle().vertices[i % 3]), merged.transform.TransformPoint(vertices[i]));
 	}
 
 	[Fact]
@@ -605,11 +610,14 @@ public class CamerasTests : HostTest
 		List<MeshRenderer> parts = new List<MeshRenderer>(), rocks = new List<MeshRenderer>();
 		StartScene(() =>
 		{
+			// Both batchers are scaled.
 			group = Make<CombineChildren>("Group", new Vector3(0, 0, 10));
+			group.transform.localScale = new Vector3(2, 1, 2);
 			foreach (float x in new[] { 0f, 5f, 9f })
 				parts.Add(Part("Part", group.transform, new Vector3(x, 0, 10), x == 9 ? new[] { stone, glass } : new[] { stone }));
 			// Three rocks close together, one far off, one of two materials.
 			combiner = Make<MeshCombiner>("Combiner");
+			combiner.transform.localScale = new Vector3(2, 1, 2);
 			foreach (float x in new[] { 0f, 1f, 2f, 100f, 1.5f })
 			{
 				rocks.Add(Part("Rock", null, new Vector3(x, 0, -10), x == 1.5f ? new[] { stone, glass } : new[] { stone }));
@@ -618,12 +626,12 @@ public class CamerasTests : HostTest
 		});
 		EngineHost.Step();
 
-		AssertTriangles(group.transform.Find("combine_for_Stone").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, 10), new Vector3(5, 0, 10));
+		AssertMerged(group.transform.Find("combine_for_Stone").GetComponent<MeshFilter>(), parts[0], parts[1]);
 		Assert.Equal(new[] { false, false, true }, parts.ConvertAll(p => p.enabled));
 
 		Transform merged = combiner.transform.Find("CombinedMesh - Stone");
 		Assert.Equal(1, Children(combiner.transform, null));
-		AssertTriangles(merged.Find("CombinedMesh").GetComponent<MeshFilter>().sharedMesh, new Vector3(0, 0, -10), new Vector3(1, 0, -10), new Vector3(2, 0, -10));
+		AssertMerged(merged.Find("CombinedMesh").GetComponent<MeshFilter>(), rocks[0], rocks[1], rocks[2]);
 		Assert.Equal(new[] { false, false, false, true, true }, rocks.ConvertAll(p => p.enabled));
 		Assert.Empty(EngineHost.errors);
 	}
@@ -738,6 +746,32 @@ public class CamerasTests : HostTest
 		Assert.Empty(EngineHost.errors);
 	}
 
+	[Fact]
+	public void RoundaboutRoadReachesItsConnectionPointsAndNoFurther()
+	{
+		RoadMesh ring = null;
+		RoadNode[] nodes = new RoadNode[5];
+		StartScene(() =>
+		{
+			// A roundabout of size 30 at the origin; four spokes 100 away along the axes, on no road.
+			ring = Road("Ring", Vector3.zero);
+			nodes[4] = ring.GetComponentInChildren<RoadNode>();
+			nodes[4].type = RoadCurveType.roundabout;
+			nodes[4].size = 30;
+			for (int i = 0; i < 4; i++) nodes[i] = Make<RoadNode>("Spoke", Quaternion.Euler(0, 90 * i, 0) * Vector3.forward * 100);
+			nodes[4].neighbours = new[] { nodes[0], nodes[1], nodes[2], nodes[3] };
+		});
+		Connect(nodes);
+		ring.GenerateMesh();
+		foreach (MeshFilter part in ring.GetComponentsInChildren<MeshFilter>())
+		{
+			Bounds bounds = part.sharedMesh.bounds;
+			AssertNear(new Vector3(30, 0, 30), new Vector3(bounds.max.x, 0, bounds.max.z));
+			AssertNear(new Vector3(-30, 0, -30), new Vector3(bounds.min.x, 0, bounds.min.z));
+		}
+		Assert.Empty(EngineHost.errors);
+	}
+
 	// Twice the signed area of a triangle of the points.
 	static float Cross(Vector2[] p, int[] t, int i)
 	{
@@ -793,6 +827,10 @@ public class CamerasTests : HostTest
 		AssertNear(curve.first.startPoint, start);
 		AssertNear(curve.last.endPoint, end);
 		Assert.True((end - start).magnitude > 5);
+
+		// Cleared, the curve has nothing left.
+		curve.OnClear();
+		Assert.Equal(0f, curve.curve.length);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -839,6 +877,14 @@ public class CamerasTests : HostTest
 		Assert.Null(b.connectedTo);
 		Assert.False(NavigationMesh.AreConnected(floorA, floorB));
 		Assert.True(PrefabConnector.CanConnect(a, b));
+
+		// A tilted piece whose connector faces more than a right angle away snaps onto a turned one.
+		b.parent.transform.rotation = Quaternion.Euler(0, 30, 0);
+		a.parent.transform.rotation = b.parent.transform.rotation * Quaternion.AngleAxis(60, new Vector3(-1, 1, 0)) * Quaternion.Euler(0, 90, 0);
+		Assert.True(Vector3.Angle(a.transform.forward, -b.transform.forward) > 90);
+		a.parent.Connect(a, b);
+		AssertNear(b.transform.position, a.transform.position);
+		AssertNear(-b.transform.forward, a.transform.forward);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -1061,6 +1107,12 @@ public class CamerasTests : HostTest
 		// 0.6 of five entries: 0.4 of the way from the third to the fourth.
 		Color[] colors = Array.ConvertAll(new[] { 0f, 0.1f, 0.2f, 0.7f, 0.9f }, r => new Color(r, 0, 0, 1));
 		Assert.Equal(0.4f, Utils.LerpColorArray(colors, 0.6f).r, 4);
+
+		// A tilted unit forward gets a unit right and up.
+		Vector3 up, right;
+		Utils.ComputeOrthonormalBasis(new Vector3(0, 1, 1).normalized, out up, out right);
+		Assert.Equal(1f, up.magnitude, 4);
+		Assert.Equal(1f, right.magnitude, 4);
 		Assert.Empty(EngineHost.errors);
 	}
 
