@@ -14,7 +14,7 @@ public class WBScoring : MonoBehaviour
 {
 	#region Fields
 	// reporting capabilities
-	public bool debug = true;
+	public bool debug = false;
 	bool showDebug = false;
 
 	/// <summary>

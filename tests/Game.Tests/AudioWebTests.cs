@@ -241,6 +241,13 @@ public class AudioWebTests : HostTest
 		StartScene(() => { });
 		WBScoring scoring = Scoring(server.site, "username=tester");
 
+		// By default the debug keys do nothing and the panel stays hidden.
+		Press(KeyCode.K);
+		Press(KeyCode.Return);
+		EngineHost.Step();
+		Assert.Empty(EngineHost.drawn);
+		scoring.debug = true;
+
 		Press(KeyCode.K);
 		StepUntil(() => scoring.submitCompleted);
 		Assert.True(scoring.submitSucceeded);
