@@ -446,9 +446,9 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// </summary>
 	IEnumerator CleanupAfterPlay(AudioSource src) {
 		while(true) {
-			// Polled until the source stops. Only the component is removed, because the object
-			// belongs to the caller or is the listener.
-			if(src && !src.isPlaying) {	
+			// Polled until the source stops or is destroyed with its object. Only the component is
+			// removed, because the object belongs to the caller or is the listener.
+			if(!src || !src.isPlaying) {	
 				CleanUp(src);
 				
 				yield break;
@@ -464,11 +464,11 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// </summary>
 	IEnumerator CleanupObjectAfterPlay(AudioSource src) {
 		while(true) {
-			if(src && !src.isPlaying) {	
+			if(!src || !src.isPlaying) {	
 				CleanUp(src);
 				// Destroy is deferred to the end of the frame, so src.gameObject is still readable
-				// after CleanUp has destroyed the component.
-				GameObject.Destroy(src.gameObject);
+				// after CleanUp has destroyed the component, unless it was already destroyed.
+				if(src) GameObject.Destroy(src.gameObject);
 				
 				yield break;
 			}
@@ -658,9 +658,9 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// </summary>
 	public void CleanUp(AudioSource aus) {
 		// Removes only the AudioSource component, not its object. Removing a source that is not
-		// tracked does nothing.
+		// tracked does nothing; a source already destroyed is only forgotten.
+		sources.Remove(aus);
 		if(aus) {					// is source alive?
-			sources.Remove(aus);
 			GameObject.Destroy(aus);
 		}
 	}

@@ -76,6 +76,11 @@ public class AudioWebTests : HostTest
 		EngineHost.Run(0.6f);
 		Assert.Empty(target.GetComponents<AudioSource>());
 		Assert.Empty(clip.sources);
+		// A source destroyed with its object while it plays is forgotten.
+		clip.PlayOnce(target);
+		GameObject.Destroy(target);
+		EngineHost.Step(2);
+		Assert.Empty(clip.sources);
 
 		clip.PlayOnce(new Vector3(5f, 0f, 0f));
 		Assert.Equal(new Vector3(5f, 0f, 0f), GameObject.Find("temp_audio").transform.position);
