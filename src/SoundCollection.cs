@@ -103,13 +103,14 @@ public class SoundCollection : MonoBehaviour {
 	/// Fades from the channel-scaled desiredVolume to zero, not from the current volume.
 	/// </summary>
 	private IEnumerator FadeAndStop(SoundData s, float fadeTime) {
-		yield return s.clip.channel.FadeSingleSource(s.clip, s.audioSource, Channels.VolumeForClip(s.clip, s.clip.desiredVolume), 0f, fadeTime);
-		// Checked again because an immediate StopLooping may have cleared the source during the
-		// fade.
-		if (s.audioSource != null) {
-			s.audioSource.Stop();
+		AudioSource src = s.audioSource;
+		yield return s.clip.channel.FadeSingleSource(s.clip, src, Channels.VolumeForClip(s.clip, s.clip.desiredVolume), 0f, fadeTime);
+		// Only the faded source is stopped and forgotten, so a loop PlayLooping started on the key
+		// during the fade plays on.
+		if (src != null) {
+			src.Stop();
 		}
-		s.audioSource = null;
+		if (s.audioSource == src) s.audioSource = null;
 	}
 	
 	public SoundData Find(string key) {

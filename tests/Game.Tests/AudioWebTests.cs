@@ -201,6 +201,15 @@ public class AudioWebTests : HostTest
 		Assert.Equal(0f, main.volume);
 		Assert.False(main.isPlaying);
 		Assert.Null(sounds["mainMusic"].audioSource);
+
+		// A loop started again during the fade-out plays on after it.
+		sounds.PlayLooping("mainMusic");
+		sounds.StopLooping("mainMusic", 0.4f);
+		sounds.PlayLooping("mainMusic");
+		AudioSource again = sounds["mainMusic"].audioSource;
+		EngineHost.Run(0.45f);
+		Assert.True(again.isPlaying);
+		Assert.Same(again, sounds["mainMusic"].audioSource);
 		Assert.Empty(EngineHost.errors);
 	}
 
