@@ -69,7 +69,7 @@ public class Element2D : MonoBehaviour
     [HideInInspector]
     public Texture imageHistory;
     private bool contained;
-    private float currentScale;
+    private float currentScale = 1.0f;
 
     // unity functions
 

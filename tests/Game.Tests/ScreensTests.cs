@@ -292,6 +292,19 @@ public class ScreensTests : HostTest
 	}
 
 	[Fact]
+	public void AButtonThatGrowsOnHoverDrawsAtItsSizeBeforeTheMouseComes()
+	{
+		StartScene(() =>
+		{
+			IntroScene.Element("GO", new Rect(100, 100, 200, 50), "Go", null);
+			new GameObject("Master2D").AddComponent<Master2D>();
+			new GameObject("Menu").AddComponent<Gui>().draw = () => Master2D.Button("GO", 1.5f, 0.2f);
+		});
+		EngineHost.Step();
+		AssertRect(new Rect(100, 100, 200, 50), EngineHost.drawn.Find(d => d.text == "Go").rect);
+	}
+
+	[Fact]
 	public void FadeToGoesOnFromTheCurrentAlphaWhileTimeStandsStill()
 	{
 		StartScene(() => { });
