@@ -624,9 +624,9 @@ public static class Utils
 	public static GUISkin emptySkin{
 		get{
 			if(_empty == null){
-				// The skin active on first access is kept, and the changes below alter that same
-				// skin object. GUI.skin is only readable inside OnGUI.
-				_empty = GUI.skin;
+				// A copy of the skin active on first access is kept, so the changes below leave that
+				// skin as it was. GUI.skin is only readable inside OnGUI.
+				_empty = (GUISkin)GameObject.Instantiate(GUI.skin);
 				_empty.customStyles = new GUIStyle[] {
 					new GUIStyle (GUIStyle.none) { name = "verticalscrollbardownbuttonthumb"},
 					new GUIStyle (GUIStyle.none) { name = "verticalscrollbardownbuttonupbutton"},

@@ -350,10 +350,16 @@ public class ScreensTests : HostTest
 	[Fact]
 	public void AnUnstreamedMissionShowsTheBarWithItsName()
 	{
+		// The bar's skin without scrollbars outlives a test; here it is made from this test's skin.
+		typeof(Utils).GetField("_empty", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		StartLoading(false);
+		GUIStyle scrollbar = null;
+		new GameObject("Other").AddComponent<Gui>().draw = () => scrollbar = GUI.skin.verticalScrollbar;
 		EngineHost.Run(1f);
 		Assert.Contains("Loading _Mission 9", EngineHost.drawnText);
 		Assert.DoesNotContain("Play", EngineHost.drawnText);
+		// Other GUI keeps the scrollbars of the skin the bar's was made from.
+		Assert.NotSame(GUIStyle.none, scrollbar);
 	}
 
 	[Fact]

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
-		readonly int id = ++nextId;
+		int id = ++nextId;
 		string objectName = "";
 		internal bool destroyed;
 
@@ -69,12 +69,28 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
+			if (!(original is GameObject) && !(original is Component)) return CopyAsset(original);
 			GameObject go = original as GameObject ?? ((Component)original).gameObject;
 			return Clone(original, go.transform.position, go.transform.rotation);
 		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Clone(original, position, rotation);
+		}
+
+		// An asset such as a skin: a new object with its fields, the styles it holds copied as the
+		// engine's serializer copies them.
+		static Object CopyAsset(Object original)
+		{
+			Object copy = (Object)original.MemberwiseClone();
+			copy.id = ++nextId;
+			copy.name = original.name + "(Clone)";
+			foreach (FieldInfo f in original.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (f.GetValue(original) is GUIStyle s) f.SetValue(copy, new GUIStyle(s));
+				else if (f.GetValue(original) is GUIStyle[] a) f.SetValue(copy, Array.ConvertAll(a, x => x == null ? null : new GUIStyle(x)));
+			}
+			return copy;
 		}
 
 		// Clones the whole hierarchy, copies the fields of its components and points references
