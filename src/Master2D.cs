@@ -801,6 +801,8 @@ public class Master2D : MonoBehaviour {
 		return DropShadowButton(identifier, rect, text, style, Color.black, new Vector2(1,1), disabled);
 	}
 	
+	static Texture2D dropShadowBlank;
+	
 	static public bool DropShadowButton (string identifier, Rect rect, string text, GUIStyle style, Color dropColor, Vector2 offset, bool disabled) {
 		Matrix4x4 matrix = GUI.matrix;
 		
@@ -809,10 +811,13 @@ public class Master2D : MonoBehaviour {
 		GUIStyle opaque = new GUIStyle(style);
 		
 		// This transparent 1x1 texture replaces every background of the top button, so only the
-		// shadow pass shows a background.
-		Texture2D blank = new Texture2D(1, 1);
-		blank.SetPixels(0,0,1,1, new Color[] {new Color(0,0,0,0)});
-		blank.Apply();
+		// shadow pass shows a background. It is made once and shared by every call.
+		if (dropShadowBlank == null) {
+			dropShadowBlank = new Texture2D(1, 1);
+			dropShadowBlank.SetPixels(0,0,1,1, new Color[] {new Color(0,0,0,0)});
+			dropShadowBlank.Apply();
+		}
+		Texture2D blank = dropShadowBlank;
 		
 		opaque.hover.background = blank;
 		opaque.active.background = blank;

@@ -305,6 +305,21 @@ public class ScreensTests : HostTest
 	}
 
 	[Fact]
+	public void ADropShadowButtonDrawsWithTheSameBlankTextureEveryFrame()
+	{
+		StartScene(() =>
+		{
+			IntroScene.Element("SHADOW", new Rect(100, 100, 200, 50), null, null);
+			new GameObject("Master2D").AddComponent<Master2D>();
+			new GameObject("Menu").AddComponent<Gui>().draw = () => Master2D.DropShadowButton("SHADOW", new Rect(100, 100, 200, 50), "Go", new GUIStyle(), false);
+		});
+		EngineHost.Step();
+		Texture blank = EngineHost.drawn.Last(d => d.text == "Go").texture;
+		EngineHost.Step();
+		Assert.Same(blank, EngineHost.drawn.Last(d => d.text == "Go").texture);
+	}
+
+	[Fact]
 	public void FadeToGoesOnFromTheCurrentAlphaWhileTimeStandsStill()
 	{
 		StartScene(() => { });
