@@ -264,7 +264,7 @@ public class Master2D : MonoBehaviour {
 	public Color editorPivotColor;
 	/// <summary>
 	/// Only one master is live for the static lookups. Awake remembers the one it replaces, and
-	/// OnDisable puts that one back, one level deep.
+	/// OnDisable puts that one back, one level deep, until OnEnable takes the lookups again.
 	/// </summary>
 	private static Master2D instance;
 	
@@ -402,6 +402,10 @@ public class Master2D : MonoBehaviour {
 	}
 	
 	
+	
+	void OnEnable() {
+		instance = this;
+	}
 	
 	void OnDisable() {
 		instance = backupMaster2D;

@@ -222,6 +222,12 @@ public class ScreensTests : HostTest
 		AssertRect(new Rect(100, 200, 400, 100), Master2D.RectangleRow("TABLE", 1));
 		// From the first cell's top left to the last cell's bottom right, rows and columns in any order.
 		AssertRect(new Rect(102, 101, 396, 198), Master2D.RectangleStretch("TABLE", 1, 0, 1, 0));
+
+		// The master answers again once its object is deactivated and activated.
+		GameObject master = GameObject.Find("Master2D");
+		master.active = false;
+		master.active = true;
+		AssertRect(new Rect(100, 200, 400, 100), Master2D.RectangleRow("TABLE", 1));
 	}
 
 	[Fact]
