@@ -576,7 +576,7 @@ public class Master2D : MonoBehaviour {
 	/// </summary>
 	static GUIStyle StyleImpl(Master2D src, Element2D elem) {
 		GUIStyle s = null;
-		GUISkin skin = src.gameSkin ?? GUI.skin;
+		GUISkin skin = src.gameSkin != null ? src.gameSkin : GUI.skin;
 		if (elem.style==StyleType.identifier) {
 			s = skin.FindStyle(elem.identifier);
 			if (s == null) {

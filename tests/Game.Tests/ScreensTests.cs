@@ -298,16 +298,20 @@ public class ScreensTests : HostTest
 	}
 
 	[Fact]
-	public void AButtonThatGrowsOnHoverDrawsAtItsSizeBeforeTheMouseComes()
+	public void AButtonThatGrowsOnHoverDrawsAtItsSizeBeforeTheMouseComesInTheCurrentSkin()
 	{
 		StartScene(() =>
 		{
-			IntroScene.Element("GO", new Rect(100, 100, 200, 50), "Go", null);
-			new GameObject("Master2D").AddComponent<Master2D>();
+			IntroScene.Element("GO", new Rect(100, 100, 200, 50), "Go", null).style = StyleType.button;
+			// The master's skin is gone, which counts as none.
+			GUISkin gone = new GUISkin();
+			GameObject.DestroyImmediate(gone);
+			new GameObject("Master2D").AddComponent<Master2D>().gameSkin = gone;
 			new GameObject("Menu").AddComponent<Gui>().draw = () => Master2D.Button("GO", 1.5f, 0.2f);
 		});
 		EngineHost.Step();
 		AssertRect(new Rect(100, 100, 200, 50), EngineHost.drawn.Find(d => d.text == "Go").rect);
+		Assert.Same(GUI.skin.button, Master2D.Style("GO"));
 	}
 
 	[Fact]
