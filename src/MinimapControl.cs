@@ -151,11 +151,12 @@ public class MinimapControl : MonoBehaviour {
 
 		Vector3 bsize = bounds.size;
 		// Pads the shorter horizontal side so the bounds become square and the map is not
-		// distorted, e.g. 100 by 60 becomes 100 by 100.
-		if (bsize.x > bounds.size.z) bounds.Expand(new Vector3(0, 0, (bounds.size.x - bounds.size.z) / 2));
-		else bounds.Expand(new Vector3((bounds.size.z - bounds.size.x) / 2, 0, 0));
+		// distorted, e.g. 100 by 60 becomes 100 by 100; Expand adds its amount to the size.
+		if (bsize.x > bounds.size.z) bounds.Expand(new Vector3(0, 0, bounds.size.x - bounds.size.z));
+		else bounds.Expand(new Vector3(bounds.size.z - bounds.size.x, 0, 0));
 
-		// Adds a 15 percent margin on each side, so a 100 by 100 area becomes 130 by 130.
+		// Adds 15 percent to each size, a margin of 7.5 percent on each side, so a 100 by 100 area
+		// becomes 115 by 115.
 		bounds.Expand(new Vector3(bounds.size.x * 0.15f, 0, bounds.size.z * 0.15f));
 		
 		gameBounds = new SerializedBounds();
@@ -225,8 +226,8 @@ public class MinimapControl : MonoBehaviour {
 		}
 
 		Vector3 bsize = bounds.size;
-		if (bsize.x > bounds.size.z) bounds.Expand(new Vector3(0, 0, (bounds.size.x - bounds.size.z) / 2));
-		else bounds.Expand(new Vector3((bounds.size.z - bounds.size.x) / 2, 0, 0));
+		if (bsize.x > bounds.size.z) bounds.Expand(new Vector3(0, 0, bounds.size.x - bounds.size.z));
+		else bounds.Expand(new Vector3(bounds.size.z - bounds.size.x, 0, 0));
 		
 		bounds.Expand(new Vector3(bounds.size.x * 0.15f, 0, bounds.size.z * 0.15f));
 		

@@ -587,5 +587,13 @@ public class ScreensTests : HostTest
 		GUIDraw marker = EngineHost.drawn.Find(d => d.color.Equals(Color.red));
 		float half = 4 * Mathf.Sqrt(2);
 		AssertRect(new Rect(32 - half, 32 - half, 2 * half, 2 * half), marker.rect);
+
+		// A track or road nodes 100 wide and 60 deep map as a square of 115 by 115.
+		to.transform.position = new Vector3(100, 0, 60);
+		minimap.SetMap(from);
+		Assert.Equal(new Vector3(115, 0, 115), minimap.gameBounds.size);
+		new GameObject("Node").AddComponent<RoadNode>().transform.position = new Vector3(100, 0, 60);
+		minimap.SetMap(new GameObject("Node").AddComponent<RoadNode>());
+		Assert.Equal(new Vector3(115, 0, 115), minimap.gameBounds.size);
 	}
 }
