@@ -184,12 +184,13 @@ public class TableSettings {
 	}
 	
 	/// <summary>
-	/// The cell runs from boundary column to column+1 and row to row+1. shrinkCellPixels is split
-	/// across both sides, so 4 px insets each edge by 2 and makes the cell 4 px narrower.
+	/// The cell runs from boundary column to column+1 and row to row+1, so an index past the last
+	/// cell gives the last cell. shrinkCellPixels is split across both sides, so 4 px insets each
+	/// edge by 2 and makes the cell 4 px narrower.
 	/// </summary>
 	public Rect GetRect (Rect container, int column, int row) {
-		column = Mathf.Clamp(column, 0, columnWidths.Length-1);
-		row = Mathf.Clamp(row, 0, rowHeights.Length-1);
+		column = Mathf.Clamp(column, 0, columnWidths.Length-2);
+		row = Mathf.Clamp(row, 0, rowHeights.Length-2);
 		
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(columnWidths[column], rowHeights[row]);
@@ -212,7 +213,7 @@ public class TableSettings {
 	/// A full-height column is inset by shrinkRowPixels, the same amount used for whole rows.
 	/// </summary>
 	public Rect GetRectColumn (Rect container, int column) {
-		column = Mathf.Clamp(column, 0, columnWidths.Length-1);
+		column = Mathf.Clamp(column, 0, columnWidths.Length-2);
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(columnWidths[column], 0f);
 		winTopLeft = Aspect.TransformFromRect(relativeCorner, container);
@@ -230,7 +231,7 @@ public class TableSettings {
 	}
 	
 	public Rect GetRectRow (Rect container, int row) {
-		row = Mathf.Clamp(row, 0, rowHeights.Length-1);
+		row = Mathf.Clamp(row, 0, rowHeights.Length-2);
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(0, rowHeights[row]);
 		winTopLeft = Aspect.TransformFromRect(relativeCorner, container);

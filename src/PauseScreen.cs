@@ -61,15 +61,19 @@ public class PauseScreen : MonoBehaviour
 				hud.SetActiveRecursively(false);
 			}
 			
-			// colorCorrectionEffect is used without a null check here, unlike in Start.
-			colorCorrectionEffect.textureRamp = pauseRamp;
+			// A camera without the effect, which Start allows, keeps its look.
+			if(colorCorrectionEffect != null) {
+				colorCorrectionEffect.textureRamp = pauseRamp;
+			}
 		} else {
 			MouseManager.paused = false;
 			show = false;
 			foreach(GameObject hud in HUD) {
 				hud.SetActiveRecursively(true);
 			}
-			colorCorrectionEffect.textureRamp = normalRamp;
+			if(colorCorrectionEffect != null) {
+				colorCorrectionEffect.textureRamp = normalRamp;
+			}
 		}
 	}
 	
