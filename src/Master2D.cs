@@ -184,12 +184,13 @@ public class TableSettings {
 	}
 	
 	/// <summary>
-	/// The cell runs from boundary column to column+1 and row to row+1. shrinkCellPixels is split
-	/// across both sides, so 4 px insets each edge by 2 and makes the cell 4 px narrower.
+	/// The cell runs from boundary column to column+1 and row to row+1, so an index past the last
+	/// cell gives the last cell. shrinkCellPixels is split across both sides, so 4 px insets each
+	/// edge by 2 and makes the cell 4 px narrower.
 	/// </summary>
 	public Rect GetRect (Rect container, int column, int row) {
-		column = Mathf.Clamp(column, 0, columnWidths.Length-1);
-		row = Mathf.Clamp(row, 0, rowHeights.Length-1);
+		column = Mathf.Clamp(column, 0, columnWidths.Length-2);
+		row = Mathf.Clamp(row, 0, rowHeights.Length-2);
 		
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(columnWidths[column], rowHeights[row]);
@@ -212,7 +213,7 @@ public class TableSettings {
 	/// A full-height column is inset by shrinkRowPixels, the same amount used for whole rows.
 	/// </summary>
 	public Rect GetRectColumn (Rect container, int column) {
-		column = Mathf.Clamp(column, 0, columnWidths.Length-1);
+		column = Mathf.Clamp(column, 0, columnWidths.Length-2);
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(columnWidths[column], 0f);
 		winTopLeft = Aspect.TransformFromRect(relativeCorner, container);
@@ -230,7 +231,7 @@ public class TableSettings {
 	}
 	
 	public Rect GetRectRow (Rect container, int row) {
-		row = Mathf.Clamp(row, 0, rowHeights.Length-1);
+		row = Mathf.Clamp(row, 0, rowHeights.Length-2);
 		Vector2 winTopLeft, winEndPoint;
 		Vector2 relativeCorner = new Vector2(0, rowHeights[row]);
 		winTopLeft = Aspect.TransformFromRect(relativeCorner, container);
@@ -264,7 +265,7 @@ public class Master2D : MonoBehaviour {
 	public Color editorPivotColor;
 	/// <summary>
 	/// Only one master is live for the static lookups. Awake remembers the one it replaces, and
-	/// OnDisable puts that one back, one level deep.
+	/// OnDisable puts that one back, one level deep, until OnEnable takes the lookups again.
 	/// </summary>
 	private static Master2D instance;
 	
@@ -402,6 +403,10 @@ public class Master2D : MonoBehaviour {
 	}
 	
 	
+	
+	void OnEnable() {
+		instance = this;
+	}
 	
 	void OnDisable() {
 		instance = backupMaster2D;
@@ -572,7 +577,7 @@ public class Master2D : MonoBehaviour {
 	/// </summary>
 	static GUIStyle StyleImpl(Master2D src, Element2D elem) {
 		GUIStyle s = null;
-		GUISkin skin = src.gameSkin ?? GUI.skin;
+		GUISkin skin = src.gameSkin != null ? src.gameSkin : GUI.skin;
 		if (elem.style==StyleType.identifier) {
 			s = skin.FindStyle(elem.identifier);
 			if (s == null) {
@@ -801,6 +806,8 @@ public class Master2D : MonoBehaviour {
 		return DropShadowButton(identifier, rect, text, style, Color.black, new Vector2(1,1), disabled);
 	}
 	
+	static Texture2D dropShadowBlank;
+	
 	static public bool DropShadowButton (string identifier, Rect rect, string text, GUIStyle style, Color dropColor, Vector2 offset, bool disabled) {
 		Matrix4x4 matrix = GUI.matrix;
 		
@@ -809,10 +816,13 @@ public class Master2D : MonoBehaviour {
 		GUIStyle opaque = new GUIStyle(style);
 		
 		// This transparent 1x1 texture replaces every background of the top button, so only the
-		// shadow pass shows a background.
-		Texture2D blank = new Texture2D(1, 1);
-		blank.SetPixels(0,0,1,1, new Color[] {new Color(0,0,0,0)});
-		blank.Apply();
+		// shadow pass shows a background. It is made once and shared by every call.
+		if (dropShadowBlank == null) {
+			dropShadowBlank = new Texture2D(1, 1);
+			dropShadowBlank.SetPixels(0,0,1,1, new Color[] {new Color(0,0,0,0)});
+			dropShadowBlank.Apply();
+		}
+		Texture2D blank = dropShadowBlank;
 		
 		opaque.hover.background = blank;
 		opaque.active.background = blank;

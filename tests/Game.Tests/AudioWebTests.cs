@@ -76,6 +76,11 @@ public class AudioWebTests : HostTest
 		EngineHost.Run(0.6f);
 		Assert.Empty(target.GetComponents<AudioSource>());
 		Assert.Empty(clip.sources);
+		// A source destroyed with its object while it plays is forgotten.
+		clip.PlayOnce(target);
+		GameObject.Destroy(target);
+		EngineHost.Step(2);
+		Assert.Empty(clip.sources);
 
 		clip.PlayOnce(new Vector3(5f, 0f, 0f));
 		Assert.Equal(new Vector3(5f, 0f, 0f), GameObject.Find("temp_audio").transform.position);
@@ -196,6 +201,15 @@ public class AudioWebTests : HostTest
 		Assert.Equal(0f, main.volume);
 		Assert.False(main.isPlaying);
 		Assert.Null(sounds["mainMusic"].audioSource);
+
+		// A loop started again during the fade-out plays on after it.
+		sounds.PlayLooping("mainMusic");
+		sounds.StopLooping("mainMusic", 0.4f);
+		sounds.PlayLooping("mainMusic");
+		AudioSource again = sounds["mainMusic"].audioSource;
+		EngineHost.Run(0.45f);
+		Assert.True(again.isPlaying);
+		Assert.Same(again, sounds["mainMusic"].audioSource);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -240,6 +254,13 @@ public class AudioWebTests : HostTest
 		using ScoreboardServer server = new ScoreboardServer("tester");
 		StartScene(() => { });
 		WBScoring scoring = Scoring(server.site, "username=tester");
+
+		// By default the debug keys do nothing and the panel stays hidden.
+		Press(KeyCode.K);
+		Press(KeyCode.Return);
+		EngineHost.Step();
+		Assert.Empty(EngineHost.drawn);
+		scoring.debug = true;
 
 		Press(KeyCode.K);
 		StepUntil(() => scoring.submitCompleted);

@@ -222,6 +222,12 @@ public class ScreensTests : HostTest
 		AssertRect(new Rect(100, 200, 400, 100), Master2D.RectangleRow("TABLE", 1));
 		// From the first cell's top left to the last cell's bottom right, rows and columns in any order.
 		AssertRect(new Rect(102, 101, 396, 198), Master2D.RectangleStretch("TABLE", 1, 0, 1, 0));
+
+		// The master answers again once its object is deactivated and activated.
+		GameObject master = GameObject.Find("Master2D");
+		master.active = false;
+		master.active = true;
+		AssertRect(new Rect(100, 200, 400, 100), Master2D.RectangleRow("TABLE", 1));
 	}
 
 	[Fact]
@@ -292,6 +298,38 @@ public class ScreensTests : HostTest
 	}
 
 	[Fact]
+	public void AButtonThatGrowsOnHoverDrawsAtItsSizeBeforeTheMouseComesInTheCurrentSkin()
+	{
+		StartScene(() =>
+		{
+			IntroScene.Element("GO", new Rect(100, 100, 200, 50), "Go", null).style = StyleType.button;
+			// The master's skin is gone, which counts as none.
+			GUISkin gone = new GUISkin();
+			GameObject.DestroyImmediate(gone);
+			new GameObject("Master2D").AddComponent<Master2D>().gameSkin = gone;
+			new GameObject("Menu").AddComponent<Gui>().draw = () => Master2D.Button("GO", 1.5f, 0.2f);
+		});
+		EngineHost.Step();
+		AssertRect(new Rect(100, 100, 200, 50), EngineHost.drawn.Find(d => d.text == "Go").rect);
+		Assert.Same(GUI.skin.button, Master2D.Style("GO"));
+	}
+
+	[Fact]
+	public void ADropShadowButtonDrawsWithTheSameBlankTextureEveryFrame()
+	{
+		StartScene(() =>
+		{
+			IntroScene.Element("SHADOW", new Rect(100, 100, 200, 50), null, null);
+			new GameObject("Master2D").AddComponent<Master2D>();
+			new GameObject("Menu").AddComponent<Gui>().draw = () => Master2D.DropShadowButton("SHADOW", new Rect(100, 100, 200, 50), "Go", new GUIStyle(), false);
+		});
+		EngineHost.Step();
+		Texture blank = EngineHost.drawn.Last(d => d.text == "Go").texture;
+		EngineHost.Step();
+		Assert.Same(blank, EngineHost.drawn.Last(d => d.text == "Go").texture);
+	}
+
+	[Fact]
 	public void FadeToGoesOnFromTheCurrentAlphaWhileTimeStandsStill()
 	{
 		StartScene(() => { });
@@ -337,10 +375,16 @@ public class ScreensTests : HostTest
 	[Fact]
 	public void AnUnstreamedMissionShowsTheBarWithItsName()
 	{
+		// The bar's skin without scrollbars outlives a test; here it is made from this test's skin.
+		typeof(Utils).GetField("_empty", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		StartLoading(false);
+		GUIStyle scrollbar = null;
+		new GameObject("Other").AddComponent<Gui>().draw = () => scrollbar = GUI.skin.verticalScrollbar;
 		EngineHost.Run(1f);
 		Assert.Contains("Loading _Mission 9", EngineHost.drawnText);
 		Assert.DoesNotContain("Play", EngineHost.drawnText);
+		// Other GUI keeps the scrollbars of the skin the bar's was made from.
+		Assert.NotSame(GUIStyle.none, scrollbar);
 	}
 
 	[Fact]
@@ -543,5 +587,13 @@ public class ScreensTests : HostTest
 		GUIDraw marker = EngineHost.drawn.Find(d => d.color.Equals(Color.red));
 		float half = 4 * Mathf.Sqrt(2);
 		AssertRect(new Rect(32 - half, 32 - half, 2 * half, 2 * half), marker.rect);
+
+		// A track or road nodes 100 wide and 60 deep map as a square of 115 by 115.
+		to.transform.position = new Vector3(100, 0, 60);
+		minimap.SetMap(from);
+		Assert.Equal(new Vector3(115, 0, 115), minimap.gameBounds.size);
+		new GameObject("Node").AddComponent<RoadNode>().transform.position = new Vector3(100, 0, 60);
+		minimap.SetMap(new GameObject("Node").AddComponent<RoadNode>());
+		Assert.Equal(new Vector3(115, 0, 115), minimap.gameBounds.size);
 	}
 }
