@@ -272,6 +272,8 @@ public class IntroScreen : MonoBehaviour
     void OnGUI()
     {
         RenderStory();
+        RenderControls();
+        RenderProgress();
     }
 
 }
