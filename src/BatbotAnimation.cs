@@ -107,8 +107,9 @@ public class BatbotAnimation : MonoBehaviour {
 	
 	IEnumerator PlayWalkSounds (string animName) {
 		// Only one sound loop runs at a time; a repeated start while one is active returns at
-		// once, and the running loop keeps its original clip name.
+		// once, and the running loop keeps its original clip name and goes on.
 		if(runSoundPlaying) {
+			interruptWalk = false;
 			yield break;
 		}
 	
@@ -158,6 +159,7 @@ public class BatbotAnimation : MonoBehaviour {
 	
 	IEnumerator PlayStrafeSounds (string animName) {
 		if(strafeSoundPlaying) {
+			interruptStrafe = false;
 			yield break;
 		}
 	
@@ -214,10 +216,8 @@ public class BatbotAnimation : MonoBehaviour {
 			anim.CrossFade ("sidestep", props.GetFadeInTime("sidestep"));
 		}
 		else if ((moveMode &  MovementMode.strafing) != 0) {
-			// Flips the sign of the current speed, so the clip plays backwards for right strafes.
-			// Because it multiplies the stored speed, each strafe start toggles it relative to its
-			// last value.
-			anim["strafe_left"].speed = anim["strafe_left"].speed * ((movement.moveDirection & MoveDirection.left) == 0 ? -1.0f : 1.0f);
+			// Signs the speed by the direction, so the clip plays backwards for right strafes.
+			anim["strafe_left"].speed = Mathf.Abs(anim["strafe_left"].speed) * ((movement.moveDirection & MoveDirection.left) == 0 ? -1.0f : 1.0f);
 			anim.CrossFade ("strafe_left", props.GetFadeInTime("strafe_left"));
 			StartCoroutine("PlayStrafeSounds", "strafe_left");
 		}

@@ -736,6 +736,24 @@ public class CombatTests : HostTest
 		EngineHost.Run(0.2f);
 		Assert.Null(Zap());
 
+		// Stopped and off again at once, it keeps its steps; each right strafe plays backwards.
+		anim["run"].wrapMode = anim["strafe_left"].wrapMode = WrapMode.Loop;
+		foreach (KeyCode key in new[] { KeyCode.W, KeyCode.D })
+		{
+			EngineHost.Key(key, true);
+			EngineHost.Run(0.3f);
+			EngineHost.Key(key, false);
+			EngineHost.Step(2);
+			EngineHost.Key(key, true);
+			EngineHost.Run(0.2f);
+			bool stepped = false;
+			for (int i = 0; i < 90; i++, EngineHost.Step()) stepped |= Playing(key == KeyCode.W ? "batbotstep2" : "batbotstep1");
+			Assert.True(stepped, key.ToString());
+			EngineHost.Key(key, false);
+			EngineHost.Run(0.5f);
+		}
+		Assert.Equal(-1f, anim["strafe_left"].speed);
+
 		// Forced to stand, it plays no other clip.
 		player.SendMessage("ForceIdle");
 		EngineHost.Key(KeyCode.W, true);
