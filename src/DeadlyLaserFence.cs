@@ -76,6 +76,8 @@ public class DeadlyLaserFence : LaserFence {
 	public override void OnDeactivate() {
 		StopCoroutine("Run");
 		running = false;
+		firing = false;
+		Hide();
 	}
 	
 	protected IEnumerator Run() {

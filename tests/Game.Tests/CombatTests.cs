@@ -796,6 +796,13 @@ public class CombatTests : HostTest
 		Assert.False(beam.enabled);
 		EngineHost.Run(0.7f);
 		Assert.Equal(health, status.health);
+		// Deactivated while firing, it goes dark and does no more harm.
+		EngineHost.Run(0.2f);
+		deadly.OnDeactivate();
+		health = status.health;
+		EngineHost.Run(0.5f);
+		Assert.False(beam.enabled);
+		Assert.Equal(health, status.health);
 
 		blocking.OnActivate();
 		Assert.True(bar.enabled);
