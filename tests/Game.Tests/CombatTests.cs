@@ -469,6 +469,7 @@ public class CombatTests : HostTest
 	public void AScatterGrenadeBurstsIntoFragmentsThatExplodeOnContact()
 	{
 		GameObject grenade = null;
+		ScatterLauncher launcher = null;
 		Scene(() =>
 		{
 			Floor();
@@ -482,6 +483,9 @@ public class CombatTests : HostTest
 			g.fragmentPrefab = Prefab("Fragment", typeof(Rigidbody), typeof(BoxCollider));
 			((BoxCollider)g.fragmentPrefab.collider).size = Vector3.one * 0.2f;
 			g.fragmentPrefab.AddComponent<ScatterFragment>().explosionPrefab = g.explosionPrefab;
+			launcher = Weapon<ScatterLauncher>("Scatter");
+			launcher.grenadePrefab = grenade;
+			launcher.transform.position = Vector3.up;
 		});
 		GameObject thrown = (GameObject)Object.Instantiate(grenade, new Vector3(0f, 3f, 10f), Quaternion.identity);
 		thrown.rigidbody.velocity = new Vector3(0f, -5f, 0f);
@@ -492,6 +496,9 @@ public class CombatTests : HostTest
 		EngineHost.Run(2f);
 		Assert.Equal(5, Explosions());
 		Assert.Empty(Object.FindObjectsOfType(typeof(ScatterFragment)));
+		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
+		launcher.OnMiss(new Vector3(0f, 1f, 10f));
+		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Grenade(Clone)").rigidbody.velocity), 3);
 		AssertNoErrors();
 	}
 
@@ -500,6 +507,7 @@ public class CombatTests : HostTest
 	{
 		GameObject glueGun = null;
 		AIObject ai = null;
+		GlueGunLauncher launcher = null;
 		Scene(() =>
 		{
 			Floor();
@@ -512,7 +520,7 @@ public class CombatTests : HostTest
 			blob.puddlePrefab.collider.isTrigger = true;
 			((BoxCollider)blob.puddlePrefab.collider).size = Vector3.one * 4f;
 			blob.puddlePrefab.GetComponent<GluePuddle>().stunTime = 1f;
-			GlueGunLauncher launcher = Weapon<GlueGunLauncher>("Glue");
+			launcher = Weapon<GlueGunLauncher>("Glue");
 			launcher.blobPrefab = blob.gameObject;
 			launcher.transform.position = Vector3.up;
 			glueGun = Prefab("GlueGun", typeof(GlueGun));
@@ -529,6 +537,9 @@ public class CombatTests : HostTest
 		Assert.Equal(AIState.disabled, ai.state);
 		EngineHost.Run(1f);
 		Assert.Equal(AIState.asleep, ai.state);
+		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
+		launcher.OnMiss(new Vector3(0f, 1f, 10f));
+		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Blob(Clone)").rigidbody.velocity), 3);
 		AssertNoErrors();
 	}
 
