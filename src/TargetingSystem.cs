@@ -234,8 +234,8 @@ public class TargetingSystem : MonoBehaviour
 					float projected = (weaponLocation.position - delta).magnitude;
 					float distance = screenSpaceDist.magnitude;
 					
-					// Don't target on stuff too far away or outside cone
-					if(projected < maxDistance && distance < projected * coneAngle)
+					// Don't target on stuff too far away, outside cone or behind the camera
+					if(projected < maxDistance && distance < projected * coneAngle && Vector3.Dot(delta - pos, ray.direction) > 0)
 					{
 						selection.Add(o);
 						if(distance < minMagnitude)

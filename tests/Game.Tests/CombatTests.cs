@@ -268,6 +268,23 @@ public class CombatTests : HostTest
 	}
 
 	[Fact]
+	public void TheSightsTakeTheEnemyNearestTheCrosshairInFrontOfTheCamera()
+	{
+		CharacterStatus ahead = null;
+		Scene(() =>
+		{
+			player.GetComponent<TargetingSystem>().fieldOfView = 30f;
+			ahead = Target(new Vector3(3f, 2f, 10f));
+			// Behind the camera, nearer its axis.
+			Target(new Vector3(0.5f, 2f, -8f));
+		});
+		player.SendMessage("StartMoving");
+		EngineHost.Step(2);
+		Assert.Same(ahead.gameObject, player.GetComponent<TargetingSystem>().closest);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void NumberKeysAndTheScrollWheelSwitchWeapons()
 	{
 		Sword first = null, second = null;
