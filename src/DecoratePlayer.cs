@@ -58,6 +58,7 @@ public class DecoratePlayer : MonoBehaviour
             r.enabled = false;
 
 
+        ragdoll.SetActiveRecursively(true);
         ragdoll.transform.position = from.transform.position;
         ragdoll.transform.rotation = from.transform.rotation;
 
@@ -87,8 +88,8 @@ public class DecoratePlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Only deactivates the ragdoll. It is never rebuilt, so the next DoRag call reuses this same
-    /// object.
+    /// Only deactivates the ragdoll. It is never rebuilt, so the next DoRag call reactivates and
+    /// reuses this same object.
     /// </summary>
     public void DestroyRagdoll()
     {

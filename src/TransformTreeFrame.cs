@@ -76,8 +76,8 @@ public class TransformTreeFrame
 			{
 				// Velocity comes from the finite difference between frames. For example, 0.5 units
 				// over a dT of 0.1 s with modifier 1 gives 5 units/s. Frames taken at the same
-				// Time.time give a dT of zero.
-				rb.velocity = modifier * (ttNode.position - prev_ttNode.position) / dT;
+				// Time.time give a dT of zero and no velocity.
+				rb.velocity = dT > 0 ? modifier * (ttNode.position - prev_ttNode.position) / dT : Vector3.zero;
 				UnityEngine.Debug.DrawLine(ttNode.position,prev_ttNode.position,UnityEngine.Color.red);
 			}
 			

@@ -906,6 +906,8 @@ public class CombatTests : HostTest
 			decorate.ragdollPrefab = ragdoll;
 			circle = GameObject.FindWithTag("MainCamera").AddComponent<CameraCircle>();
 		});
+		// Put away after an earlier death, it comes back for this one.
+		DecoratePlayer.instance.DestroyRagdoll();
 		status.Damage(1000f);
 		Assert.True(bot.GetComponentInChildren<Animation>()["Death"].enabled);
 		EngineHost.Run(0.7f);
@@ -922,12 +924,16 @@ public class CombatTests : HostTest
 		}
 		Assert.Equal(player.transform.Find("L_Foot Helper").position, foot.position);
 		Assert.Equal(6f, foot.rigidbody.velocity.z, 2);
+		Assert.True(DecoratePlayer.ragdollObject.active);
 		Assert.All(player.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
 		EngineHost.Step();
 		Assert.Same(DecoratePlayer.ragdollObject.transform.Find("ZapLocation"), zap.target);
 		Vector3 view = Vector3.zero, forward = Vector3.forward;
 		circle.GetPositionAndLookVector(ref view, ref forward);
 		Assert.Equal(foot.position, view);
+		// Two poses of one moment carry no motion.
+		TransformTreeFrame.ApplyTransformTreesToTransform(new TransformTreeFrame(player.transform), new TransformTreeFrame(player.transform), DecoratePlayer.ragdollObject.transform, 1f);
+		Assert.Equal(Vector3.zero, foot.rigidbody.velocity);
 		AssertNoErrors();
 	}
 
