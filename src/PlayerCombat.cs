@@ -123,9 +123,9 @@ public class PlayerCombat : MonoBehaviour, CombatScript{
 		actionMode 		= CombatMode.idle;
 		yield return new WaitForSeconds( glue.delay );
 		firingGlue		= false;
-		// Normal fire resumes only if the button is still held, the cursor is locked and no
-		// cooldown blocks it.
-		if( buttonDown && Screen.lockCursor && canFire ){
+		// Normal fire resumes only if the button is still held, the cursor is locked, fire has not
+		// resumed already and no cooldown blocks it.
+		if( buttonDown && Screen.lockCursor && !shooting && canFire ){
 			currentWeapon.OnStartFire();
 			StartCoroutine("Shoot");
 		}		

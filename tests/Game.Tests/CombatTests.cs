@@ -528,6 +528,7 @@ public class CombatTests : HostTest
 		Scene(() =>
 		{
 			Floor();
+			Gun();
 			GlueBlob blob = Prefab("Blob", typeof(Rigidbody), typeof(BoxCollider)).AddComponent<GlueBlob>();
 			((BoxCollider)blob.collider).size = Vector3.one * 0.2f;
 			blob.explosionPrefab = Blast(1f);
@@ -557,6 +558,17 @@ public class CombatTests : HostTest
 		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
 		launcher.OnMiss(new Vector3(0f, 1f, 10f));
 		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Blob(Clone)").rigidbody.velocity), 3);
+
+		// Fire pressed during a glue shot's delay goes on at the gun's own rate after it.
+		launcher.delay = 0.2f;
+		player.SendMessage("StartMoving");
+		player.GetComponent<Inventory>().Pickup(glueGun, "GlueGun");
+		Press("UseItem");
+		Hold(true);
+		EngineHost.Run(0.5f);
+		float shots = combat.shotsFired;
+		EngineHost.Run(1f);
+		Assert.Equal(10f, combat.shotsFired - shots);
 		AssertNoErrors();
 	}
 
