@@ -113,9 +113,10 @@ public class RagdollControl : MonoBehaviour
 			
 			if (!zap) yield break;
 			
-			// Only runs the fade-out when zapFade is above 0.1, and it stops once zapFade reaches
-			// 0.1; zapFade is a field, so it stays reduced across later calls.
-			if (zapFade > 0.1)
+			// Only runs the fade-out when zapFade is above 0.1, and it stops once its own count of
+			// zapFade reaches 0.1, so every renderer and every later call fades alike.
+			float	fade	= zapFade;
+			if (fade > 0.1)
 			{
 				newCol	= origCol;
 				newCol.a	= 0;
@@ -123,13 +124,13 @@ public class RagdollControl : MonoBehaviour
 				while (true)
 				{
 					// With zapFade 0.3 and fadeOutTime 0.4 the lerp is 0.75; the factor shrinks
-					// toward the transparent colour as zapFade counts down.
-					float	lerp	= zapFade / fadeOutTime;
+					// toward the transparent colour as the count goes down.
+					float	lerp	= fade / fadeOutTime;
 					zap.SetColor("_Alpha", Color.Lerp(origCol, newCol, lerp));
 					
-					zapFade -= Time.deltaTime;
+					fade -= Time.deltaTime;
 					
-					if (zapFade <= 0.1)	break;
+					if (fade <= 0.1)	break;
 					
 					yield return null;
 				}
