@@ -268,6 +268,23 @@ public class CombatTests : HostTest
 	}
 
 	[Fact]
+	public void TheSightsTakeTheEnemyNearestTheCrosshairInFrontOfTheCamera()
+	{
+		CharacterStatus ahead = null;
+		Scene(() =>
+		{
+			player.GetComponent<TargetingSystem>().fieldOfView = 30f;
+			ahead = Target(new Vector3(3f, 2f, 10f));
+			// Behind the camera, nearer its axis.
+			Target(new Vector3(0.5f, 2f, -8f));
+		});
+		player.SendMessage("StartMoving");
+		EngineHost.Step(2);
+		Assert.Same(ahead.gameObject, player.GetComponent<TargetingSystem>().closest);
+		AssertNoErrors();
+	}
+
+	[Fact]
 	public void NumberKeysAndTheScrollWheelSwitchWeapons()
 	{
 		Sword first = null, second = null;
@@ -469,6 +486,7 @@ public class CombatTests : HostTest
 	public void AScatterGrenadeBurstsIntoFragmentsThatExplodeOnContact()
 	{
 		GameObject grenade = null;
+		ScatterLauncher launcher = null;
 		Scene(() =>
 		{
 			Floor();
@@ -482,6 +500,9 @@ public class CombatTests : HostTest
 			g.fragmentPrefab = Prefab("Fragment", typeof(Rigidbody), typeof(BoxCollider));
 			((BoxCollider)g.fragmentPrefab.collider).size = Vector3.one * 0.2f;
 			g.fragmentPrefab.AddComponent<ScatterFragment>().explosionPrefab = g.explosionPrefab;
+			launcher = Weapon<ScatterLauncher>("Scatter");
+			launcher.grenadePrefab = grenade;
+			launcher.transform.position = Vector3.up;
 		});
 		GameObject thrown = (GameObject)Object.Instantiate(grenade, new Vector3(0f, 3f, 10f), Quaternion.identity);
 		thrown.rigidbody.velocity = new Vector3(0f, -5f, 0f);
@@ -492,6 +513,9 @@ public class CombatTests : HostTest
 		EngineHost.Run(2f);
 		Assert.Equal(5, Explosions());
 		Assert.Empty(Object.FindObjectsOfType(typeof(ScatterFragment)));
+		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
+		launcher.OnMiss(new Vector3(0f, 1f, 10f));
+		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Grenade(Clone)").rigidbody.velocity), 3);
 		AssertNoErrors();
 	}
 
@@ -500,9 +524,11 @@ public class CombatTests : HostTest
 	{
 		GameObject glueGun = null;
 		AIObject ai = null;
+		GlueGunLauncher launcher = null;
 		Scene(() =>
 		{
 			Floor();
+			Gun();
 			GlueBlob blob = Prefab("Blob", typeof(Rigidbody), typeof(BoxCollider)).AddComponent<GlueBlob>();
 			((BoxCollider)blob.collider).size = Vector3.one * 0.2f;
 			blob.explosionPrefab = Blast(1f);
@@ -512,7 +538,7 @@ public class CombatTests : HostTest
 			blob.puddlePrefab.collider.isTrigger = true;
 			((BoxCollider)blob.puddlePrefab.collider).size = Vector3.one * 4f;
 			blob.puddlePrefab.GetComponent<GluePuddle>().stunTime = 1f;
-			GlueGunLauncher launcher = Weapon<GlueGunLauncher>("Glue");
+			launcher = Weapon<GlueGunLauncher>("Glue");
 			launcher.blobPrefab = blob.gameObject;
 			launcher.transform.position = Vector3.up;
 			glueGun = Prefab("GlueGun", typeof(GlueGun));
@@ -529,6 +555,20 @@ public class CombatTests : HostTest
 		Assert.Equal(AIState.disabled, ai.state);
 		EngineHost.Run(1f);
 		Assert.Equal(AIState.asleep, ai.state);
+		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
+		launcher.OnMiss(new Vector3(0f, 1f, 10f));
+		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Blob(Clone)").rigidbody.velocity), 3);
+
+		// Fire pressed during a glue shot's delay goes on at the gun's own rate after it.
+		launcher.delay = 0.2f;
+		player.SendMessage("StartMoving");
+		player.GetComponent<Inventory>().Pickup(glueGun, "GlueGun");
+		Press("UseItem");
+		Hold(true);
+		EngineHost.Run(0.5f);
+		float shots = combat.shotsFired;
+		EngineHost.Run(1f);
+		Assert.Equal(10f, combat.shotsFired - shots);
 		AssertNoErrors();
 	}
 
@@ -736,6 +776,24 @@ public class CombatTests : HostTest
 		EngineHost.Run(0.2f);
 		Assert.Null(Zap());
 
+		// Stopped and off again at once, it keeps its steps; each right strafe plays backwards.
+		anim["run"].wrapMode = anim["strafe_left"].wrapMode = WrapMode.Loop;
+		foreach (KeyCode key in new[] { KeyCode.W, KeyCode.D })
+		{
+			EngineHost.Key(key, true);
+			EngineHost.Run(0.3f);
+			EngineHost.Key(key, false);
+			EngineHost.Step(2);
+			EngineHost.Key(key, true);
+			EngineHost.Run(0.2f);
+			bool stepped = false;
+			for (int i = 0; i < 90; i++, EngineHost.Step()) stepped |= Playing(key == KeyCode.W ? "batbotstep2" : "batbotstep1");
+			Assert.True(stepped, key.ToString());
+			EngineHost.Key(key, false);
+			EngineHost.Run(0.5f);
+		}
+		Assert.Equal(-1f, anim["strafe_left"].speed);
+
 		// Forced to stand, it plays no other clip.
 		player.SendMessage("ForceIdle");
 		EngineHost.Key(KeyCode.W, true);
@@ -777,6 +835,13 @@ public class CombatTests : HostTest
 		float health = status.health;
 		Assert.False(beam.enabled);
 		EngineHost.Run(0.7f);
+		Assert.Equal(health, status.health);
+		// Deactivated while firing, it goes dark and does no more harm.
+		EngineHost.Run(0.2f);
+		deadly.OnDeactivate();
+		health = status.health;
+		EngineHost.Run(0.5f);
+		Assert.False(beam.enabled);
 		Assert.Equal(health, status.health);
 
 		blocking.OnActivate();
@@ -853,6 +918,8 @@ public class CombatTests : HostTest
 			decorate.ragdollPrefab = ragdoll;
 			circle = GameObject.FindWithTag("MainCamera").AddComponent<CameraCircle>();
 		});
+		// Put away after an earlier death, it comes back for this one.
+		DecoratePlayer.instance.DestroyRagdoll();
 		status.Damage(1000f);
 		Assert.True(bot.GetComponentInChildren<Animation>()["Death"].enabled);
 		EngineHost.Run(0.7f);
@@ -869,12 +936,16 @@ public class CombatTests : HostTest
 		}
 		Assert.Equal(player.transform.Find("L_Foot Helper").position, foot.position);
 		Assert.Equal(6f, foot.rigidbody.velocity.z, 2);
+		Assert.True(DecoratePlayer.ragdollObject.active);
 		Assert.All(player.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
 		EngineHost.Step();
 		Assert.Same(DecoratePlayer.ragdollObject.transform.Find("ZapLocation"), zap.target);
 		Vector3 view = Vector3.zero, forward = Vector3.forward;
 		circle.GetPositionAndLookVector(ref view, ref forward);
 		Assert.Equal(foot.position, view);
+		// Two poses of one moment carry no motion.
+		TransformTreeFrame.ApplyTransformTreesToTransform(new TransformTreeFrame(player.transform), new TransformTreeFrame(player.transform), DecoratePlayer.ragdollObject.transform, 1f);
+		Assert.Equal(Vector3.zero, foot.rigidbody.velocity);
 		AssertNoErrors();
 	}
 
