@@ -41,16 +41,16 @@ public class AIGroddLeash : MonoBehaviour, AIStateScript {
 		reachable = false;
 		ai.navigation.FocusOff();
 
-		// Looks for a random point at least patrolRange from the target. The radius shrinks 3% per
-		// frame, so after 10 misses it is about 0.74 of patrolRange. This only ends once a point
-		// is both far enough and accepted by Relocate.
+		// Looks for a random point round this object at least patrolRange from the target. The
+		// radius grows 3% per frame, so after 10 misses it is about 1.34 of patrolRange and a point
+		// far enough is found even when the target stands close. This only ends once a point is
+		// both far enough and accepted by Relocate.
 		while (!reachable) {
 			Vector2 p   = Random.insideUnitCircle * patrolRange * mod;
-			// Distances are measured on the XZ plane.
-			Vector2 op  = new Vector2(ai.targetNavigator.connectedGameObject.transform.position.x, ai.targetNavigator.connectedGameObject.transform.position.z);
-			// The sample p is relative to this object, but op is the target's world position.
+			// Distances are measured on the XZ plane; the sample p and op are both relative to this object.
+			Vector2 op  = new Vector2(ai.targetNavigator.connectedGameObject.transform.position.x - transform.position.x, ai.targetNavigator.connectedGameObject.transform.position.z - transform.position.z);
 			reachable = (Vector2.Distance(op, p) > patrolRange) ? SimpleWaypoint.Relocate(patrol, transform.position + new Vector3(p.x, 0, p.y)) : false;
-			mod = Mathf.Clamp01(mod*0.97f);
+			mod = mod*1.03f;
 
 			yield return null;
 		}

@@ -377,7 +377,10 @@ public class EnemyAITests : HostTest
 
 		battle.SetGroddState(AIState.leash);
 		Assert.True(Until(() => ai.GetComponent<AIGroddLeash>().Completed));
-		Assert.True(Vector3.Distance(ai.transform.position, GameObject.Find("GroddPatrolPoint").transform.position) < 2);
+		Vector3 patrol = GameObject.Find("GroddPatrolPoint").transform.position;
+		Assert.True(Vector3.Distance(ai.transform.position, patrol) < 2);
+		// It ran to a point at least its patrolRange of 20 from the player.
+		Assert.True(Vector3.Distance(patrol.FlattenY(), player.transform.position.FlattenY()) > 20);
 
 		Renderer body = ai.renderers[0];
 		battle.SetGroddState(AIState.dead);
