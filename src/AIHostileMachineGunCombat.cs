@@ -81,11 +81,11 @@ public class AIHostileMachineGunCombat : MonoBehaviour, AIStateScript {
             while (ai.realTargetEyes.isActive == false) yield return null;
             while (Vector3.Distance(transform.position.FlattenY(), ai.currentTarget.transform.position.FlattenY()) > shootFromRange) yield return null;
             for (int i = 0; i < shotsPerSalvo; i++) {
-                ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
+                if (ai.anim != null) ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
                 Shoot();
                 // With the defaults a salvo lasts 5 × 0.1 s, followed by a 3 s reload.
                 yield return new WaitForSeconds(salvoIntervalTime);
-                ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
+                if (ai.anim != null) ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
             }
             yield return new WaitForSeconds(reloadTime);
         }

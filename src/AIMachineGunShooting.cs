@@ -125,12 +125,12 @@ public class AIMachineGunShooting : AICombat
 			}
 			
 			for(int i = 0; i < shotsPerSalvo; i++) {
-                ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
+                if(ai.anim != null) ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
 				Shoot();
 				yield return new WaitForSeconds(salvoIntervalTime);
 				// Each shot blends the attack animation out after salvoIntervalTime; with 5 shots
 				// at 0.1 s a salvo lasts about 0.5 s.
-				ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
+				if(ai.anim != null) ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
 			}
 		}
 	}

@@ -280,12 +280,15 @@ public class EnemyAITests : HostTest
 	}
 
 	[Theory]
-	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement))]
-	[InlineData(typeof(AIHostileMachineGunCombat), null)]
-	public void MachineGunnersFireSalvosAndAimAtTheFakeEyesOfAnInvisiblePlayer(Type gun, Type movement)
+	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement), true)]
+	[InlineData(typeof(AIHostileMachineGunCombat), null, true)]
+	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement), false)]
+	[InlineData(typeof(AIHostileMachineGunCombat), null, false)]
+	public void MachineGunnersFireSalvosAndAimAtTheFakeEyesOfAnInvisiblePlayer(Type gun, Type movement, bool animated)
 	{
 		AIObject ai = World(new Vector3(40, 0, 40), new Vector3(40, 0, 20), AIState.idle, e =>
 		{
+			if (!animated) Object.DestroyImmediate(e.GetComponent<Animation>());
 			dynamic shooter = e.GetComponent(gun);
 			shooter.shotQuad = trail;
 			shooter.reloadTime = 0.5f;
