@@ -79,9 +79,10 @@ public class AIHostileSniperCombat : AICombat
 	
 	void OnCover()
 	{
-		// Started by name without an argument while Snipe takes a Navigator, so this start differs
-		// from the one in StartFighting.
-		StartCoroutine("Snipe");
+		// Started by name with the target, as in StartFighting, after stopping any running Snipe
+		// so only one shooting loop runs.
+		StopCoroutine("Snipe");
+		StartCoroutine("Snipe", ai.targetNavigator);
 	}
 	
 	void OnLeaveCover()

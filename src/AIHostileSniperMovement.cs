@@ -238,6 +238,7 @@ public class AIHostileSniperMovement : MonoBehaviour, AIStateScript
 	
 	public void Exit()
 	{
+		ai.combat.StopFighting();
 		StopAllCoroutines();
 	}
 

@@ -352,6 +352,15 @@ public class EnemyAITests : HostTest
 		Assert.True(Vector3.Distance(ai.transform.position, good.position) < 2);
 		EngineHost.Run(0.5f);
 		Assert.Equal(1, ai.GetComponent<CapsuleCollider>().height);
+
+		// Taking cover restarts its one shooting loop: one shot in the next 4.5 s. Out of the
+		// hostile state it shoots no more.
+		ai.SendMessage("OnCover");
+		EngineHost.Run(4.5f);
+		Assert.Equal(70, Health.health);
+		ai.AttemptStateSwitch(AIState.asleep);
+		EngineHost.Run(5f);
+		Assert.Equal(70, Health.health);
 		Assert.Empty(EngineHost.errors);
 	}
 
