@@ -83,11 +83,9 @@ public class NavigationSystem : MonoBehaviour {
 			yield return null;
 		}
 		// Activation changes half a second after the fade settles, so a fade to 0 deactivates the
-		// object.
-		Timer t = new Timer(this);
-		t.Start(0.5f, () => {
-			gameObject.SetActive(targetAlpha > 0);
-		});
+		// object; a later fade, stopping this one by name, cancels a pending change.
+		yield return new WaitForSeconds(0.5f);
+		gameObject.SetActive(targetAlpha > 0);
 	}
 	
 	public void Register(NavigationWaypoint wp) {

@@ -633,6 +633,13 @@ public class EnemyAITests : HostTest
 		EngineHost.Run(2f);
 		Assert.True(needle.material.color.a > 0.9f);
 		Assert.True(Vector3.Distance(needle.transform.forward, new Vector3(-0.8f, 0, 0.6f)) < 0.01f);
+
+		// Shown again within half a second of a hide settling, the compass stays.
+		compass.HideCurrentWaypoint();
+		EngineHost.Run(0.7f);
+		compass.ShowCurrentWaypoint();
+		EngineHost.Run(1.5f);
+		Assert.True(compass.gameObject.activeInHierarchy);
 		Assert.Empty(EngineHost.errors);
 	}
 
