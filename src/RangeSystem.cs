@@ -14,8 +14,10 @@ public class RangeSystem : MonoBehaviour {
 		instance = this;
 	}
 
-	private void Start () {
-		StartCoroutine(UpdateRange());
+	// The loop starts again each time the system is enabled; deactivating its object ends it.
+	private void OnEnable () {
+		StopCoroutine("UpdateRange");
+		StartCoroutine("UpdateRange");
 	}
 	
 	public void SubscribeSleeper(RangeEntity s) {
@@ -36,6 +38,10 @@ public class RangeSystem : MonoBehaviour {
 	
 	public void UnsbscribeActivator(RangeEntity a) {
 		activators.Remove(a);
+		// Sleepers it was in range of see it leave, so a later subscription enters their range again.
+		foreach(RangeEntity s in sleepers) {
+			if(lookup[s].Remove(a)) s.OnExitRange(a);
+		}
 	}
 	
 	private void UpdateDistance(RangeEntity sleeper) {

@@ -41,11 +41,14 @@ public class VisibilitySystem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Starts the processing loop immediately.
+	/// Installs the global instance and starts the processing loop, again each time the system is
+	/// enabled; deactivating its object ends the loop.
 	/// </summary>
-	void Start () 
+	void OnEnable () 
 	{
-		StartCoroutine(UpdateVisibility());
+		instance = this;
+		StopCoroutine("UpdateVisibility");
+		StartCoroutine("UpdateVisibility");
 	}
 	
 	/// <summary>
@@ -79,10 +82,14 @@ public class VisibilitySystem : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Public API method for the termination of prey, which removes it from the table.
+	/// Public API method for the termination of prey, which removes it from the tables; watchers
+	/// that saw it see it leave.
 	/// </summary>
 	public void UnsubscribePrey(Eyes e){
 		prey.Remove(e);
+		foreach(Eyes w in watchers){
+			if(lookup[w].Remove(e)) w.OnExitView(e);
+		}
 	}
 	
 	/// <summary>

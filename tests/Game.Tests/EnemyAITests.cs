@@ -244,6 +244,10 @@ public class EnemyAITests : HostTest
 		AIObject ai = World(new Vector3(40, 0, 5), new Vector3(40, 0, 70), AIState.asleep, e => e.sleepRange = 20, typeof(Probe));
 		EngineHost.Step(3);
 		Assert.False(ai.renderers[0].enabled);
+		// The sight and range systems run on after their object is switched off and on.
+		GameObject systems = GameObject.Find("Systems");
+		systems.SetActive(false);
+		systems.SetActive(true);
 		Put(new Vector3(40, 0, 55));
 		Assert.Equal(AIState.idle, ai.state);
 		Assert.True(ai.renderers[0].enabled);
@@ -257,6 +261,14 @@ public class EnemyAITests : HostTest
 		Put(new Vector3(40, 0, 78));
 		Assert.Equal(AIState.hostile, ai.state);
 		Assert.Equal(new[] { "enter hostile" }, log);
+
+		// Unsubscribed, the player leaves the enemy's range; subscribed again, it comes back in.
+		RangeEntity range = player.GetComponent<PlayerEyesAndRange>();
+		RangeSystem.instance.UnsbscribeActivator(range);
+		Assert.Equal(AIState.asleep, ai.state);
+		RangeSystem.instance.SubscribeActivator(range);
+		EngineHost.Run(0.1f);
+		Assert.NotEqual(AIState.asleep, ai.state);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -788,6 +800,14 @@ public class EnemyAITests : HostTest
 			Put(unseen, 0.3f);
 		Assert.Equal(AIState.idle, ai.state);
 		wall.enabled = false;
+		EngineHost.Run(0.3f);
+		Assert.Equal(AIState.hostile, ai.state);
+
+		// A prey unsubscribed leaves the sight of the idle enemy; subscribed again, it is seen anew.
+		ai.AttemptStateSwitch(AIState.idle);
+		Eyes eyes = player.GetComponent<PlayerEyesAndRange>();
+		VisibilitySystem.instance.UnsubscribePrey(eyes);
+		VisibilitySystem.instance.SubscribePrey(eyes);
 		EngineHost.Run(0.3f);
 		Assert.Equal(AIState.hostile, ai.state);
 		Assert.Empty(EngineHost.errors);
