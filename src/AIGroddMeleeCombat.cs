@@ -28,12 +28,12 @@ public class AIGroddMeleeCombat : AICombat {
 	}
 	
 	public override Coroutine StartFighting(Navigator target) 	{
-		// Only one Hitting coroutine may run; a second call while swinging returns null instead of
-		// adding colliders twice.
+		// Only one Hitting coroutine may run; a second call while swinging clears a pending stop and
+		// returns null instead of adding colliders twice.
+		interrupt = false;
 		if(hitting) {
 			return null;
 		}
-		interrupt = false;
 		ai.navigation.FocusOn(ai.currentTarget);
 		return this.StartCoroutine(Hitting());
 	}
@@ -125,5 +125,7 @@ public class AIGroddMeleeCombat : AICombat {
 		// it may still be null.
 		yield return Utils.FadeOutAnimation(ai.anim,attackName,ai.props.GetFadeInTime(attackName));
 		hitting = false;
+		// A StartFighting during the fade-out cleared interrupt; its fight starts now.
+		if(!interrupt) StartFighting(null);
 	}
 };

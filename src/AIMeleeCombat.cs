@@ -23,15 +23,16 @@ public class AIMeleeCombat : AICombat
 
 	bool interrupt = false;
 	/// <summary>
-	/// A second call while the loop runs returns null and leaves the running swing in place;
-	/// StopFighting only sets a flag, so the current swing finishes first.
+	/// A second call while the loop runs clears a pending stop, returns null and leaves the running
+	/// loop in place; StopFighting sets a flag and fades the swing out, and the loop ends once the
+	/// swing has stopped.
 	/// </summary>
 	public override Coroutine StartFighting(Navigator target)
 	{
+		interrupt = false;
 		if(hitting)
 			return null;
 		
-		interrupt = false;
 		ai.navigation.FocusOn(ai.currentTarget);			
 
 		return StartCoroutine("Hitting");

@@ -319,15 +319,16 @@ public static class Utils
 
     // Coroutine used to wait for an animation to end
 	static IEnumerator WaitForAnim(AnimationState ans){
-		// Ends when the state reaches its end or the state is gone.
-		while(ans && Mathf.Abs (ans.normalizedTime) < 1)
+		// Ends when the state reaches its end, is stopped (e.g. faded out) or is gone.
+		while(ans && ans.enabled && Mathf.Abs (ans.normalizedTime) < 1)
 			yield return null;
 	}
 	
 	// Coroutine used to wait for an animation to end
 	static IEnumerator WaitForAnimUntilTime(AnimationState ans, float normalizedTime){
 		normalizedTime = Mathf.Clamp01 (normalizedTime);
-		while(ans && Mathf.Abs (ans.normalizedTime) < normalizedTime)
+		// Ends at that time, or when the state is stopped (e.g. faded out) or gone.
+		while(ans && ans.enabled && Mathf.Abs (ans.normalizedTime) < normalizedTime)
 			yield return null;
 	}
 	

@@ -288,6 +288,12 @@ public class EnemyAITests : HostTest
 		Assert.Equal(97, Health.health);
 		Assert.NotNull(melee.weapon.GetComponent<CapsuleCollider>());
 		Assert.True(melee.animation.IsPlaying("attack"));
+
+		// Stopped and started again mid-swing, it swings on.
+		melee.StopFighting();
+		melee.StartFighting(null);
+		EngineHost.Run(3f);
+		Assert.True(Health.health < 97);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -398,6 +404,16 @@ public class EnemyAITests : HostTest
 		Assert.True(Until(() => hands[0].GetComponent<CapsuleCollider>() != null));
 		Assert.All(hands, h => Assert.Equal("MeleeGrodd", h.tag));
 		Assert.Contains(new[] { "attack1", "attack2", "attack3" }, ai.anim.IsPlaying);
+
+		// Stopped and started again mid-swing, or as its swing fades out, it fights on.
+		ai.combat.StopFighting();
+		ai.combat.StartFighting(null);
+		EngineHost.Run(2f);
+		Assert.NotNull(hands[0].GetComponent<CapsuleCollider>());
+		ai.combat.StopFighting();
+		Assert.True(Until(() => hands[0].GetComponent<CapsuleCollider>() == null));
+		ai.combat.StartFighting(null);
+		Assert.True(Until(() => hands[0].GetComponent<CapsuleCollider>() != null));
 
 		battle.SetGroddState(AIState.leash);
 		Assert.True(Until(() => ai.GetComponent<AIGroddLeash>().Completed));
