@@ -109,9 +109,10 @@ public class AIObject : RangeBase, Targeter {
 	
 	protected static bool forceLeashed = false;
 	public static void ForceAllLeashed(bool leash) {
-		// The flag is set only after the loop so the switches inside are not blocked by the new
-		// value.
+		// The flag is set before the loop: set, it still lets the switches to leash through, and
+		// cleared, it no longer blocks the switches back to idle.
 		if (leash == forceLeashed) return;
+		forceLeashed = leash;
 		
 		AIObject[] b = (AIObject[])FindObjectsOfType(typeof(AIObject));
 		foreach (AIObject bo in b) {
@@ -119,8 +120,6 @@ public class AIObject : RangeBase, Targeter {
 			if (leash) bo.AttemptStateSwitch(AIState.leash);
 			else bo.AttemptStateSwitch(AIState.idle);
 		}
-		
-		forceLeashed = leash;
 	}
 
 	private bool dead = false;

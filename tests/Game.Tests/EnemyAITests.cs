@@ -784,6 +784,10 @@ public class EnemyAITests : HostTest
 		ai.AttemptStateSwitch(AIState.leash);
 		ai.AttemptStateSwitch(AIState.hostile);
 		Assert.Equal(new[] { "enter idle", "exit idle", "enter hostile" }, log);
+		// Released from a forced leash, the enemies go idle.
+		AIObject.ForceAllLeashed(true);
+		AIObject.ForceAllLeashed(false);
+		Assert.Equal(AIState.idle, ai.state);
 
 		// Every sighting of a player off the mesh is polled until the player can be reached.
 		for (int i = 0; i < 2; i++)
