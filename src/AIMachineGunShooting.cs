@@ -98,13 +98,13 @@ public class AIMachineGunShooting : AICombat
         fakeEyesRunning = true;
         ai.SwitchToFakeEyes();
         // Fake eyes stay in use until the real target eyes become active again, then focus is
-        // restored.
+        // restored if the unit still fights.
         while(!ai.realTargetEyes.isActive){
             yield return null;
         }
         ai.ReleaseFakeEyes();
         fakeEyesRunning = false;
-        ai.navigation.FocusOn();
+        if(hitting) ai.navigation.FocusOn();
     }
 	
 	IEnumerator Hitting()

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -322,6 +323,13 @@ public class EnemyAITests : HostTest
 		eyes.SetFakeEyes();
 		Assert.True(Until(() => ai.currentTarget.name == "AimTarget"));
 		Assert.NotNull(ai.currentTarget.GetComponent<FakeEyes>());
+
+		// Once fighting has stopped, the player's return to sight leaves the navigation unfocused.
+		if (ai.combat == null) return;
+		ai.combat.StopFighting();
+		eyes.isActive = true;
+		EngineHost.Run(0.2f);
+		Assert.Null(typeof(AINavigation).GetField("focus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai.navigation));
 		Assert.Empty(EngineHost.errors);
 	}
 
