@@ -55,8 +55,8 @@ public class AIHostileLaserCombat : AICombat {
                     aim.GetPerfectAim(out preciseGunpoint, out preciseAim);
                     // Eases the beam toward the perfect aim, so a larger aimSpeed tracks faster.
                     // With aimSpeed 3 at 60 fps it covers 5% of the gap per frame. The hit test
-                    // then overwrites hitpoint, so the eased value is only used as a fallback
-                    // start.
+                    // casts toward the eased point and replaces hitpoint with where that lands,
+                    // which the next frame eases on from.
                     hitpoint = Vector3.Lerp(hitpoint, preciseAim, Time.deltaTime*aimSpeed);
                     if (aim.AimHitTest(preciseGunpoint, ref hitpoint, out col)) {
                         var hit = col.transform.GetComponentInParents<CharacterStatus>();
