@@ -117,6 +117,8 @@ public class AIObject : RangeBase, Targeter {
 		AIObject[] b = (AIObject[])FindObjectsOfType(typeof(AIObject));
 		foreach (AIObject bo in b) {
 			bo.StopAllCoroutines();
+			// A stopped BackToHostile poll must not keep later ones from starting.
+			bo.checkingHostile = false;
 			if (leash) bo.AttemptStateSwitch(AIState.leash);
 			else bo.AttemptStateSwitch(AIState.idle);
 		}

@@ -792,7 +792,11 @@ public class EnemyAITests : HostTest
 		ai.AttemptStateSwitch(AIState.leash);
 		ai.AttemptStateSwitch(AIState.hostile);
 		Assert.Equal(new[] { "enter idle", "exit idle", "enter hostile" }, log);
-		// Released from a forced leash, the enemies go idle.
+		// A fighting enemy whose poll of a sighting has not yet seen the switch, released from a
+		// forced leash, goes idle and polls the next sighting (below).
+		ai.AttemptStateSwitch(AIState.idle);
+		ai.OnTargetAcquired(player.GetComponent<PlayerEyesAndRange>());
+		ai.AttemptStateSwitch(AIState.hostile);
 		AIObject.ForceAllLeashed(true);
 		AIObject.ForceAllLeashed(false);
 		Assert.Equal(AIState.idle, ai.state);
