@@ -98,13 +98,13 @@ public class AIMachineGunShooting : AICombat
         fakeEyesRunning = true;
         ai.SwitchToFakeEyes();
         // Fake eyes stay in use until the real target eyes become active again, then focus is
-        // restored.
+        // restored if the unit still fights.
         while(!ai.realTargetEyes.isActive){
             yield return null;
         }
         ai.ReleaseFakeEyes();
         fakeEyesRunning = false;
-        ai.navigation.FocusOn();
+        if(hitting) ai.navigation.FocusOn();
     }
 	
 	IEnumerator Hitting()
@@ -125,12 +125,12 @@ public class AIMachineGunShooting : AICombat
 			}
 			
 			for(int i = 0; i < shotsPerSalvo; i++) {
-                ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
+                if(ai.anim != null) ai.anim.CrossFade("attack", ai.props.GetFadeInTime("attack"));
 				Shoot();
 				yield return new WaitForSeconds(salvoIntervalTime);
 				// Each shot blends the attack animation out after salvoIntervalTime; with 5 shots
 				// at 0.1 s a salvo lasts about 0.5 s.
-				ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
+				if(ai.anim != null) ai.anim.Blend("attack", 0f, ai.props.GetFadeInTime("attack"));
 			}
 		}
 	}

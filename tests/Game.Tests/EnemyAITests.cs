@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -244,6 +245,10 @@ public class EnemyAITests : HostTest
 		AIObject ai = World(new Vector3(40, 0, 5), new Vector3(40, 0, 70), AIState.asleep, e => e.sleepRange = 20, typeof(Probe));
 		EngineHost.Step(3);
 		Assert.False(ai.renderers[0].enabled);
+		// The sight and range systems run on after their object is switched off and on.
+		GameObject systems = GameObject.Find("Systems");
+		systems.SetActive(false);
+		systems.SetActive(true);
 		Put(new Vector3(40, 0, 55));
 		Assert.Equal(AIState.idle, ai.state);
 		Assert.True(ai.renderers[0].enabled);
@@ -257,6 +262,14 @@ public class EnemyAITests : HostTest
 		Put(new Vector3(40, 0, 78));
 		Assert.Equal(AIState.hostile, ai.state);
 		Assert.Equal(new[] { "enter hostile" }, log);
+
+		// Unsubscribed, the player leaves the enemy's range; subscribed again, it comes back in.
+		RangeEntity range = player.GetComponent<PlayerEyesAndRange>();
+		RangeSystem.instance.UnsbscribeActivator(range);
+		Assert.Equal(AIState.asleep, ai.state);
+		RangeSystem.instance.SubscribeActivator(range);
+		EngineHost.Run(0.1f);
+		Assert.NotEqual(AIState.asleep, ai.state);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -276,16 +289,25 @@ public class EnemyAITests : HostTest
 		Assert.Equal(97, Health.health);
 		Assert.NotNull(melee.weapon.GetComponent<CapsuleCollider>());
 		Assert.True(melee.animation.IsPlaying("attack"));
+
+		// Stopped and started again mid-swing, it swings on.
+		melee.StopFighting();
+		melee.StartFighting(null);
+		EngineHost.Run(3f);
+		Assert.True(Health.health < 97);
 		Assert.Empty(EngineHost.errors);
 	}
 
 	[Theory]
-	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement))]
-	[InlineData(typeof(AIHostileMachineGunCombat), null)]
-	public void MachineGunnersFireSalvosAndAimAtTheFakeEyesOfAnInvisiblePlayer(Type gun, Type movement)
+	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement), true)]
+	[InlineData(typeof(AIHostileMachineGunCombat), null, true)]
+	[InlineData(typeof(AIMachineGunShooting), typeof(AIHostileRangedMovement), false)]
+	[InlineData(typeof(AIHostileMachineGunCombat), null, false)]
+	public void MachineGunnersFireSalvosAndAimAtTheFakeEyesOfAnInvisiblePlayer(Type gun, Type movement, bool animated)
 	{
 		AIObject ai = World(new Vector3(40, 0, 40), new Vector3(40, 0, 20), AIState.idle, e =>
 		{
+			if (!animated) Object.DestroyImmediate(e.GetComponent<Animation>());
 			dynamic shooter = e.GetComponent(gun);
 			shooter.shotQuad = trail;
 			shooter.reloadTime = 0.5f;
@@ -301,6 +323,13 @@ public class EnemyAITests : HostTest
 		eyes.SetFakeEyes();
 		Assert.True(Until(() => ai.currentTarget.name == "AimTarget"));
 		Assert.NotNull(ai.currentTarget.GetComponent<FakeEyes>());
+
+		// Once fighting has stopped, the player's return to sight leaves the navigation unfocused.
+		if (ai.combat == null) return;
+		ai.combat.StopFighting();
+		eyes.isActive = true;
+		EngineHost.Run(0.2f);
+		Assert.Null(typeof(AINavigation).GetField("focus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ai.navigation));
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -349,6 +378,15 @@ public class EnemyAITests : HostTest
 		Assert.True(Vector3.Distance(ai.transform.position, good.position) < 2);
 		EngineHost.Run(0.5f);
 		Assert.Equal(1, ai.GetComponent<CapsuleCollider>().height);
+
+		// Taking cover restarts its one shooting loop: one shot in the next 4.5 s. Out of the
+		// hostile state it shoots no more.
+		ai.SendMessage("OnCover");
+		EngineHost.Run(4.5f);
+		Assert.Equal(70, Health.health);
+		ai.AttemptStateSwitch(AIState.asleep);
+		EngineHost.Run(5f);
+		Assert.Equal(70, Health.health);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -375,9 +413,22 @@ public class EnemyAITests : HostTest
 		Assert.All(hands, h => Assert.Equal("MeleeGrodd", h.tag));
 		Assert.Contains(new[] { "attack1", "attack2", "attack3" }, ai.anim.IsPlaying);
 
+		// Stopped and started again mid-swing, or as its swing fades out, it fights on.
+		ai.combat.StopFighting();
+		ai.combat.StartFighting(null);
+		EngineHost.Run(2f);
+		Assert.NotNull(hands[0].GetComponent<CapsuleCollider>());
+		ai.combat.StopFighting();
+		Assert.True(Until(() => hands[0].GetComponent<CapsuleCollider>() == null));
+		ai.combat.StartFighting(null);
+		Assert.True(Until(() => hands[0].GetComponent<CapsuleCollider>() != null));
+
 		battle.SetGroddState(AIState.leash);
 		Assert.True(Until(() => ai.GetComponent<AIGroddLeash>().Completed));
-		Assert.True(Vector3.Distance(ai.transform.position, GameObject.Find("GroddPatrolPoint").transform.position) < 2);
+		Vector3 patrol = GameObject.Find("GroddPatrolPoint").transform.position;
+		Assert.True(Vector3.Distance(ai.transform.position, patrol) < 2);
+		// It ran to a point at least its patrolRange of 20 from the player.
+		Assert.True(Vector3.Distance(patrol.FlattenY(), player.transform.position.FlattenY()) > 20);
 
 		Renderer body = ai.renderers[0];
 		battle.SetGroddState(AIState.dead);
@@ -618,6 +669,13 @@ public class EnemyAITests : HostTest
 		EngineHost.Run(2f);
 		Assert.True(needle.material.color.a > 0.9f);
 		Assert.True(Vector3.Distance(needle.transform.forward, new Vector3(-0.8f, 0, 0.6f)) < 0.01f);
+
+		// Shown again within half a second of a hide settling, the compass stays.
+		compass.HideCurrentWaypoint();
+		EngineHost.Run(0.7f);
+		compass.ShowCurrentWaypoint();
+		EngineHost.Run(1.5f);
+		Assert.True(compass.gameObject.activeInHierarchy);
 		Assert.Empty(EngineHost.errors);
 	}
 
@@ -734,6 +792,14 @@ public class EnemyAITests : HostTest
 		ai.AttemptStateSwitch(AIState.leash);
 		ai.AttemptStateSwitch(AIState.hostile);
 		Assert.Equal(new[] { "enter idle", "exit idle", "enter hostile" }, log);
+		// A fighting enemy whose poll of a sighting has not yet seen the switch, released from a
+		// forced leash, goes idle and polls the next sighting (below).
+		ai.AttemptStateSwitch(AIState.idle);
+		ai.OnTargetAcquired(player.GetComponent<PlayerEyesAndRange>());
+		ai.AttemptStateSwitch(AIState.hostile);
+		AIObject.ForceAllLeashed(true);
+		AIObject.ForceAllLeashed(false);
+		Assert.Equal(AIState.idle, ai.state);
 
 		// Every sighting of a player off the mesh is polled until the player can be reached.
 		for (int i = 0; i < 2; i++)
@@ -766,6 +832,14 @@ public class EnemyAITests : HostTest
 			Put(unseen, 0.3f);
 		Assert.Equal(AIState.idle, ai.state);
 		wall.enabled = false;
+		EngineHost.Run(0.3f);
+		Assert.Equal(AIState.hostile, ai.state);
+
+		// A prey unsubscribed leaves the sight of the idle enemy; subscribed again, it is seen anew.
+		ai.AttemptStateSwitch(AIState.idle);
+		Eyes eyes = player.GetComponent<PlayerEyesAndRange>();
+		VisibilitySystem.instance.UnsubscribePrey(eyes);
+		VisibilitySystem.instance.SubscribePrey(eyes);
 		EngineHost.Run(0.3f);
 		Assert.Equal(AIState.hostile, ai.state);
 		Assert.Empty(EngineHost.errors);
