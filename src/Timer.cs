@@ -11,20 +11,9 @@ public struct Timer
 	public float startTime;
 	public float duration;
 	
-	/// <summary>
-	/// The behaviour that runs Start's callback, so the callback stops with it.
-	/// </summary>
-	readonly MonoBehaviour owner;
-	
 	public Timer( float d ){
 		startTime = Time.time;
 		duration = d;
-	}
-	
-	public Timer( MonoBehaviour o ){
-		startTime = Time.time;
-		duration = 0;
-		owner = o;
 	}
 	
 	public float time{
@@ -50,23 +39,6 @@ public struct Timer
 	/// </summary>
 	public void Reset(){
 		startTime = Time.time;
-	}
-	
-	/// <summary>
-	/// Starts the timer again from now for the given seconds, and calls callback once it expires.
-	/// The callback runs on the owner given to the constructor, so it is dropped if the owner is
-	/// destroyed or deactivated first.
-	/// </summary>
-	public Coroutine Start( float seconds, System.Action callback ){
-		startTime = Time.time;
-		duration = seconds;
-		return owner.StartCoroutine( StartImpl( callback ) );
-	}
-	
-	IEnumerator StartImpl( System.Action callback ){
-		while( expired == false )
-			yield return null;
-		callback();
 	}
 
 	public Coroutine Execute( TimedAnimation animationFunc )
