@@ -29,7 +29,7 @@ public class GlueGunLauncher : Weapon {
 		float angle = 0.5f*Mathf.Asin(G*relX/(launchSpeed*launchSpeed));
 		float relY = Mathf.Tan(angle)*relX;
 		
-		Vector3 flatPosition = new Vector3(position.x,transform.position.y,position.z);
+		Vector3 flatPosition = new Vector3(position.x,0,position.z);
 		Vector3 launchDir = ( flatPosition + relY*Vector3.up - transform.position ).normalized;
 		
 		GameObject blob = (GameObject)Instantiate(blobPrefab,transform.position,transform.rotation);

@@ -214,6 +214,19 @@ public class CombatTests : HostTest
 		Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 	}
 
+	// Where a launched shot bursts or first comes down to the ground.
+	static Vector3 Landing(string shot)
+	{
+		GameObject go = GameObject.Find(shot);
+		Vector3 at = go.transform.position;
+		for (int i = 0; i < 200 && go != null && at.y > 0f; i++)
+		{
+			at = go.transform.position;
+			EngineHost.Step();
+		}
+		return at;
+	}
+
 	static bool Playing(string clip) { return ManagedAudio.GetClip(clip).isRunning; }
 
 	// A missing translation is logged by Languages; nothing else may be.
@@ -513,9 +526,9 @@ public class CombatTests : HostTest
 		EngineHost.Run(2f);
 		Assert.Equal(5, Explosions());
 		Assert.Empty(Object.FindObjectsOfType(typeof(ScatterFragment)));
-		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
-		launcher.OnMiss(new Vector3(0f, 1f, 10f));
-		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Grenade(Clone)").rigidbody.velocity), 3);
+		// Aimed at a point on the ground, the grenade comes down there.
+		launcher.OnMiss(new Vector3(0f, 0f, 8f));
+		Assert.InRange(Landing("Grenade(Clone)").z, 7.5f, 8.5f);
 		AssertNoErrors();
 	}
 
@@ -555,9 +568,9 @@ public class CombatTests : HostTest
 		Assert.Equal(AIState.disabled, ai.state);
 		EngineHost.Run(1f);
 		Assert.Equal(AIState.asleep, ai.state);
-		// Aimed 10 m ahead at its own height, it throws at 15°, half the arcsine of 10 / its range.
-		launcher.OnMiss(new Vector3(0f, 1f, 10f));
-		Assert.Equal(15f, Vector3.Angle(Vector3.forward, GameObject.Find("Blob(Clone)").rigidbody.velocity), 3);
+		// Aimed at a point on the ground beside the enemy, the blob comes down there.
+		launcher.OnMiss(new Vector3(4f, 0f, 8f));
+		Assert.InRange(Landing("Blob(Clone)").z, 7.5f, 8.5f);
 
 		// Fire pressed during a glue shot's delay goes on at the gun's own rate after it.
 		launcher.delay = 0.2f;
