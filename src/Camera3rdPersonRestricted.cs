@@ -61,6 +61,7 @@ public class Camera3rdPersonRestricted : CameraBase
 			fwd = Vector3.Slerp(target.forward, fwd, maxAngleFromTarget/deltaAngle);
 		}
 		fwd.y = 0.0f;
+		fwd.Normalize();
 		return fwd;
 	}
 

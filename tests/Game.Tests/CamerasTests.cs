@@ -221,22 +221,23 @@ public class CamerasTests : HostTest
 	[Fact]
 	public void BlockedViewCameraMovesInWhileAWallIsInItsBox()
 	{
-		StartRig();
+		// Raised, so the camera looks down at the player.
+		StartRig(() => { restricted.nearRange = new Vector3(0, 2, -4); restricted.obstructRange = new Vector3(0, 1, -1); });
 		PressAKey();
 		EngineHost.Run(1f);
 		Assert.NotNull(GameObject.Find("CameraBox"));
 		// Behind the player at the near range; the ground in the box does not count.
-		AssertNear(new Vector3(0, 0, -4), cameraPose.position);
+		AssertNear(new Vector3(0, 2, -4), cameraPose.position);
 
-		BoxCollider wall = Wall(new Vector3(0, 0, -2.5f));
+		BoxCollider wall = Wall(new Vector3(0, 1, -2.5f));
 		EngineHost.Run(0.25f);
 		Assert.InRange(cameraPose.position.z, -3f, -2f);
 		EngineHost.Run(0.5f);
-		AssertNear(new Vector3(0, 0, -1), cameraPose.position);
+		AssertNear(new Vector3(0, 1, -1), cameraPose.position);
 
 		wall.transform.position = new Vector3(10, 0, 0);
 		EngineHost.Run(0.75f);
-		AssertNear(new Vector3(0, 0, -4), cameraPose.position);
+		AssertNear(new Vector3(0, 2, -4), cameraPose.position);
 		AssertNoErrorsButMissingTranslations();
 	}
 
