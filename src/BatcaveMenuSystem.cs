@@ -247,10 +247,13 @@ public class BatcaveMenuSystem : MonoBehaviour {
 			subsceneObject.AcceptInput = false;
 		}
 
-		/* Do camera animation; a pair of screens with none switches in place */
+		/* Do camera animation; a pair of screens with none switches in place, a frame later, so
+		 * the old subscene is gone before the new one is searched for */
 		sounds.Play("moveCamera");
 		if (a != CameraAnim.None)
 			yield return StartCoroutine(cameraAnimations[(int)a].PlayAndWait(anim));
+		else
+			yield return null;
 
 		/* Unset data on the last scene */
 		UnsetSceneData(subsceneObject);

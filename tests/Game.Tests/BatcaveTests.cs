@@ -378,8 +378,14 @@ public class BatcaveTests : HostTest
 		EngineHost.Run(1f);
 		Assert.False(mission);
 
-		// No camera move joins the computer to the training screen: the screens switch in place.
+		// The mission screen asking for its own screen loads again, joined to the batcave.
 		Enter(computer);
+		mission.TargetScreen = BatcaveMenuSystem.Screen.Computer;
+		EngineHost.Run(1f);
+		Assert.False(mission.HandleSelf);
+		Assert.Equal(BatcaveMenuSystem.Screen.Computer, mission.LastScreen);
+
+		// No camera move joins the computer to the training screen: the screens switch in place.
 		mission.TargetScreen = BatcaveMenuSystem.Screen.Training;
 		EngineHost.Step(2);
 		Assert.False(mission);
