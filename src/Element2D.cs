@@ -40,20 +40,20 @@ public class Element2D : MonoBehaviour
     private bool rotationMode;
 
     // time things
-    private float _ct;
-    private bool _wc;
+    private float _clickTime;
+    private bool _wasClicked;
 
     /// <summary>
     /// Realtime of the last mouse-down that landed inside rect; unchanged by clicks outside it.
     /// </summary>
     public float clickTime
     {
-        get { return _ct; }
+        get { return _clickTime; }
     }
 
     public bool wasClicked
     {
-        get { return _wc; }
+        get { return _wasClicked; }
     }
 
     public bool selected
@@ -132,15 +132,15 @@ public class Element2D : MonoBehaviour
     {
         if (rect.Contains(Event.current.mousePosition))
         {
-            _wc = true;
-            _ct = Time.realtimeSinceStartup;
+            _wasClicked = true;
+            _clickTime = Time.realtimeSinceStartup;
             selectionPointAbsolute = Event.current.mousePosition;
             selectionPointRelative = selectionPointAbsolute - new Vector2(rect.x, rect.y);
             selectionRect = rect;
         }
         else
         {
-            _wc = false;
+            _wasClicked = false;
         }
 
         // update selection

@@ -163,7 +163,7 @@ public class TableSettings {
 	
 	/// <summary>
 	/// Arrays are rebuilt only when the cell count changes. Otherwise the existing GUIStyle objects
-	/// are updated in place, so styles already handed out by GetSyle pick up the new blend.
+	/// are updated in place, so styles already handed out by GetStyle pick up the new blend.
 	/// </summary>
 	void MakeBlend (int col, int row) {
 		if (styleBlend==null || (col != styleBlend.Length) || (styleBlend.Length>0 && row!=styleBlend[0].Length)) {
@@ -249,7 +249,7 @@ public class TableSettings {
 	}
 	
 	
-	public GUIStyle GetSyle(int column, int row) {
+	public GUIStyle GetStyle(int column, int row) {
 		return styleBlend[column][row];
 	}
 }
@@ -628,7 +628,7 @@ public class Master2D : MonoBehaviour {
 	}
 	
 	static public GUIStyle Style (string identifier, int column, int row) {
-		return instance.GetElement(identifier).tableSettings.GetSyle(column, row);
+		return instance.GetElement(identifier).tableSettings.GetStyle(column, row);
 	}
 	
 	#endregion
@@ -899,20 +899,20 @@ public class Master2D : MonoBehaviour {
 	/// </summary>
 	static public bool ButtonWithSeparateClickArea (string identifier, string clickID, string text, GUIStyle style, Vector2 dropShadow, bool forceHighlight) {
 		// Bounds for the button
-		Rect textClickArea = GetElement2D(identifier).rect;
-		Rect getClickPos = GetElement2D(clickID).rect;
+		Rect drawArea = GetElement2D(identifier).rect;
+		Rect clickArea = GetElement2D(clickID).rect;
 		
 		GUIContent content = new GUIContent(text);
 		
 		// Here we do a soft draw instead, and we don't use the GUI.Button.
 		if (Event.current.type == EventType.Repaint) {
-			bool isMouseOver = ( getClickPos.Contains(Event.current.mousePosition) || forceHighlight);
+			bool isMouseOver = ( clickArea.Contains(Event.current.mousePosition) || forceHighlight);
 			bool isPressed = (isMouseOver && Input.GetMouseButton(0));
 			
 			
 			if (dropShadow==Vector2.zero) {
 				// We have no drop shadow, don't break anything.
-				style.Draw(textClickArea, content, isMouseOver, isPressed, false, false);
+				style.Draw(drawArea, content, isMouseOver, isPressed, false, false);
 			} else {
 				// Backup stuff:
 				Color tempColNorm = style.normal.textColor;
@@ -926,7 +926,7 @@ public class Master2D : MonoBehaviour {
 				style.hover.textColor = Color.black;
 				
 				// First we draw backgroundless with drop shadow
-				style.Draw(textClickArea, content, isMouseOver, isPressed, false, false);
+				style.Draw(drawArea, content, isMouseOver, isPressed, false, false);
 				
 				// Then backup backgrounds:
 				Texture2D bgN = style.normal.background;
@@ -943,7 +943,7 @@ public class Master2D : MonoBehaviour {
 				style.contentOffset -= dropShadow;
 				
 				// Then draw with background
-				style.Draw(textClickArea, content, isMouseOver, isPressed, false, false);
+				style.Draw(drawArea, content, isMouseOver, isPressed, false, false);
 				
 				// And restore background
 				style.normal.background = bgN;
@@ -951,7 +951,7 @@ public class Master2D : MonoBehaviour {
 				style.hover.background = bgH;
 			}
 		} else {
-			return GUI.Button(getClickPos, "", GUIStyle.none);	
+			return GUI.Button(clickArea, "", GUIStyle.none);	
 		}
 		return false;
 	}

@@ -121,9 +121,9 @@ public class Aspect {
 				oldContext, newContext);
 		result.x += newAnchorOffset.x;
 		result.y += newAnchorOffset.y;
-		Vector2 scleMul = GetScaleMultiplier(aspect.aspectType,
+		Vector2 scaleMultiplier = GetScaleMultiplier(aspect.aspectType,
 				oldPixelRect, oldContext, newContext);
-		result = ScaleAroundAnchor(result, scleMul);
+		result = ScaleAroundAnchor(result, scaleMultiplier);
 		return result;
 	}
 }
