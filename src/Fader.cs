@@ -28,23 +28,23 @@ public class Fader : MonoBehaviour
         }
     }
 
-    private static Texture2D _black;
+    private static Texture2D _white;
 
-    public static Texture black
+    public static Texture white
     {
         get
         {
-            if (_black == null)
+            if (_white == null)
             {
                 // A white texture tinted by GUI.color, so one texture serves any fade color.
-                _black = new Texture2D(2, 2);
+                _white = new Texture2D(2, 2);
                 Color[] set = new Color[] { Color.white, Color.white,
                                             Color.white, Color.white };
-                _black.SetPixels(set);
-                _black.Apply(false);
+                _white.SetPixels(set);
+                _white.Apply(false);
             }
 
-            return _black;
+            return _white;
         }
     }
 
@@ -84,7 +84,7 @@ public class Fader : MonoBehaviour
             GUI.depth = fadeDepth;
             GUI.color = fadeColor;
             Rect r = new Rect(0.0f, 0.0f, Screen.width, Screen.height);
-            GUI.DrawTexture(r, black);
+            GUI.DrawTexture(r, white);
         }
     }
 

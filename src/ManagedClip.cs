@@ -81,7 +81,7 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// The actual mixer channel we're on, whether it's existing as a 
 	/// physically connected mixer channel or just a dummy object (if not).
 	/// </summary>
-	Channel _id;
+	Channel _channel;
 	
 	/// <summary>
 	/// An internal volume controller.
@@ -198,8 +198,8 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// The channel this object is streamed out on, for the mixer.
 	/// </summary>
 	public Channel channel {
-		get { return _id; }
-		set { _id = value; }
+		get { return _channel; }
+		set { _channel = value; }
 	}
 	
 	/// <summary>
@@ -270,19 +270,19 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
         // things, which is just silly.
 
         if (allClips.ContainsKey(clip)) {
-            ManagedClip clip2 = (ManagedClip) (allClips[clip]);
+            ManagedClip existing = (ManagedClip)allClips[clip];
             
             // make sure any null references don't throw TMRs off
-            clip2.CleanSources();
+            existing.CleanSources();
 
-            return clip2;
+            return existing;
         }
 
         // okay, we need to make a new one.
-        ManagedClip temp = new ManagedClip(clip, vol, pit);
-        allClips.Add(clip, temp);
+        ManagedClip created = new ManagedClip(clip, vol, pit);
+        allClips.Add(clip, created);
 
-        return temp;
+        return created;
     }
 
 
