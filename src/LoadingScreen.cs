@@ -176,13 +176,13 @@ public class LoadingScreen : MonoBehaviour {
 		startClip = ManagedAudio.GetClip(staticStartSnd);
 
 		// Set all sound settings to match the settings for sounds
-		var sets = Channels.GetVolumeForChannel("sfx");
+		var sfxVolume = Channels.GetVolumeForChannel("sfx");
 		// The volume is copied once here, so setting changes made while the screen is open are not
 		// picked up.
-		keyboardClip.desiredVolume = sets;
-		messageClip.desiredVolume = sets;
-		staticClip.desiredVolume = sets;
-		startClip.desiredVolume = sets;
+		keyboardClip.desiredVolume = sfxVolume;
+		messageClip.desiredVolume = sfxVolume;
+		staticClip.desiredVolume = sfxVolume;
+		startClip.desiredVolume = sfxVolume;
 
 		// If we're at the starting screen...
 		if(isIntroScreen == true) {

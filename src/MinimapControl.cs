@@ -67,11 +67,11 @@ public class MinimapControl : MonoBehaviour {
 			
 			GUI.color = reg.color;
 			
-			float q = reg.transform.rotation.eulerAngles.y;
+			float heading = reg.transform.rotation.eulerAngles.y;
 			Vector2 pivotPoint = new Vector2(x, y);
 			// Rotates the marker around its own centre by the object's heading; the matrix is then
 			// reset so the next marker starts unrotated.
-			GUIUtility.RotateAroundPivot(q, pivotPoint);
+			GUIUtility.RotateAroundPivot(heading, pivotPoint);
 			GUI.DrawTexture(rect, reg.indicator);
 			GUI.matrix = Matrix4x4.identity;
 			
@@ -101,10 +101,10 @@ public class MinimapControl : MonoBehaviour {
 					if (x + i < 0 || x + i >= size.x) continue;
 					if (y + j < 0 || y + j >= size.y) continue;
 					Color before = map.GetPixel(x + i, y + j);
-					Color q = brush.GetPixel(i,j);
+					Color brushColor = brush.GetPixel(i,j);
 					// Alpha-blends the brush over the existing pixel; pixels outside the map are
 					// skipped.
-					Color now = before * (1.0f - q.a) + q * q.a;
+					Color now = before * (1.0f - brushColor.a) + brushColor * brushColor.a;
 					map.SetPixel(x + i, y + j, now);
 				}
 			}

@@ -225,17 +225,17 @@ public class TargetingSystem : MonoBehaviour
 						continue;
 
 					// find dist east-west and north-south relative to camera
-					Vector3 delta = o.transform.position;
+					Vector3 enemyPosition = o.transform.position;
 					// These are signed distances from planes through the camera, giving the offset
 					// perpendicular to the view ray.
-					Vector2 screenSpaceDist = new Vector2(horizontalPlane.GetDistanceToPoint(delta), verticalPlane.GetDistanceToPoint(delta));
+					Vector2 screenSpaceDist = new Vector2(horizontalPlane.GetDistanceToPoint(enemyPosition), verticalPlane.GetDistanceToPoint(enemyPosition));
 					
 					// dist is largest along the ray and smallest perp to it
-					float projected = (weaponLocation.position - delta).magnitude;
+					float projected = (weaponLocation.position - enemyPosition).magnitude;
 					float distance = screenSpaceDist.magnitude;
 					
 					// Don't target on stuff too far away, outside cone or behind the camera
-					if(projected < maxDistance && distance < projected * coneAngle && Vector3.Dot(delta - pos, ray.direction) > 0)
+					if(projected < maxDistance && distance < projected * coneAngle && Vector3.Dot(enemyPosition - pos, ray.direction) > 0)
 					{
 						selection.Add(o);
 						if(distance < minMagnitude)
