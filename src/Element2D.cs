@@ -423,8 +423,7 @@ public class Element2D : MonoBehaviour
     {
         if (tableSettings.columns > 0 || tableSettings.rows > 0)
         {
-            Color col = new Color(1f, 1f, 1f, 0.3f);
-            GUI.color = col;
+            GUI.color = new Color(1f, 1f, 1f, 0.3f);
 
             tableSettings.UpdateArrays();
             for (int ii = 0; ii < tableSettings.columnWidths.Length; ii++)
@@ -477,13 +476,11 @@ public class Element2D : MonoBehaviour
             {
                 if (selected)
                 {
-                    Color col = new Color(1, 0, 0, 0.4f);
-                    GUI.color = col;
+                    GUI.color = new Color(1, 0, 0, 0.4f);
                 }
                 else
                 {
-                    Color col = new Color(1, 1, 1, 0.2f);
-                    GUI.color = col;
+                    GUI.color = new Color(1, 1, 1, 0.2f);
                 }
             }
 

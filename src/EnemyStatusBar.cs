@@ -53,7 +53,7 @@ public class EnemyStatusBar : MonoBehaviour {
 		// Drawing only on Repaint avoids extra work in layout passes; dead enemies show no bar.
 		if(Event.current.type== EventType.Repaint && status.health > 0)
 		{
-			Vector3 pos = Camera.main.WorldToScreenPoint(bone.transform.position);
+			Vector3 pos = Camera.main.WorldToScreenPoint(bone.position);
 			// A negative z means the point is behind the camera, so nothing is drawn.
 			if(pos.z > 0)
 			{

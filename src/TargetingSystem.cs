@@ -291,8 +291,7 @@ public class TargetingSystem : MonoBehaviour
 
 		if(crosshairMarker != null)
 		{
-			Color col = new Color(1,1,1,markerAlpha);
-			GUI.color = col;
+			GUI.color = new Color(1,1,1,markerAlpha);
 			Rect rectCrosshair = new Rect(p.x - crosshairMarker.width*0.5f, p.y - crosshairMarker.height*0.5f, crosshairMarker.width, crosshairMarker.height);
 			GUI.DrawTexture(rectCrosshair, crosshairMarker);
 		}

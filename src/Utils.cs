@@ -189,7 +189,7 @@ public static class Utils
 		for (int i = 0; i < 32; i++) {
 			// Yields one single-bit mask per set bit, so mask 0b1010 gives masks 2 and 8. At i =
 			// 31 the shift is negative but the AND test still works.
-			if((((int) (1 << i)) &  (int) (mask.value)) != 0){
+			if(((1 << i) & mask.value) != 0){
 				layers.Add ((LayerMask) (1 << i));
 			}
 		}
@@ -699,7 +699,7 @@ public static class Utils
 			GUI.BeginScrollView (src, scrollSrc, bar, GUIStyle.none, GUIStyle.none);
 		}
 		
-		GUI.DrawTexture (bar, (Texture2D)barTexture);
+		GUI.DrawTexture (bar, barTexture);
 		
 		GUI.EndScrollView ();
 	}

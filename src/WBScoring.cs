@@ -228,19 +228,16 @@ public class WBScoring : MonoBehaviour
 		string combined = key+gameID+username+score+level+opt1+opt2;
 		combined = combined.ToLower()+hashkey;
 		
-		string outHash = Crypt(combined);
-		return outHash;		
+		return Crypt(combined);
 	}
 	
 	string Crypt(string data)
 	{
-		byte[] result;
-
-		result = md5.ComputeHash(Encoding.Default.GetBytes(data));
+		byte[] hash = md5.ComputeHash(Encoding.Default.GetBytes(data));
 		StringBuilder strBuilder = new StringBuilder();
-		for(int i=0; i < result.Length; i++) 
+		for(int i=0; i < hash.Length; i++) 
 		{
-			strBuilder.Append(result[i].ToString("x2"));
+			strBuilder.Append(hash[i].ToString("x2"));
 		}
 		return strBuilder.ToString();
 	}
@@ -256,7 +253,7 @@ public class WBScoring : MonoBehaviour
 			string[] parts = nameValuePair.Split('=');
 			if(parts.Length == 2) 
 			{
-				reply[parts[0].Trim()] = (string)parts[1];
+				reply[parts[0].Trim()] = parts[1];
 			}
 		}
 		return reply;
