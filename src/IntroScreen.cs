@@ -248,7 +248,7 @@ public class IntroScreen : MonoBehaviour
     {
         AudioSource audioSource = keyboardClip.PlayLooping();
 
-        // The actual text to draston
+        // The text drawn so far
         var sb = new System.Text.StringBuilder("", mainText.Length);
 
         // One character every timePerCharacter seconds: 50 characters at 0.1 s take 5 s.

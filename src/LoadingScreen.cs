@@ -145,8 +145,7 @@ public class LoadingScreen : MonoBehaviour {
 		var nextScene = Application.loadedLevel + 1;
 
 		// Find the settings for the next level
-		LevelSetting[] settings = this.settings;
-		// The scan stops at the first entry with an empty levelName, so later entries are never
+		// The scan stops at the first entry with an empty name, so later entries are never
 		// matched. If the static scene is found, nextScene becomes that settings index instead of
 		// the next build index.
 		for(int i = 0, len = this.settings.Length; i < len; ++i) {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /* 
  * ManagedClip.cs defines an object container for handling playing 
@@ -19,7 +18,7 @@ using Collections = System.Collections.Generic;
  * very far away sounds from being created.
  * 
  * 
- * This uses the CoroutineManager.
+ * This uses Coroutines.
  */
 
 /// <summary>
@@ -28,8 +27,8 @@ using Collections = System.Collections.Generic;
 /// class normally, use CreateClip to create an object of this class.
 /// 
 /// Protip: If you want to play a sound at regular intervals, just create
-/// something in code that does this with a yield statement, as per the
-/// CoroutineManager constructs.
+/// something in code that does this with a yield statement, run with
+/// Coroutines.Run.
 /// </summary>
 public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 	/// <summary>
@@ -150,7 +149,7 @@ public class ManagedClip : ManagedAudioSet,  EnableCallbacks {
 			// is made on the next access.
 			if(_enabler == null) {
 				GameObject o = new GameObject("Enabler");
-				_enabler = (Enabler) o.AddComponent<Enabler>();
+				_enabler = o.AddComponent<Enabler>();
 			}
 			return _enabler;
 		}
