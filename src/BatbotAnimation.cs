@@ -208,9 +208,9 @@ public class BatbotAnimation : MonoBehaviour {
 		}
 		
 		if ((moveMode &  MovementMode.running) != 0) {
-			var right = (movement.moveDirection & MoveDirection.forwards) == 0 ? "RunBackwards" : "run";
-			anim.CrossFade (right, props.GetFadeInTime(right));
-			StartCoroutine("PlayWalkSounds", right);
+			var animName = (movement.moveDirection & MoveDirection.forwards) == 0 ? "RunBackwards" : "run";
+			anim.CrossFade (animName, props.GetFadeInTime(animName));
+			StartCoroutine("PlayWalkSounds", animName);
 		}
 		else if ((moveMode &  MovementMode.turning) != 0) {
 			anim.CrossFade ("sidestep", props.GetFadeInTime("sidestep"));

@@ -47,9 +47,9 @@ public class Explosion : MonoBehaviour {
 		Collider[] hits = Physics.OverlapSphere(transform.position,range);
 		// The line-of-sight test below runs only when some cover collider lies within range.
 		bool cover = false;
-		int coverMask = LayerMask.NameToLayer(coverLayerName);
+		int coverLayer = LayerMask.NameToLayer(coverLayerName);
 		foreach (Collider hit in hits) {
-			if (hit.gameObject.layer == coverMask)
+			if (hit.gameObject.layer == coverLayer)
 			{
 				cover = true;
 				break;
@@ -60,8 +60,8 @@ public class Explosion : MonoBehaviour {
 		foreach (Collider hit in hits) {
 			// Skips colliders whose centre is hidden behind cover; cover colliders themselves are
 			// never skipped here.
-			if (cover && hit.gameObject.layer != coverMask &&
-				Physics.Linecast(transform.position,hit.transform.position,Utils.GetLayer(coverMask)))
+			if (cover && hit.gameObject.layer != coverLayer &&
+				Physics.Linecast(transform.position,hit.transform.position,Utils.GetLayer(coverLayer)))
 				continue;
 			
 			// Ignored layers are tested after cover, so they still count as cover.

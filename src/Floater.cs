@@ -44,12 +44,12 @@ public class Floater : MonoBehaviour
     {
         // Spawning is skipped silently until an instance has run Start.
         if (instance == null) return;
-        GameObject x = (GameObject)Instantiate(instance.textPrefab, position,
+        GameObject floater = (GameObject)Instantiate(instance.textPrefab, position,
                                                Quaternion.identity);
-        FloaterControl y = x.GetComponent<FloaterControl>();
-        y.speed = speed;
-        y.text  = text;
-        y.timeOut = timeOut;
-        y.fadeAt = fadeAt;
+        FloaterControl control = floater.GetComponent<FloaterControl>();
+        control.speed = speed;
+        control.text  = text;
+        control.timeOut = timeOut;
+        control.fadeAt = fadeAt;
     }
 }

@@ -19,9 +19,9 @@ public class HeatSeekingLauncher : Weapon {
 		
     private HeatSeekingRocket SpawnRocket(Vector3 toPos) {
 		GameObject rocket = Instantiate(rocketPrefab, transform.position, Quaternion.identity) as GameObject;
-		Vector3 force = (toPos - transform.position).normalized;
-		rocket.transform.forward = force;
-		rocket.rigidbody.velocity = force * launchSpeed;
+		Vector3 direction = (toPos - transform.position).normalized;
+		rocket.transform.forward = direction;
+		rocket.rigidbody.velocity = direction * launchSpeed;
 		snd_fire.PlayOnce(transform.position);
 		// Init clears the rocket's block flag, so the rocket starts steering only once this call
 		// is made.

@@ -33,11 +33,11 @@ public class KeyboardControls : MonoBehaviour, MovementScript
 
         // Removing y keeps movement level when the camera tilts. Normalizing makes diagonals no
         // faster than a single axis.
-        Vector3 less = targetCam.right * horiz;
-        Vector3 more = targetCam.forward * vert;
+        Vector3 sideways = targetCam.right * horiz;
+        Vector3 forward = targetCam.forward * vert;
 
-        less.y = 0;
-        more.y = 0;
+        sideways.y = 0;
+        forward.y = 0;
 
 
         // Grounded comes from the previous frame's Move, so a jump can only start after a frame of
@@ -52,7 +52,7 @@ public class KeyboardControls : MonoBehaviour, MovementScript
 
         // upwardSpeed is applied per frame and not scaled by deltaTime, so jump height depends on
         // frame rate.
-        CollisionFlags f = controller.Move((less + more).normalized * Time.deltaTime * moveVelocity + Vector3.up * upwardSpeed);
+        CollisionFlags f = controller.Move((sideways + forward).normalized * Time.deltaTime * moveVelocity + Vector3.up * upwardSpeed);
 
         grounded = (f & CollisionFlags.Below) != 0;
 
@@ -67,7 +67,7 @@ public class KeyboardControls : MonoBehaviour, MovementScript
 
                 // Facing changes only while grounded with input, so the character keeps its
                 // heading in the air.
-                transform.forward = (less + more);
+                transform.forward = (sideways + forward);
             }
         }
         else if(controller.velocity.y>0)

@@ -13,7 +13,7 @@ public class LaserShot : Weapon {
 	public Renderer flare;
 	public Light flareLight;
 	CyclicPrefabSpawner spawner;
-	CameraShaker cs;
+	CameraShaker shaker;
 	bool firing;
 	
 	public override void OnDeactivate() {
@@ -27,7 +27,7 @@ public class LaserShot : Weapon {
 	}
 
 	void Start () {
-		cs = (CameraShaker)FindObjectOfType(typeof(CameraShaker));
+		shaker = (CameraShaker)FindObjectOfType(typeof(CameraShaker));
 		spawner = CyclicPrefabSpawner.GetCyclicPrefabSpawner();
 		// At most 15 decals exist at once, and older ones are reused by the spawner.
 		spawner.SetMaximum(decalPrefab, 15);
@@ -46,10 +46,10 @@ public class LaserShot : Weapon {
 	}
 	
 	void Trail(Vector3 pos) {
-		if (cs != null) {
+		if (shaker != null) {
 			// Shake falls off with the square root of distance to the camera and is capped at 2.
-			float shakeAmount = 1.0f/Mathf.Pow((cs.transform.position - transform.position).magnitude, 0.5f);
-			cs.Shake(Mathf.Min(2.0f, shakeAmount));
+			float shakeAmount = 1.0f/Mathf.Pow((shaker.transform.position - transform.position).magnitude, 0.5f);
+			shaker.Shake(Mathf.Min(2.0f, shakeAmount));
 		}
 		StartCoroutine("MakeBeam", pos);
 	}

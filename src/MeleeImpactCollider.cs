@@ -39,8 +39,8 @@ public class MeleeImpactCollider : MonoBehaviour
         if (c.gameObject.tag == ("MeleeWeapon") 
             || grodd
             || iceball) {
-            bool isg = grodd ? true : iceball;
-            StartCoroutine(Hit(c.transform, isg));
+            bool isGrodd = grodd ? true : iceball;
+            StartCoroutine(Hit(c.transform, isGrodd));
             // meleeDamageGrodd is not scaled by the difficulty multiplier, while meleeDamage is.
             var dmg = grodd ? meleeDamageGrodd : meleeDamage;
             status.Damage(dmg);

@@ -483,33 +483,33 @@ public class PlayerCombat : MonoBehaviour, CombatScript{
 		if( !crosshairEnabled ) return;
 		GUI.depth 		= GUIDepthManager.GetDepth( GUIType.crosshair );
 		
-		Vector2 size 	= new Vector2( Screen.width/2 ,Screen.height/2);
+		Vector2 center 	= new Vector2( Screen.width/2 ,Screen.height/2);
 		
 
-		Texture2D chair	= defaultCrossHair;
+		Texture2D crosshair	= defaultCrossHair;
 		Color color		= new Color( 1,1,1,1 );
 		if( currentWeapon != null && currentWeapon.crossHair != null ){
 			if( !currentOverheated ){
 				color 	= new Color( 1,1,1,1 );
-				chair	= currentWeapon.crossHair;
+				crosshair	= currentWeapon.crossHair;
 			}else{
 				// While overheated, the overheat crosshair takes the place of the weapon's own and
 				// is tinted red with the HUD's alpha.
 				color	= new Color( 1,0,0,InGameHUD.instance.overheatedAlpha );
-				chair	= overheatedCrosshair;
+				crosshair	= overheatedCrosshair;
 			}
 		}
 		
-		if( chair != null )
+		if( crosshair != null )
 		{	
 			GUI.color 		= color;
 			// Centres the texture at its native pixel size on the middle of the screen.
-			Rect rect 		= new Rect( size.x - chair.width*.5f, 
-										size.y-chair.height*.5f,
-										chair.width, 
-										chair.height );
+			Rect rect 		= new Rect( center.x - crosshair.width*.5f, 
+										center.y-crosshair.height*.5f,
+										crosshair.width, 
+										crosshair.height );
 
-			GUI.DrawTexture( rect, chair );
+			GUI.DrawTexture( rect, crosshair );
 		}
 	}
 }

@@ -25,9 +25,9 @@ public class ScatterLauncher : Weapon
         float d = Mathf.Min(delta.magnitude, range);
         float theta = 0.5f * Mathf.Asin(G * d / (launchSpeed * launchSpeed));
         float m = Mathf.Tan(theta) * d;
-        Vector3 res = new Vector3(position.x, 0, position.z);
+        Vector3 flatPosition = new Vector3(position.x, 0, position.z);
         // The aim is the target's x/z, raised to height m = d·tan(theta) measured from y = 0.
-        Vector3 dir = (res + m * Vector3.up - transform.position).normalized;
+        Vector3 dir = (flatPosition + m * Vector3.up - transform.position).normalized;
         GameObject r = (GameObject)Instantiate(grenadePrefab, transform.position, transform.rotation);
         r.rigidbody.velocity = dir * launchSpeed;
         Rocket rs = r.GetComponent<Rocket>();

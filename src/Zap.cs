@@ -144,8 +144,8 @@ public class Zap: MonoBehaviour {
 			progress = data;
 			Color col0 = Color.Lerp(orig0, Color.clear, progress), col1 = Color.Lerp(orig1, Color.clear, progress);
 			
-			foreach (var i in lines) {
-				i.SetColors(col0, col1);
+			foreach (var line in lines) {
+				line.SetColors(col0, col1);
 			}
 			return true;
 		});
