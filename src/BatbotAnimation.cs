@@ -85,7 +85,7 @@ public class BatbotAnimation : MonoBehaviour {
 			yield return null;
 		}
 			
-		var obj = Instantiate(megaJumpPrefab, transform.position, Quaternion.identity);
+		Instantiate(megaJumpPrefab, transform.position, Quaternion.identity);
 		ManagedAudio.GetClip(megaJumpLandId).PlayOnce(transform.position);
 		SendMessage("MegaJumpImpact");
 		

@@ -29,8 +29,6 @@ public class FireSmokeEffect : MonoBehaviour {
 		
 		//FADE
 		while(!t.expired){
-			float a = t.progress;
-			
 			//CROSS FADE SOUND
 			effectSound.channel.FadeSingleSource(effectSound, effectSource, startVol, destVol, effectSound.clip.length);
 			yield return 1;

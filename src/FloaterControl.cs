@@ -42,10 +42,8 @@ public class FloaterControl : MonoBehaviour
 
             // Alpha is 1 until fadeAt seconds, then falls to 0 at timeOut; e.g. fading from 1.6 s
             // to 2.0 s, 1.8 s gives 0.5. Values above 1 are possible before fadeAt.
-            Color color = new Color(1.0f, 1.0f, 1.0f,
+            GUI.color = new Color(1.0f, 1.0f, 1.0f,
                         1.0f - ((timer.time - fadeAt) / (timeOut - fadeAt)));
-
-            GUI.color = color;
 
             Vector2 textSize = textStyle.CalcSize(_text);
             // GUI y runs top-down while screen points run bottom-up, hence the flip.

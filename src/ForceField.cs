@@ -86,8 +86,7 @@ public class ForceField : ActivatedInventoryItem {
 		
 		//IF WE FOUND A GAMEOBJECT WITH STATUS
 		if (o != null){
-			CharacterStatus s = o.GetComponentInChildren<CharacterStatus>();
-			return s;
+			return o.GetComponentInChildren<CharacterStatus>();
 		}
 		
 		//OTHERWISE NOTHING

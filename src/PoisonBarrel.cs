@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Debug = System.Diagnostics.Debug;
-
 public class PoisonBarrel : MonoBehaviour {
 	public GameObject explosionPrefab;
 	private ManagedClip snd_roll;

@@ -34,8 +34,6 @@ public class SniperTrail : MonoBehaviour
 	}
 	private IEnumerator FadeOut(float duration)
 	{
-		Color startFg = new Color(0f, 1f, 0f, 0.125f);
-		Color startBg;
 		// The first phase takes three quarters of trailDuration. The outline and background fade
 		// out while the foreground fades in.
 		Timer fadeTimer = new Timer(duration * 3 / 4);
@@ -43,8 +41,7 @@ public class SniperTrail : MonoBehaviour
 		while (!fadeTimer.expired)
 		{
 			ren.material.SetColor("_OutlineColor", new Color(1f, 1f, 1f, (1f - fadeTimer.progress) * 0.125f));
-			startBg = new Color(1f, 1f, 1f, (1f - fadeTimer.progress) * 0.05f);
-			ren.material.SetColor("_BackgroundColor", startBg);
+			ren.material.SetColor("_BackgroundColor", new Color(1f, 1f, 1f, (1f - fadeTimer.progress) * 0.05f));
 			ren.material.SetColor("_ForegroundColor", new Color(0f, 1f, 0f, fadeTimer.progress * 0.125f));
 			ren.material.SetFloat("_OutlineSize", 1f - fadeTimer.progress);
 			yield return null;
