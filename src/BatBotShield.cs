@@ -118,7 +118,7 @@ public class BatbotShield : MonoBehaviour {
 		Color inT = baseColor;
 		Color outT = baseColor;
 		
-		var inSize = new Vector3(1, 1, 1) * topScale;
+		var inSize = Vector3.one * topScale;
 		var outSize = Vector3.one * topScale;
 		
 		inColor.a *= scaleInAlpha;
