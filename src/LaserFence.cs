@@ -26,7 +26,7 @@ public class LaserFence : MonoBehaviour {
 		}
 	}
 	
-	//ACIVATE THE PROPER FENCE
+	//ACTIVATE THE PROPER FENCE
 	public virtual void OnActivate(){
 		// Run is not defined here; subclasses must supply it or StartCoroutine finds nothing.
 		StartCoroutine("Run");

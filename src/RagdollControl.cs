@@ -64,7 +64,7 @@ public class RagdollControl : MonoBehaviour
 		}
 		else if (zap.HasProperty("_Zap") && zap.HasProperty("_Alpha"))
 		{
-			// ugly, but we need to cache acces to all our animation properties
+			// ugly, but we need to cache access to all our animation properties
 			
 			Color	origZap	= zap.GetColor("_Zap");
 			Color	origCol	= zap.GetColor("_Alpha");
