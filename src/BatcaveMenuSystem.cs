@@ -363,34 +363,34 @@ public class BatcaveMenuSystem : MonoBehaviour {
 
         // This holds the area under the mouse on this pass, not the previous one. Training is
         // checked first, so it wins where rectangles overlap.
-        BatcaveArea oldHighlight = null;
+        BatcaveArea newHighlight = null;
 
 		if (!cameraMoving) {
             if (AreaHighlighted(trainingArea)) {
-                oldHighlight = trainingArea;
+                newHighlight = trainingArea;
     		}
     		else if (AreaHighlighted(computerArea)) {
-                oldHighlight  = computerArea;
+                newHighlight  = computerArea;
             }
     		else if (AreaHighlighted(customizeArea)) {
-                oldHighlight = customizeArea;
+                newHighlight = customizeArea;
     		}
 		}
 		
         /* If our highlighted area changed, raise the events */
-        if (oldHighlight != highlightedArea) {
+        if (newHighlight != highlightedArea) {
             if (highlightedArea != null) {
                 highlightedArea.Unfocus();
             }
-            if (oldHighlight != null) {
+            if (newHighlight != null) {
                 // This suppresses the mouse-over sound when the pointer already rests on an area
                 // on the first GUI pass after enabling.
                 if (!firstRun) {
                     sounds.Play("mouseOverArea");
                 }
-                oldHighlight.Focus();
+                newHighlight.Focus();
             }
-            highlightedArea = oldHighlight;
+            highlightedArea = newHighlight;
         }
 
 		/* Somewhere, we need to check for clicks being on an area so we can move

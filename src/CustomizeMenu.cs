@@ -397,9 +397,9 @@ public class CustomizeMenu : BatcaveSubscene, CameraScript
 			while(state.normalizedTime > time && state.speed < 0) yield return null;
 	}
 	
-	IEnumerator ChestAudio(bool when)
+	IEnumerator ChestAudio(bool reverse)
 	{
-		if(!when)
+		if(!reverse)
 		{
 			yield return StartCoroutine(WaitForAnimTime(menu.target.animation["open"], 0.08f));
 			cloinkAudio.PlayOnce();

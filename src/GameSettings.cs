@@ -78,8 +78,8 @@ public class GameSettings : MonoBehaviour
 			// Every level has a status in state, as Load gives each one.
 			foreach(string key in LevelManager.levels)
 			{
-				string s1 = ((int)state[s].stati[key]).ToString();
-				PlayerPrefs.SetString(s.ToString() + key, s1 + sepHash + Support.GetHash(s.ToString() + key + s1));
+				string data = ((int)state[s].stati[key]).ToString();
+				PlayerPrefs.SetString(s.ToString() + key, data + sepHash + Support.GetHash(s.ToString() + key + data));
 			}
 			// Material settings don't depend on difficulty but are rebuilt and written on each
 			// pass.
@@ -139,12 +139,12 @@ public class GameSettings : MonoBehaviour
 				for (int i = 0; i < matstrs.Length; i++)
 				{
 					MaterialMap mm = new MaterialMap();
-					string [] currentString = matstrs[i].Split(GameSettings.sepCstr);
-		        	mm.materialToModify = currentString[0];
-		        	mm.hueShift = float.Parse(currentString[1]);
-					mm.lightnessShift = float.Parse(currentString[2]);
-		        	mm.currentPattern = int.Parse(currentString[3]);
-		        	mm.currentMaterial = int.Parse(currentString[4]);
+					string [] fields = matstrs[i].Split(GameSettings.sepCstr);
+		        	mm.materialToModify = fields[0];
+		        	mm.hueShift = float.Parse(fields[1]);
+					mm.lightnessShift = float.Parse(fields[2]);
+		        	mm.currentPattern = int.Parse(fields[3]);
+		        	mm.currentMaterial = int.Parse(fields[4]);
 		       		materialMap.Add(mm);
 				}
 				CustomizeMenu.materialMap = materialMap;
@@ -164,9 +164,9 @@ public class GameSettings : MonoBehaviour
 	
 	public static bool UnlockLevel(DifficultySetting difficulty, string levelName)
 	{
-		bool action = UnlockALevel(difficulty, levelName);
+		bool unlocked = UnlockALevel(difficulty, levelName);
 		Save();
-		return action;
+		return unlocked;
 	}
     private static bool UnlockALevel(DifficultySetting difficulty, string levelName)
     {

@@ -41,11 +41,11 @@ public class GoalMissionStatsEnd : MissionGoal {
 	}
 	
 	public override void OnActivate() {
-		GameObject[] hugeras = GameObject.FindGameObjectsWithTag("HUD");
+		GameObject[] hudObjects = GameObject.FindGameObjectsWithTag("HUD");
 
-		foreach(GameObject huggetje in hugeras) {
+		foreach(GameObject hud in hudObjects) {
 			// Hide every HUD object so the results table is the only GUI shown.
-			huggetje.SetActiveRecursively(false);
+			hud.SetActiveRecursively(false);
 		}
 
 		MouseManager.paused = true;

@@ -107,9 +107,9 @@ public class MissionMenu : BatcaveSubscene {
 			if (focus && Master2D.OnPixelPerfectMouseOver(mission.cityName, 0.01f) && acceptInput) {
 				if (!locked) {
 					name = mission.sceneName;
-					string i = mission.cityName + " HL";
-					Master2D.Image(i);
-					if(GUI.Button(Master2D.Rectangle(i),"",GUIStyle.none)){
+					string highlight = mission.cityName + " HL";
+					Master2D.Image(highlight);
+					if(GUI.Button(Master2D.Rectangle(highlight),"",GUIStyle.none)){
 						pClip.PlayOnce();
 						StartCoroutine(WrapUpAndGo(mission.sceneName));
 					}
