@@ -496,8 +496,7 @@ public class CustomizeMenu : BatcaveSubscene, CameraScript
 			case MenuType.appearanceMenu:
 				GUI.DrawTexture(Master2D.Rectangle("MATERIALS BG"), appearanceBG);
 				
-				Color old = new Color(0.7f, 0.7f, 0.7f, 1.0f);
-				GUI.color = old;
+				GUI.color = new Color(0.7f, 0.7f, 0.7f, 1.0f);
 				if(GUI.Button(Master2D.Rectangle("WEAPONS TAB HIGH"), lang.Translate("Weapons"), tabStyle))
 				{
 					tabClickAudio.PlayOnce();
@@ -514,8 +513,7 @@ public class CustomizeMenu : BatcaveSubscene, CameraScript
 
 				GUI.Label(Master2D.Rectangle("WEAPONS TAB LOW"), lang.Translate("Weapons"), tabStyle);
 				
-				Color old2 = new Color(0.7f, 0.7f, 0.7f, 1.0f);
-				GUI.color = old2;
+				GUI.color = new Color(0.7f, 0.7f, 0.7f, 1.0f);
 				if(GUI.Button(Master2D.Rectangle("APPEARANCE TAB HIGH"), lang.Translate("Appearance"), tabStyle))
 				{
 					tabClickAudio.PlayOnce();

@@ -204,7 +204,7 @@ public class GameSettings : MonoBehaviour
 	
 	public static void ToggleAudio()
 	{
-		audioMode = (AudioMode)Utils.CycleEnum((Enum)audioMode, 1);
+		audioMode = (AudioMode)Utils.CycleEnum(audioMode, 1);
 		Save();
 		ApplyAudio();
 	}

@@ -27,7 +27,6 @@ public class GoalMonitorHealth : MissionGoal {
 	void OnGUI() {
 		if(!debugGUI) return;
 		
-		Rect bla = new Rect(10, 150, 200, 20);
-		GUI.Label(bla, "Time passed: " + timePassed);	
+		GUI.Label(new Rect(10, 150, 200, 20), "Time passed: " + timePassed);	
 	}
 }

@@ -133,8 +133,7 @@ public class GoalPopup : MissionGoal
 
     public void OnGUI()
     {
-        Color temp = new Color(1, 1, 1, guiAlpha);
-        GUI.color = temp;
+        GUI.color = new Color(1, 1, 1, guiAlpha);
         if (running && !completed)
         {
             GUI.depth = GUIDepthManager.GetDepth(GUIType.popup);

@@ -42,8 +42,7 @@ public class GoalPopupMission1 : GoalPopup
     /// </summary>
     private void OnGUI()
     {
-        Color temp = new Color(1, 1, 1, guiAlpha);
-        GUI.color = temp;
+        GUI.color = new Color(1, 1, 1, guiAlpha);
         if (running && !completed)
         {
             GUI.depth = GUIDepthManager.GetDepth(GUIType.popup);

@@ -97,8 +97,7 @@ public struct HSLAColor {
 		if (s==0.0)
 		{
 			//grayscale
-			Color gray = new Color(l, l, l, a);
-			return gray;
+			return new Color(l, l, l, a);
 		}
 		
 		float temp1,temp2;

@@ -306,7 +306,7 @@ public class MaterialEditor : MonoBehaviour {
 		mainTex.Apply();
 			// Texture, bump map and material must all survive scene loads; the material alone
 			// would lose its textures.
-			DontDestroyOnLoad((Texture2D)newMaterial.mainTexture);
+			DontDestroyOnLoad(newMaterial.mainTexture);
 		if (newMaterial.HasProperty("_BumpMap")) {
 			Texture2D bumpTex = (Texture2D)newMaterial.GetTexture("_BumpMap");
 			DontDestroyOnLoad(bumpTex);

@@ -93,13 +93,11 @@ public class MissionMenu : BatcaveSubscene {
 	
 	private void RenderMap (bool focus) {
 		Rect r = Master2D.Rectangle("CITY");
-		Mission mission;
 		string name = "";
 		// ScaleAroundPivot changes GUI.matrix, which is reset to identity at the end of the
 		// method.
 		GUIUtility.ScaleAroundPivot(Vector3.one * cityScale, new Vector2(r.x, r.y) + new Vector2(r.width, r.height) * 0.5f);
-		foreach (Mission m in missions) {
-			mission = m;
+		foreach (Mission mission in missions) {
 			bool locked = GameSettings.GetMissionStatus(mission.sceneName) == MissionStatus.locked;
 			GUI.color = new Color(1,1,1,cityAlpha);
 			// The mission name is also the shape used for the pixel-perfect hover test, so hits

@@ -71,8 +71,7 @@ public class MissionStateGroddPhaseDefeated : MissionGoal
 		while( !timer.expired )
 		{
 			lerpTime += Time.deltaTime;
-			Vector3 v = JumpLerp(p0, p1, heightAdjust, lerpTime / jumpTime);
-			battle.grodd.transform.position = v;
+			battle.grodd.transform.position = JumpLerp(p0, p1, heightAdjust, lerpTime / jumpTime);
 			yield return 0;
 		}
 		battle.grodd.transform.position = p1;

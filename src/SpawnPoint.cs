@@ -8,9 +8,7 @@ public class SpawnPoint : MonoBehaviour
 	/// </summary>
 	void OnDrawGizmos()
 	{
-		Color	col	= new Color(0.8f, 0f, 0f, 0.6f);
-		
-		Gizmos.color	= col;
+		Gizmos.color	= new Color(0.8f, 0f, 0f, 0.6f);
 		Gizmos.DrawSphere(transform.position, 1f);
 	}
 }
