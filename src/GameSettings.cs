@@ -108,7 +108,7 @@ public class GameSettings : MonoBehaviour
 		state = new Dictionary<DifficultySetting, CampaignSettings>();
 		difficulty = (DifficultySetting)Enum.Parse(typeof(DifficultySetting), PlayerPrefs.GetString("difficulty", DifficultySetting.Normal.ToString()));
 		// Missing audio setting falls back to mode value 2.
-		audioMode = (AudioMode)PlayerPrefs.GetInt("sound", 2);
+		audioMode = (AudioMode)PlayerPrefs.GetInt("sound", (int)AudioMode.on);
 		
 		foreach(DifficultySetting s in Enum.GetValues(typeof(DifficultySetting))){
 			CampaignSettings c = new CampaignSettings();
@@ -116,7 +116,7 @@ public class GameSettings : MonoBehaviour
 			foreach(string key in LevelManager.levels)
 			{
 				//Only set one button when initializing
-				MissionStatus initial = (MissionStatus)(Array.IndexOf(LevelManager.levels, key) != 0 ? 0 : 2);
+				MissionStatus initial = Array.IndexOf(LevelManager.levels, key) != 0 ? MissionStatus.locked : MissionStatus.available;
 				if (!PlayerPrefs.HasKey(s.ToString() + key))
 				{
 					c.stati.Add(key, initial);
