@@ -182,7 +182,7 @@ public class MissionMenu : BatcaveSubscene {
 	}
 	#endregion
 
-	#region Transition Corotines
+	#region Transition Coroutines
 	private IEnumerator FadeInCity () {
 		Timer countdown = new Timer(defaultFadeTime);
 		while (countdown.remaining > 0) {
