@@ -78,8 +78,8 @@ public class GameSettings : MonoBehaviour
 			// Every level has a status in state, as Load gives each one.
 			foreach(string key in LevelManager.levels)
 			{
-				string s1 = ((int)state[s].stati[key]).ToString();
-				PlayerPrefs.SetString(s.ToString() + key, s1 + sepHash + Support.GetHash(s.ToString() + key + s1));
+				string data = ((int)state[s].stati[key]).ToString();
+				PlayerPrefs.SetString(s.ToString() + key, data + sepHash + Support.GetHash(s.ToString() + key + data));
 			}
 			// Material settings don't depend on difficulty but are rebuilt and written on each
 			// pass.
@@ -108,7 +108,7 @@ public class GameSettings : MonoBehaviour
 		state = new Dictionary<DifficultySetting, CampaignSettings>();
 		difficulty = (DifficultySetting)Enum.Parse(typeof(DifficultySetting), PlayerPrefs.GetString("difficulty", DifficultySetting.Normal.ToString()));
 		// Missing audio setting falls back to mode value 2.
-		audioMode = (AudioMode)PlayerPrefs.GetInt("sound", 2);
+		audioMode = (AudioMode)PlayerPrefs.GetInt("sound", (int)AudioMode.on);
 		
 		foreach(DifficultySetting s in Enum.GetValues(typeof(DifficultySetting))){
 			CampaignSettings c = new CampaignSettings();
@@ -116,7 +116,7 @@ public class GameSettings : MonoBehaviour
 			foreach(string key in LevelManager.levels)
 			{
 				//Only set one button when initializing
-				MissionStatus initial = (MissionStatus)(Array.IndexOf(LevelManager.levels, key) != 0 ? 0 : 2);
+				MissionStatus initial = Array.IndexOf(LevelManager.levels, key) != 0 ? MissionStatus.locked : MissionStatus.available;
 				if (!PlayerPrefs.HasKey(s.ToString() + key))
 				{
 					c.stati.Add(key, initial);
@@ -139,12 +139,12 @@ public class GameSettings : MonoBehaviour
 				for (int i = 0; i < matstrs.Length; i++)
 				{
 					MaterialMap mm = new MaterialMap();
-					string [] currentString = matstrs[i].Split(GameSettings.sepCstr);
-		        	mm.materialToModify = currentString[0];
-		        	mm.hueShift = float.Parse(currentString[1]);
-					mm.lightnessShift = float.Parse(currentString[2]);
-		        	mm.currentPattern = int.Parse(currentString[3]);
-		        	mm.currentMaterial = int.Parse(currentString[4]);
+					string [] fields = matstrs[i].Split(GameSettings.sepCstr);
+		        	mm.materialToModify = fields[0];
+		        	mm.hueShift = float.Parse(fields[1]);
+					mm.lightnessShift = float.Parse(fields[2]);
+		        	mm.currentPattern = int.Parse(fields[3]);
+		        	mm.currentMaterial = int.Parse(fields[4]);
 		       		materialMap.Add(mm);
 				}
 				CustomizeMenu.materialMap = materialMap;
@@ -164,9 +164,9 @@ public class GameSettings : MonoBehaviour
 	
 	public static bool UnlockLevel(DifficultySetting difficulty, string levelName)
 	{
-		bool action = UnlockALevel(difficulty, levelName);
+		bool unlocked = UnlockALevel(difficulty, levelName);
 		Save();
-		return action;
+		return unlocked;
 	}
     private static bool UnlockALevel(DifficultySetting difficulty, string levelName)
     {
@@ -204,7 +204,7 @@ public class GameSettings : MonoBehaviour
 	
 	public static void ToggleAudio()
 	{
-		audioMode = (AudioMode)Utils.CycleEnum((Enum)audioMode, 1);
+		audioMode = (AudioMode)Utils.CycleEnum(audioMode, 1);
 		Save();
 		ApplyAudio();
 	}

@@ -93,13 +93,11 @@ public class MissionMenu : BatcaveSubscene {
 	
 	private void RenderMap (bool focus) {
 		Rect r = Master2D.Rectangle("CITY");
-		Mission mission;
 		string name = "";
 		// ScaleAroundPivot changes GUI.matrix, which is reset to identity at the end of the
 		// method.
 		GUIUtility.ScaleAroundPivot(Vector3.one * cityScale, new Vector2(r.x, r.y) + new Vector2(r.width, r.height) * 0.5f);
-		foreach (Mission m in missions) {
-			mission = m;
+		foreach (Mission mission in missions) {
 			bool locked = GameSettings.GetMissionStatus(mission.sceneName) == MissionStatus.locked;
 			GUI.color = new Color(1,1,1,cityAlpha);
 			// The mission name is also the shape used for the pixel-perfect hover test, so hits
@@ -107,9 +105,9 @@ public class MissionMenu : BatcaveSubscene {
 			if (focus && Master2D.OnPixelPerfectMouseOver(mission.cityName, 0.01f) && acceptInput) {
 				if (!locked) {
 					name = mission.sceneName;
-					string i = mission.cityName + " HL";
-					Master2D.Image(i);
-					if(GUI.Button(Master2D.Rectangle(i),"",GUIStyle.none)){
+					string highlight = mission.cityName + " HL";
+					Master2D.Image(highlight);
+					if(GUI.Button(Master2D.Rectangle(highlight),"",GUIStyle.none)){
 						pClip.PlayOnce();
 						StartCoroutine(WrapUpAndGo(mission.sceneName));
 					}
@@ -184,7 +182,7 @@ public class MissionMenu : BatcaveSubscene {
 	}
 	#endregion
 
-	#region Transition Corotines
+	#region Transition Coroutines
 	private IEnumerator FadeInCity () {
 		Timer countdown = new Timer(defaultFadeTime);
 		while (countdown.remaining > 0) {
