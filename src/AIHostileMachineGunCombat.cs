@@ -45,13 +45,13 @@ public class AIHostileMachineGunCombat : MonoBehaviour, AIStateScript {
 
 
     void Shoot() {
-        Vector3 normal, point;
+        Vector3 aimAt, aimFrom;
         Collider col;
-        // Here GetAim's first out is used as the trail point and its second as the hit normal.
-        if (aim.GetAim(out point, out normal, out col)) {
-            MachineGunTrail.Create(shotQuad, point, normal);
+        // Here GetAim's first out is used as the trail's start and its second as the hit point.
+        if (aim.GetAim(out aimFrom, out aimAt, out col)) {
+            MachineGunTrail.Create(shotQuad, aimFrom, aimAt);
             snd_assrifle_fire_1.PlayOnce(transform.position);
-            if (col != null) col.SendMessage("MachineGunHit", normal, SendMessageOptions.DontRequireReceiver);
+            if (col != null) col.SendMessage("MachineGunHit", aimAt, SendMessageOptions.DontRequireReceiver);
         }
     }
 

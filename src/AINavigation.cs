@@ -280,8 +280,8 @@ public class AINavigation : NavigatorBase, FlockMember {
 		// Clamping to 0.1..0.9 keeps the aim point off the shared edge's corners.
 		ratio = Mathf.Clamp(ratio, 0.1f, 0.9f);
 		
-		Vector3 edgeEquivilant = neighbourEdge.from.position + (neighbourEdge.to.position - neighbourEdge.from.position) * ratio;
-		return new Line(cachedTransform.position, edgeEquivilant);
+		Vector3 edgeEquivalent = neighbourEdge.from.position + (neighbourEdge.to.position - neighbourEdge.from.position) * ratio;
+		return new Line(cachedTransform.position, edgeEquivalent);
 	}
 	
 	Line FindLine( int currentNode, int lookAhead ) {

@@ -3,11 +3,11 @@ using UnityEngine;
 
 public class FlockManager : MonoBehaviour
 {
-    private List<Flock> impl;
+    private List<Flock> flocks;
 
     private void Awake()
     {
-        impl = new List<Flock>();
+        flocks = new List<Flock>();
     }
 
     /// <summary>
@@ -17,7 +17,7 @@ public class FlockManager : MonoBehaviour
     {
         Flock f = new Flock();
 	// Registered before members are added, so the same Flock is both stored and returned.
-	impl.Add(f);
+	flocks.Add(f);
         foreach (GameObject ob in obs)
         {
             FlockMember oFlocker = (FlockMember)ob.GetComponentInChildren(
@@ -29,7 +29,7 @@ public class FlockManager : MonoBehaviour
 
     public void AddFlock(Flock f)
     {
-    	impl.Add(f);
+    	flocks.Add(f);
     }
 
     /// <summary>
@@ -37,7 +37,7 @@ public class FlockManager : MonoBehaviour
     /// </summary>
     private void FixedUpdate()
     {
-	foreach (Flock f in impl)
+	foreach (Flock f in flocks)
 	{
             f.DoUpdate();
 	}

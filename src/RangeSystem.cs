@@ -36,7 +36,7 @@ public class RangeSystem : MonoBehaviour {
 		sleepers.Remove(s);
 	}
 	
-	public void UnsbscribeActivator(RangeEntity a) {
+	public void UnsubscribeActivator(RangeEntity a) {
 		activators.Remove(a);
 		// Sleepers it was in range of see it leave, so a later subscription enters their range again.
 		foreach(RangeEntity s in sleepers) {

@@ -265,7 +265,7 @@ public class EnemyAITests : HostTest
 
 		// Unsubscribed, the player leaves the enemy's range; subscribed again, it comes back in.
 		RangeEntity range = player.GetComponent<PlayerEyesAndRange>();
-		RangeSystem.instance.UnsbscribeActivator(range);
+		RangeSystem.instance.UnsubscribeActivator(range);
 		Assert.Equal(AIState.asleep, ai.state);
 		RangeSystem.instance.SubscribeActivator(range);
 		EngineHost.Run(0.1f);

@@ -739,7 +739,7 @@ public class MissionTests : HostTest
 		}
 		EngineHost.Run(0.5f);
 		Assert.True(goal.completed);
-		List<Flock> flocks = (List<Flock>)typeof(FlockManager).GetField("impl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType(typeof(FlockManager)));
+		List<Flock> flocks = (List<Flock>)typeof(FlockManager).GetField("flocks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType(typeof(FlockManager)));
 		Assert.Single(flocks);
 		Assert.Equal(spawned, flocks[0].members, ReferenceEqualityComparer.Instance);
 		NoErrors();
