@@ -176,9 +176,7 @@ public class AITurret : ActivatedObject {
 		toPlayer = player.position - me.position;
 		float dist = toPlayer.magnitude;
 	
-		bool inRange = (dist < activationDistance);
-		
-		return inRange;
+		return dist < activationDistance;
 	}
 	
 	/// <summary>

@@ -35,9 +35,7 @@ public class CoverSpot : NavigatorBase
 	
 	void OnDrawGizmos()
 	{
-		Color	col	= new Color(0f, 0.8f, 0f, 0.6f);
-		
-		Gizmos.color	= col;
+		Gizmos.color	= new Color(0f, 0.8f, 0f, 0.6f);
 		Gizmos.DrawSphere(transform.position, 1f);
 	}
 }

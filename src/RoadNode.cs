@@ -43,8 +43,7 @@ public class RoadNode : MonoBehaviour, GraphNode<RoadNode> {
 	}
 
 	public override string ToString() {
-		string s = name;
-		return s;
+		return name;
 	}
 
 	/// <summary>
