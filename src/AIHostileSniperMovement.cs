@@ -89,7 +89,7 @@ public class AIHostileSniperMovement : MonoBehaviour, AIStateScript
     IEnumerator Start()
     {
         // we have to wait one frame to schedule after the awake calls because NavigationMesh.Awake()
-        // will do some heavy graph geometry stuff and StaticObject.Awake() will register itself.
+        // will do some heavy graph geometry stuff and CoverSpot.Start() will register itself.
         yield return null;
         
         foreach (NavigationMesh mesh in NavigationMesh.allMeshes) {

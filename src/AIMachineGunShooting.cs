@@ -15,11 +15,11 @@ public class AIMachineGunShooting : AICombat
 	// whats the time between two shots of the salvo?
 	public float salvoIntervalTime = 0.1f;
 	
-	// how near do we need to be to shoot? <-- I now it already has been done, but we need this flag
+	// how near do we need to be to shoot? <-- I know it already has been done, but we need this flag
 	// to make sure this gun also functions if the AI changes its state at illogical times
 	public float shootFromRange = 60.0f;
 	
-	// each time the gun shoots it will shot shotsPerSalvo times
+	// each time the gun shoots it will shoot shotsPerSalvo times
 	public int shotsPerSalvo = 5;
 
 	public GameObject shotQuad;

@@ -198,7 +198,7 @@ public class AIMovement : MonoBehaviour {
         // if the target can't be navigated to right now, don't even worry about it
         if (target.currentMesh == null) return;
 
-        // introduce a random elemnt to the dir
+        // introduce a random element to the dir
         if (randomDirectionOffset > 0f) {
             // For example, with offset 25 the retreat bearing turns by a random angle between -25
             // and 25 degrees.

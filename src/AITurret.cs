@@ -43,7 +43,7 @@ public class AITurret : ActivatedObject {
 	
 	public float activationDistance = 50.0f;
 	public float maxVerticalAngle = 20.0f;
-	public float rotSpeed = 2.0f; // how fast te turre turns
+	public float rotSpeed = 2.0f; // how fast the turret turns
 	
 	public float barrelSpeed = 2.0f;
 	

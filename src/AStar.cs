@@ -14,10 +14,10 @@ internal class OpenSorter : IComparer<AStarNode>
 
 /// <summary>
 /// A* can be used to calculate the shortest path in a graph
-/// ASTarNodes are part of a graph, and must have properties of
+/// AStarNodes are part of a graph, and must have properties of
 /// * connectedness - each node should be connected to one or more other nodes - hence the neighbor list
-/// * distance - each edge linking the nodes has a distance - hence the traverller class passed in
-/// * proximity - position is an important ingredient in the AStar - this is returned by the DistanceTo(AStarNode) method
+/// * distance - each edge linking the nodes has a distance - hence the traveller class passed in
+/// * proximity - position is an important ingredient in the AStar - this is returned by the EstimatedDistanceTo(AStarNode) method
 /// </summary>
 public class AStar
 {

@@ -12,7 +12,7 @@ public class VisibilitySystem : MonoBehaviour {
 	/// </summary>
 	public LayerMask ignoreLayer;
 	
-	//List of Eyes the that will be checked against prey.
+	//List of Eyes that will be checked against prey.
 	private List<Eyes> watchers = new List<Eyes>();
 	
 	//List of Eyes that make up the possible prey.
