@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /// <summary>
 /// Renders the scene through two offset eye cameras into textures, then composites them over this
@@ -66,7 +65,7 @@ public class AnaglyphCamera : MonoBehaviour  {
 		
 		// n is half the near-plane height. A field of view of 60 and near 0.3 give 0.3 × tan 30°,
 		// about 0.173.
-		n = GetComponent<Camera>().nearClipPlane * Mathf.Tan((float)(angle * 0.5f));
+		n = GetComponent<Camera>().nearClipPlane * Mathf.Tan(angle * 0.5f);
 		// Shifting each frustum by eyeDistance × near / focalDistance makes the two views meet at
 		// focalDistance. With near 0.3, focal 10 and eye 0.03, the shift is 0.0009, which grows to
 		// 0.03 at distance 10 and cancels the eye's offset.

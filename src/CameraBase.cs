@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /// <summary>
 /// The base class for all camera scripts, handling some of the small things

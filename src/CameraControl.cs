@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /*
 CameraControl.cs is our fancy camera controller for moving the camera 

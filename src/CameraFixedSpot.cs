@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /// <summary>
 /// A basic camera object that uses a game object to define the position and

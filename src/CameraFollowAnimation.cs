@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;		// Non generic IEnumerator
 
 using System.Collections.Generic;	//  ...Generic variant.
-using Collections = System.Collections.Generic;
 
 /// <summary>
 /// A simple script which uses two animated objects to fly the camera around.
