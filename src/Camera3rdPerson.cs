@@ -37,8 +37,7 @@ public class Camera3rdPerson : MonoBehaviour
 		Vector3 pos = target.position + transform.right*p.x;
 		Vector3 focus = pos + focusOffset*Vector3.up;
 		
-		Vector3 forward = focus-transform.position;
-		return forward;
+		return focus-transform.position;
 	}
 
 	/// <summary>

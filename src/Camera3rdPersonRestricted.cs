@@ -79,8 +79,7 @@ public class Camera3rdPersonRestricted : CameraBase
 		range = CalculatePosition(fwd, range);
 		Vector3 focus = target.position + focusOffset*Vector3.up;
 		
-		Vector3 forward = focus-range;
-		return forward;
+		return focus-range;
 	}
 
 	void OnViewCompromised()

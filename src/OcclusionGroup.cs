@@ -15,8 +15,7 @@ public class OcclusionGroup : MonoBehaviour
 	{
 		get 
 		{
-			Bounds b = new Bounds(center,size);
-			return b;
+			return new Bounds(center,size);
 		}
 	}
 

@@ -54,19 +54,16 @@ public class PrefabConnector : MonoBehaviour
 		PolygonEdge edge = closestEdge;
 		if (navigation)
 		{			
-			Color col = new Color(0,1,0,1);
-			UnityEngine.Gizmos.color = col;
+			UnityEngine.Gizmos.color = new Color(0,1,0,1);
 			UnityEngine.Gizmos.DrawLine(edge.from.position + UnityEngine.Vector3.up * 0.1f,edge.to.position + UnityEngine.Vector3.up * 0.1f);
 		}
 				
 		if (!connected)
 		{
-			Color col = new Color(1,0,0,0.5f);		
-			UnityEngine.Gizmos.color = col;
+			UnityEngine.Gizmos.color = new Color(1,0,0,0.5f);
 			UnityEngine.Gizmos.DrawSphere(transform.position,0.3f);
 
-			Color dir = new Color(1,0,0,1);		
-			UnityEngine.Gizmos.color = dir;
+			UnityEngine.Gizmos.color = new Color(1,0,0,1);
 			UnityEngine.Gizmos.DrawLine(transform.position,transform.position + transform.forward);
 		}
 	}

@@ -592,8 +592,7 @@ public partial class RoadMesh : MonoBehaviour {
     }
 
     public static RoadMesh GetRoadMeshForNode(RoadNode rn) {
-        RoadMesh rm = Utils.GetComponentInParents<RoadMesh>(rn.transform);
-        return rm;
+        return Utils.GetComponentInParents<RoadMesh>(rn.transform);
     }
 
     public List<Connection> AllOutsideConnections() {

@@ -66,9 +66,7 @@ public class TextureAnimator {
 			// Rows are flipped because UV origin is bottom-left, so frame 0 is the top-left cell.
 			// In 4x2, frame 5 is column 1, row 0, offset (0.25, 0).
 			int row = nrOfTexturesVertical-1 - (num / nrOfTexturesHorizontal);
-			Vector2 offset = new Vector2(column * width, row * height);
-
-			return offset;
+			return new Vector2(column * width, row * height);
 		}
 
 		public Rect GetRect(int num)
