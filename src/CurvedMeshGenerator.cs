@@ -113,15 +113,15 @@ public class CurvedMeshGenerator : RoadMeshGenerator {
 	/// reversed first if its last point matches. Exact Vector3 equality is used.
 	/// </summary>
 	private bool TryAdd(List<Vector3> a, List<Vector3> b) {
-		Vector3 aA = a[a.Count-1];
-		Vector3 aB = b[b.Count-1];
-		Vector3 bB = b[0];
-		if (aA == bB) {
+		Vector3 aEnd = a[a.Count-1];
+		Vector3 bEnd = b[b.Count-1];
+		Vector3 bStart = b[0];
+		if (aEnd == bStart) {
 			a.RemoveAt(a.Count-1);
 			a.AddRange(b);
 			return true;
 		}
-		if (aA == aB) {
+		if (aEnd == bEnd) {
 			a.RemoveAt(a.Count-1);
 			b.Reverse();
 			a.AddRange(b);

@@ -64,19 +64,19 @@ public class MeshConnector : MonoBehaviour {
 		int rightStrip = AddVertexStrip(vertices, texCoords, rm0, rightEnd, direction * rm0.meshWidth, (leftEnd - rightEnd).magnitude * rm0.texturePerMeter);
 
 		List<TriangleSet> sets = new List<TriangleSet>();
-		TriangleSet first = new TriangleSet();
+		TriangleSet current = new TriangleSet();
 		// Profile edges without a quad split the output into separate meshes; set i uses material
 		// and tag i.
 		for (int i = 0; i < rightStrip - leftStrip - 1; ++i) {
 			if (rm0.HasQuad(i)) {
-				first.AddTriangle(leftStrip + i + 1, leftStrip + i, rightStrip + i);
-				first.AddTriangle(rightStrip + i + 1, leftStrip + i + 1, rightStrip + i);
+				current.AddTriangle(leftStrip + i + 1, leftStrip + i, rightStrip + i);
+				current.AddTriangle(rightStrip + i + 1, leftStrip + i + 1, rightStrip + i);
 			} else {
-				sets.Add(first);
-				first = new TriangleSet();
+				sets.Add(current);
+				current = new TriangleSet();
 			}
 		}
-		sets.Add(first);
+		sets.Add(current);
 
 		for (int i = 0; i < sets.Count; ++i) {
 			GameObject go = rm0.CreateMeshObject(vertices, texCoords, sets[i], rm0.defaultMaterials[i], rm0.defaultTags[i]);

@@ -188,10 +188,10 @@ public partial class RoadMesh : MonoBehaviour {
         meshes[innerPrefix] = new TriangleSet();
     }
 
-    public Vector3 GetProfileCoordinate(int count, Vector3 pos, Vector3 dir, Vector3 up) {
-        Vector3 vDash = pos + dir * profile[count].x + up * profile[count].y;
+    public Vector3 GetProfileCoordinate(int profileIndex, Vector3 pos, Vector3 dir, Vector3 up) {
+        Vector3 vDash = pos + dir * profile[profileIndex].x + up * profile[profileIndex].y;
 
-        return Cast(vDash, profile[count].y);
+        return Cast(vDash, profile[profileIndex].y);
     }
 
     Vector3 Cast(Vector3 v, float prof) {

@@ -17,15 +17,15 @@ public class RoundaboutMeshGenerator : RoadMeshGenerator {
 	private int SemiSplit(Vector3 control, Vector3 start, Vector3 end, ref float startTex, bool getEndIndex) {
 		float endTex = startTex + ((control - start).magnitude + (end - control).magnitude) * target.texturePerMeter;
 		//float start gotten face straight forward from path with right lengths
-		Vector3 stripNormal;
+		Vector3 inner;
 		Vector3 normalA = Vector3.Cross(Vector3.up, (control - start)).normalized;
 		Vector3 normalB = Vector3.Cross(Vector3.up, (end - control)).normalized;
 		// Dividing by 1 + dot scales the averaged normal so the strip keeps its width at the bend;
 		// opposite normals would divide by zero.
 		Vector3 normalC = (normalA + normalB) / (1 + Vector3.Dot(normalA, normalB));
-		int curIdxA = target.AddSemiStrip(start, normalA, out stripNormal, startTex);
-		int curIdxB = target.AddSemiStrip(control, normalC, out stripNormal,(endTex + startTex) / 2);
-		int curIdxC = target.AddSemiStrip(end, normalB, out stripNormal, endTex);	
+		int curIdxA = target.AddSemiStrip(start, normalA, out inner, startTex);
+		int curIdxB = target.AddSemiStrip(control, normalC, out inner,(endTex + startTex) / 2);
+		int curIdxC = target.AddSemiStrip(end, normalB, out inner, endTex);	
 		target.ConnectSemi(curIdxA, curIdxB);
 		target.ConnectSemi(curIdxB, curIdxC);
 		startTex = endTex;
@@ -40,7 +40,7 @@ public class RoundaboutMeshGenerator : RoadMeshGenerator {
 		to = control + (to - control).normalized * radius;
 		Vector3 fakeControl = from + (to - from) / 2;
 		fakeControl = control + (fakeControl - control).normalized * radius;
-		Vector3 currentNormal;
+		Vector3 inner;
 		// segs must be at least 2; segs = 1 divides by zero.
 		float segPer = 1 / ((float)segs - 1);
 		float currentSeg = 0;
@@ -52,7 +52,7 @@ public class RoundaboutMeshGenerator : RoadMeshGenerator {
 					nFrom = from - control;
 			Vector3 newDir = Vector3.Slerp(nFrom, nTo, currentSeg);
 			Vector3 newNormal = -newDir.normalized;
-			int newIdx = target.AddSemiStrip(control + newDir, newNormal, out currentNormal, startTex);
+			int newIdx = target.AddSemiStrip(control + newDir, newNormal, out inner, startTex);
 			target.ConnectSemi(sidx, newIdx);
 			sidx = newIdx;
 			startTex = startTex + xTexPerSeg;

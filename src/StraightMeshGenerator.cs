@@ -27,16 +27,16 @@ public class StraightMeshGenerator : RoadMeshGenerator {
 		Vector3 n2 = Vector3.Cross(Vector3.up, (p2 - centre)).normalized;
 		Vector3 middleNormal = (n0 + n2) / (1 + Vector3.Dot(n0, n2));
 		float ax, bx, alt;
-		int pl;
+		int startIdx;
 		// When an alternate coordinate exists, the indexed strip uses it and a second strip at the
 		// same spot carries the main coordinate.
 		if(target.GetTexCoord(node, 0, out ax, out alt)) {			
-			pl = target.AddVertexStrip(p0, n0, alt, node.tiltIn);
-			node.neighbourData[0].Add("Index", pl);
-			pl = target.AddVertexStrip(p0, n0, ax, node.tiltIn);
+			startIdx = target.AddVertexStrip(p0, n0, alt, node.tiltIn);
+			node.neighbourData[0].Add("Index", startIdx);
+			startIdx = target.AddVertexStrip(p0, n0, ax, node.tiltIn);
 		} else {
-			pl = target.AddVertexStrip(p0, n0, ax, node.tiltIn);
-			node.neighbourData[0].Add("Index", pl);
+			startIdx = target.AddVertexStrip(p0, n0, ax, node.tiltIn);
+			node.neighbourData[0].Add("Index", startIdx);
 		}
 
 		
@@ -53,9 +53,9 @@ public class StraightMeshGenerator : RoadMeshGenerator {
 		}
 			
 		// The centre strip takes the mean texture coordinate and tilt of both ends.
-		int currentIdx = target.AddVertexStrip(centre, middleNormal, (bx + ax) / 2, (node.tiltIn + node.tiltOut) / 2);
-		target.ConnectStripsFlipFree(pl, currentIdx);
-		target.ConnectStripsFlipFree(currentIdx, current);
+		int centreIdx = target.AddVertexStrip(centre, middleNormal, (bx + ax) / 2, (node.tiltIn + node.tiltOut) / 2);
+		target.ConnectStripsFlipFree(startIdx, centreIdx);
+		target.ConnectStripsFlipFree(centreIdx, current);
 	}
 
 	private void SemiSplit(Vector3 control, Vector3 start, Vector3 end) {
@@ -63,13 +63,13 @@ public class StraightMeshGenerator : RoadMeshGenerator {
 		// Texture runs from 0 along the two legs, so each split restarts at 0.
 		float endTex = ((control - start).magnitude + (end - control).magnitude) * target.texturePerMeter;
 		//float start gotten face straight forward from path with right lengths
-		Vector3 stripNormal;
+		Vector3 inner;
 		Vector3 normalA = Vector3.Cross(Vector3.up, (control - start)).normalized;
 		Vector3 normalB = Vector3.Cross(Vector3.up, (end - control)).normalized;
 		Vector3 normalC = (normalA + normalB) / (1 + Vector3.Dot(normalA, normalB));
-		int curIdxA = target.AddSemiStrip(start, normalA, out stripNormal, startTex);
-		int curIdxB = target.AddSemiStrip(control, normalC, out stripNormal,(endTex + startTex) / 2);
-		int curIdxC = target.AddSemiStrip(end, normalB, out stripNormal, endTex);	
+		int curIdxA = target.AddSemiStrip(start, normalA, out inner, startTex);
+		int curIdxB = target.AddSemiStrip(control, normalC, out inner,(endTex + startTex) / 2);
+		int curIdxC = target.AddSemiStrip(end, normalB, out inner, endTex);	
 		target.ConnectSemi(curIdxA, curIdxB);
 		target.ConnectSemi(curIdxB, curIdxC);
 	}
