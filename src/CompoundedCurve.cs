@@ -99,24 +99,24 @@ public class CompoundedCurve : Curve
 	public Vector3 ClosestPointOnCurve(Vector3 v, int iterations, out float distance, out float time)
 	{
 		Vector3 shortest = Vector3.zero;
-		float length = float.PositiveInfinity;
+		float shortestDistance = float.PositiveInfinity;
 		float t = 0;
 		time = 0;
 		
 		foreach(CurveSegment cs in curves)
 		{
 			Vector3 res = cs.curve.ClosestPointOnCurve(v, iterations, out distance, out t);
-			if(distance < length)
+			if(distance < shortestDistance)
 			{
 				// Every segment is tested, and the nearest one's time is normalised over the whole
 				// curve.
 				time = cs.OuterTime(t) / this.length;
 				shortest = res;
-				length = distance;
+				shortestDistance = distance;
 			}
 		}
 		
-		distance = length;
+		distance = shortestDistance;
 		return shortest;
 	}
 }

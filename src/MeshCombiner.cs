@@ -212,14 +212,14 @@ public class MeshCombiner : MonoBehaviour
 		}
 		// collect only the smallest distances
 		collect.Sort();
-		// For example, 10 items give 45 distances, and 0.1 of 45 gives St = 4, the four smallest.
+		// For example, 10 items give 45 distances, and 0.1 of 45 gives smallestCount = 4, the four smallest.
 		// The clamp keeps at least one, so the division below never divides by zero.
-		int St = (int)(minDistanceAverage * collect.Count);
-		St = Mathf.Clamp(St,1,collect.Count);
+		int smallestCount = (int)(minDistanceAverage * collect.Count);
+		smallestCount = Mathf.Clamp(smallestCount,1,collect.Count);
 		avg = 0.0f;
-		for (i=0;i<St;i++)
+		for (i=0;i<smallestCount;i++)
 			avg += collect[i];
-		avg /= St;
+		avg /= smallestCount;
 		
 		while (MergeMeshes(mat,ci,avg)) ;
 	}	
